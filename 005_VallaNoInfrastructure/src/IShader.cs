@@ -1,0 +1,7 @@
+namespace VallaNo.Infrastructure
+{
+    public interface IShader
+    {
+        bool IsShaded { get; set; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VallaNo.Infrastructure
+{
+    public interface ISupportDataContext
+    {
+        object DataContext { get; set; }
+    }
+}

@@ -1,0 +1,27 @@
+using System.Windows.Controls;
+using VallaNo.Controls.StoreServ;
+using Prism.Events;
+using Prism.Ioc;
+using Prism.Logging;
+using VallaNo.Infrastructure;
+using VallaNo.StoreServ;
+using Telerik.Windows.Controls;
+
+namespace VallaNo.Modules.Merlin.Views
+{
+    /// <summary>
+    /// Interaction logic for ConfigurationView.xaml
+    /// </summary>
+    public partial class ConfigurationView : VallaNo.Infrastructure.ViewBase
+    {
+        /// <summary>
+        /// The DataContext is the ConfigurationDetailsViewModel that the XAML creates for this
+        /// view.
+        /// </summary>
+        public ConfigurationView()
+            : base()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,7 @@
+namespace VallaNo.Services.GoogleAnalytics
+{
+    public class EventActions
+    {
+        public const string Actions = "Actions";
+    }
+}

@@ -1,0 +1,18 @@
+using VallaNo.Data;
+using VallaNo.System;
+using System.Runtime.Serialization.Json;
+using System.Xml.Serialization;
+
+namespace VallaNo.StoreOnce.Data
+{
+    /// <summary>
+    /// System is the kind used to query the models that auto-configuration sizes.
+    /// </summary>
+    public enum CatalogProductKinds
+    {
+        System,
+        Drawer,
+        CapacityKit,
+        Other
+    }
+}

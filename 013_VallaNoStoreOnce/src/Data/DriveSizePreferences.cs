@@ -1,0 +1,21 @@
+using VallaNo.Data;
+using VallaNo.System;
+using System.ComponentModel.DataAnnotations;
+using System.Runtime.Serialization.Json;
+using System.Xml.Serialization;
+
+namespace VallaNo.StoreOnce.Data
+{    
+    /// <summary>
+    /// The algorithms pass this on so that model lookups can be filtered by drive size.
+    /// </summary>
+    public enum DriveSizePreferences : sbyte
+    {
+        [Display(Name = "Any")]
+        Any,
+        [Display(Name = "4TB")]
+        Prefer4TB,
+        [Display(Name = "8TB")]
+        Prefer8TB
+    }
+}

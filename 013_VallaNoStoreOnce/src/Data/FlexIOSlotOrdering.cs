@@ -1,0 +1,17 @@
+using VallaNo.Data;
+using VallaNo.System;
+using System.Runtime.Serialization.Json;
+using System.Xml.Serialization;
+
+namespace VallaNo.StoreOnce.Data
+{    
+    /// <summary>
+    /// None, the default, comes first at zero.
+    /// </summary>
+    public enum FlexIOSlotOrdering : ushort
+    {
+        None,
+        Forward,
+        Reverse
+    }
+}

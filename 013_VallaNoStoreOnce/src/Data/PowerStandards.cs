@@ -1,0 +1,17 @@
+using VallaNo.Data;
+using VallaNo.System;
+using System.Runtime.Serialization.Json;
+using System.Xml.Serialization;
+
+namespace VallaNo.StoreOnce.Data
+{
+    /// <summary>
+    /// Each value is the nominal voltage itself, not a position in the list.
+    /// </summary>
+    public enum PowerStandards : ushort
+    {
+        AC208 = 208,
+        AC220 = 220,
+        AC240 = 240
+    }
+}
