@@ -159,7 +159,7 @@ namespace VallaNo.Services.MyPRS
             var cultures = CultureInfo.GetCultures(CultureTypes.SpecificCultures);
 
             // Several regions share a currency, so only the first region per ISO code is kept.
-            return cultures.Select(ci => ci.LCID)
+            return cultures.Select(ci => ci.Name)
                 .Distinct()
                 .Select(id => new RegionInfo(id))
                 .GroupBy(r => r.ISOCurrencySymbol)

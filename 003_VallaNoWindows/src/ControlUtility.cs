@@ -37,7 +37,7 @@ namespace VallaNo.Windows
             }
         }
 
-        public static Visibility BoolToVisibility(bool val)
+        public static Visibility BoolToVisibility(this bool val)
         {
             return val ? Visibility.Visible : Visibility.Collapsed;
         }
@@ -395,7 +395,7 @@ namespace VallaNo.Windows
         /// The edges count as inside here (the tests use &lt;= and &gt;=). HitTestVisual with
         /// padding 0 treats the edges as outside.
         /// </summary>
-        public static bool IsWithinBounds(FrameworkElement element, MouseEventArgs e)
+        public static bool IsWithinBounds(this FrameworkElement element, MouseEventArgs e)
         {
             Point location = e.GetPosition(element);
             return location.X >= 0 && location.X <= element.ActualWidth && location.Y >= 0 && location.Y <= element.ActualHeight;

@@ -5,6 +5,7 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Data;
 using System.Windows.Documents;
+using VallaNo.Infrastructure.Helpers;
 
 namespace RackViewer
 {

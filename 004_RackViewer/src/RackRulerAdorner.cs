@@ -62,11 +62,11 @@ namespace RackViewer
         /// adorner.
         /// </summary>
         /// <value></value>
-        protected override Visual Child
+        protected Visual Child
         {
             get
             {
-                return base.Child;
+                return null;
             }
         }
 

@@ -5,6 +5,8 @@ namespace VallaNo.Infrastructure
 {
     public interface IMessageBoxService
     {
+        InteractionResult Show(string message);
+
         InteractionResult Show(string title, string message);
 
         InteractionResult Show(string title, string message, MessageBoxButtons buttons);

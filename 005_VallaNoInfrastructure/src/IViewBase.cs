@@ -2,7 +2,6 @@ using VallaNo.Windows.Data;
 using System.Collections.Generic;
 using System.Windows.Controls;
 using Telerik.Windows.Controls;
-using Telerik.Windows.Controls.Navigation;
 
 namespace VallaNo.Infrastructure
 {

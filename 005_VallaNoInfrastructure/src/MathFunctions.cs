@@ -8,7 +8,7 @@ namespace VallaNo.Infrastructure
     /// similar to Excel and other functions that
     /// are not part of the System.Math class
     /// </summary>
-    public class MathFunctions
+    public static class MathFunctions
     {
         #region  DivideEvenly
 
@@ -127,7 +127,7 @@ namespace VallaNo.Infrastructure
         /// </summary>
         /// <param name="value"></param>
         /// <returns></returns>
-        public static bool IsOdd(int value)
+        public static bool IsOdd(this int value)
         {
             // In C#, value % 2 is -1 for negative odd numbers, so the test is != 0 rather than ==
             // 1.
@@ -167,7 +167,7 @@ namespace VallaNo.Infrastructure
         /// <param name="periods"></param>
         /// <param name="growthRate"></param>
         /// <returns></returns>
-        public static double Amortize(double initialValue, uint periods, double growthRate)
+        public static double Amortize(this double initialValue, uint periods, double growthRate)
         {
             // Compounds once per period. For example, 100 at 0.1 over 2 periods gives 110, then
             // 121. Zero periods returns initialValue unchanged.

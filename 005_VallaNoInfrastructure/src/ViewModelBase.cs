@@ -17,6 +17,7 @@ namespace VallaNo.Infrastructure
 	using VallaNo.Windows;
 	using VallaNo.Windows.Data;
 	using VallaNo.Dialogs;
+	using VallaNo.Infrastructure.Resources;
 
 	/// <summary>
 	/// Base for view models. It holds title, error, busy and dirty state, plus whichever Prism

@@ -49,9 +49,9 @@ namespace VallaNo.Services
                 new NAnalyticsSession(), new GoogleAnalyticsTracker.Simple.SimpleTrackerEnvironment(os, osVer, userAgent),
                 AppName, AppVersion, CultureName);
 
-            _ = DRARORO.IsIntranetConnectedAsync();
+            _ = DRARORO.IsIntranetConnectedAsync(Properties.Settings.Default.IntranetProbeAddress);
 
-            CustomDimensions = new Dictionary<int, string> { { 1, DRARORO.HasPrivateRootCertificate() ? "Corporate" : "Generic" } };
+            CustomDimensions = new Dictionary<int, string> { { 1, DRARORO.HasPrivateRootCertificate(Properties.Settings.Default.PrivateRootIssuer) ? "Corporate" : "Generic" } };
         }
 
         public async Task TrackPageView(string pageView, string url)

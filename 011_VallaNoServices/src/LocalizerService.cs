@@ -55,9 +55,9 @@ namespace VallaNo.Services
         public IEnumerable<Currency> GetCurrencies()
         {
             return CultureInfo.GetCultures(CultureTypes.SpecificCultures)
-                              .Select(ci => ci.LCID)
+                              .Select(ci => ci.Name)
                               .Distinct()
-                              .Select(id => new RegionInfo(id))
+                              .Select(name => new RegionInfo(name))
                               .GroupBy(r => r.ISOCurrencySymbol)
                               .Select(g => g.First())
                               .Select(r => new Currency

@@ -1,5 +1,4 @@
 using VallaNo.Extensions;
-using VallaNo.Resources.Windows;
 using VallaNo.Reflection;
 using VallaNo.Windows.Controls;
 using VallaNo.Windows;

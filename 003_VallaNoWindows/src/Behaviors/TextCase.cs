@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Controls;
 using VallaNo.Windows.Controls;
 using System.Reflection;
+using TextBox = System.Windows.Controls.TextBox;
 
 namespace VallaNo.Windows.Behaviors
 {

@@ -33,7 +33,7 @@ namespace VallaNo.Windows.Controls
       set { SetValue(TextCasingProperty, value); }
     }
 
-    public T GetTemplateChild<T>(string name, bool required) where T : DependencyObject
+    public T GetTemplateChild<T>(string name, bool required = false) where T : DependencyObject
     {
       T instance = null;
       var element = GetTemplateChild(name);
@@ -78,7 +78,7 @@ namespace VallaNo.Windows.Controls
       return DependencyProperty.Register(name, typeof(T), typeof(OwnerType), new PropertyMetadata(defaultValue, changeHandler));
     }
 
-    protected static DependencyProperty RegisterProperty<T, OwnerType>(string name, T defaultValue)
+    protected static DependencyProperty RegisterProperty<T, OwnerType>(string name, T defaultValue = default)
     {
       return RegisterProperty<T, OwnerType>(name, defaultValue, OnHandleDependencyPropertyChanged);
     }

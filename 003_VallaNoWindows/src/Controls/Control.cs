@@ -23,7 +23,7 @@ namespace VallaNo.Windows.Controls
     /// With required set, a missing part or a part of the wrong type throws FrameworkException.
     /// Otherwise null is returned.
     /// </summary>
-    public T GetTemplateChild<T>(string name, bool required) where T : DependencyObject
+    public T GetTemplateChild<T>(string name, bool required = false) where T : DependencyObject
     {
       T instance = null;
       var element = GetTemplateChild(name);

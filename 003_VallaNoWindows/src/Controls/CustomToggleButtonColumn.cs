@@ -1,6 +1,7 @@
 using Telerik.Windows.Controls;
 using Telerik.Windows.Controls.GridView;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Controls.Primitives;
 using System.Windows.Data;
 

@@ -27,6 +27,9 @@ namespace VallaNo.Windows.Controls
         /// All is 7, every backup type combined.
         /// </summary>
         All = Incrementals | Differentials | Synthetics,
+        CloudDirect = 1 << 3,
+        VTLOnly = 1 << 4,
+        VFC = 1 << 5,
     }
 
 }

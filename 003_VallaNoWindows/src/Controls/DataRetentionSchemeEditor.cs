@@ -11,8 +11,6 @@ using System.Windows.Input;
 using System.Windows.Shapes;
 using System.Windows.Media;
 using VallaNo.Windows;
-using VallaNo.Data.Execution;
-using VallaNo.Systems;
 using VallaNo.Windows.Primitives;
 
 

@@ -9,6 +9,7 @@ namespace VallaNo.Windows.Controls
         /// Edit control should be activated with a single left click.
         /// </summary>
         SingleClick,
+        Click = SingleClick,
 
         /// <summary>
         /// Edit control should be activated with a single left click after a delay

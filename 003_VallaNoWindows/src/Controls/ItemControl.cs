@@ -26,7 +26,7 @@ namespace VallaNo.Windows.Controls
         /// <summary>
         /// Gets and sets the parent control that the instance is in.
         /// </summary>
-        public Control ParentControl
+        public System.Windows.Controls.Control ParentControl
         {
             // Set by the owning items control when this element is prepared as a container; null
             // until then.

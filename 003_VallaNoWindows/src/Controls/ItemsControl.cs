@@ -13,7 +13,7 @@ namespace VallaNo.Windows.Controls
     /// <typeparam name="T">The type of element that the items control will contain</typeparam>
     [TemplatePart(Name = "PART_Presenter", Type = typeof(ScrollViewer))]
     public class ItemsControl<T> : System.Windows.Controls.ItemsControl
-        where T : Control, new()
+        where T : System.Windows.Controls.Control, new()
     {
         #region Constructors
 
@@ -62,7 +62,7 @@ namespace VallaNo.Windows.Controls
         /// <param name="name">The name of the element in the control template to extract.</param>
         /// <param name="required">True if the template child is required or not.</param>
         /// <returns>The requested instance, if present and requirements are met.</returns>
-        public C GetTemplateChild<C>(String name, Boolean required)
+        public C GetTemplateChild<C>(String name, Boolean required = false)
             where C : DependencyObject
         {
             // 1. Construct return-value

@@ -89,17 +89,17 @@ namespace VallaNo.Windows.Controls
         }
 
 
-        public static readonly DependencyProperty SourceUnitProperty = RegisterProperty<Data.MemoryUnits, MetricLabel>(nameof(SourceUnit), Data.MemoryUnits.Byte);
-        public Data.MemoryUnits SourceUnit
+        public static readonly DependencyProperty SourceUnitProperty = RegisterProperty<VallaNo.Data.MemoryUnits, MetricLabel>(nameof(SourceUnit), VallaNo.Data.MemoryUnits.Byte);
+        public VallaNo.Data.MemoryUnits SourceUnit
         {
-            get { return (Data.MemoryUnits)GetValue(SourceUnitProperty); }
+            get { return (VallaNo.Data.MemoryUnits)GetValue(SourceUnitProperty); }
             set { SetValue(SourceUnitProperty, value); }
         }
         
-        public static readonly DependencyProperty UnitProperty = RegisterProperty<Data.MemoryUnits?, MetricLabel>(nameof(Unit), null);
-        public Data.MemoryUnits? Unit
+        public static readonly DependencyProperty UnitProperty = RegisterProperty<VallaNo.Data.MemoryUnits?, MetricLabel>(nameof(Unit), null);
+        public VallaNo.Data.MemoryUnits? Unit
         {
-            get { return (Data.MemoryUnits?)GetValue(UnitProperty); }
+            get { return (VallaNo.Data.MemoryUnits?)GetValue(UnitProperty); }
             set { SetValue(UnitProperty, value); }
         }
 
@@ -206,7 +206,7 @@ namespace VallaNo.Windows.Controls
             UpdateValue();
         }
 
-        protected virtual void OnUnitChanged(Data.MemoryUnits? oldValue, Data.MemoryUnits? newValue)
+        protected virtual void OnUnitChanged(VallaNo.Data.MemoryUnits? oldValue, VallaNo.Data.MemoryUnits? newValue)
         {
             UpdateValue();
         }
@@ -245,7 +245,7 @@ namespace VallaNo.Windows.Controls
 
             if (e.Property == UnitProperty)
             {
-                OnUnitChanged((Data.MemoryUnits?)e.OldValue, (Data.MemoryUnits?)e.NewValue);
+                OnUnitChanged((VallaNo.Data.MemoryUnits?)e.OldValue, (VallaNo.Data.MemoryUnits?)e.NewValue);
                 return;
             }
 
@@ -340,18 +340,18 @@ namespace VallaNo.Windows.Controls
                 {
 
                     // BytesTo below consumes this result as a byte count.
-                    double value = new Data.MemorySize(Value, SourceUnit).Value;
+                    double value = new VallaNo.Data.MemorySize(Value, SourceUnit).Value;
                     // An explicit Unit fixes the display unit. Otherwise one is chosen from the
                     // size and the numeric base.
-                    Data.MemoryUnits displayUnit = Unit != null ? Unit.Value :
-                        Data.MemorySize.CalculateDisplayUnit(value, baseType == IO.NumBase.Binary);
-                    double conversion = Data.MemorySize.BytesTo(value, displayUnit, baseType == IO.NumBase.Binary);
+                    VallaNo.Data.MemoryUnits displayUnit = Unit != null ? Unit.Value :
+                        VallaNo.Data.MemorySize.CalculateDisplayUnit(value, baseType == IO.NumBase.Binary);
+                    double conversion = VallaNo.Data.MemorySize.BytesTo(value, displayUnit, baseType == IO.NumBase.Binary);
 
                     // Math.Round uses banker's rounding, so 2.25 at one place gives 2.2, not 2.3.
                     // ToString follows the current culture's decimal separator.
                     ValueLabel.Text = Math.Round(conversion, (int)decimalPlaces).ToString();
                     // The unit text is given the unrounded converted amount as well as the unit.
-                    UnitLabel.Text = Data.MemorySize.GetDisplayUnit(displayUnit, baseType == IO.NumBase.Binary, conversion);
+                    UnitLabel.Text = VallaNo.Data.MemorySize.GetDisplayUnit(displayUnit, baseType == IO.NumBase.Binary, conversion);
                 }
                 else
                 {

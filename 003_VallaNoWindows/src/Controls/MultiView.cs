@@ -1,5 +1,4 @@
 using VallaNo.Windows.Animation;
-using VallaNo.Windows.Controls.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;

@@ -1,4 +1,3 @@
-using VallaNo.Windows.Controls.Properties;
 using System;
 using System.Windows;
 using System.Windows.Controls;

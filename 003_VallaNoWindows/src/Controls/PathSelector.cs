@@ -4,7 +4,6 @@ using System.Windows;
 using System.Windows.Controls;
 using Microsoft.WindowsAPICodePack.Dialogs;
 using Microsoft.Win32;
-using VallaNo.Windows.Controls.Properties;
 
 namespace VallaNo.Windows.Controls
 {

@@ -132,6 +132,12 @@ namespace VallaNo.Windows.Controls
             set => SetValue(IsActiveProperty, value);
         }
 
+        public double PercentComplete
+        {
+            get => (double)GetValue(PercentCompleteProperty);
+            set => SetValue(PercentCompleteProperty, value);
+        }
+
         /// <summary>
         /// Any progress report makes the panel active; with no percent it shows the busy indicator.
         /// </summary>

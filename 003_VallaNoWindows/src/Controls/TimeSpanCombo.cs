@@ -1,6 +1,5 @@
 using System;
 using System.Windows;
-using VallaNo.Types;
 using VallaNo.Windows.Data;
 using VallaNo.Windows.Text;
 

@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Linq;
-using VallaNo.Types;
 using VallaNo.Windows.Text;
 
 namespace VallaNo.Windows.Controls

@@ -8,14 +8,6 @@ using System.Windows.Media;
 
 namespace VallaNo.Windows.Controls
 {
-    [Flags]
-    public enum ViewportFlags : ushort
-    {
-        None = 0,
-        ZoomStatus = 1,
-        MouseStatus = 2
-    }
-
     public class Viewport
            : ContentControl
     {

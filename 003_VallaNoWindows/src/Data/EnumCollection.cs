@@ -47,7 +47,6 @@ namespace VallaNo.Windows.Data
 			{
 				if (!value.Equals(_Value))
 				{
-					_Value = value;
 					SetProperty<T>(ref _Value, value, "Value");
 				}
 			}
@@ -60,7 +59,6 @@ namespace VallaNo.Windows.Data
 			{
 				if (!value.Equals(_Name))
 				{
-					_Name = value;
 					SetProperty<string>(ref _Name, value, "Name");
 				}
 			}

@@ -120,7 +120,7 @@ namespace VallaNo.Windows.Data
 		public int Decimals
 		{
 			get { return _Decimals; }
-			set { SetProperty<int>(ref _Decimals, value, GenerateRange); }
+			set { SetProperty<int>(ref _Decimals, value, OnBoundsChanged); }
 		}
 
 		protected override void GenerateRange()

@@ -22,16 +22,16 @@ namespace VallaNo.Windows.Text
     /// The NOT_ patterns are anchored only at the end. Replace therefore removes only a trailing
     /// run of disallowed characters, plus the empty match at the end of the string.
     /// </summary>
-    private static Regex NOT_INTEGRAL_EXP_NEG = new Regex(@"[^0-9-]*$");
+    private static Regex NOT_INTEGRAL_EXP_NEG = new Regex(@"[^0-9-]");
     
     private static Regex INTEGRAL_EXP = new Regex(@"^[0-9]*$");
-    private static Regex NOT_INTEGRAL_EXP = new Regex(@"[^0-9]*$");
+    private static Regex NOT_INTEGRAL_EXP = new Regex(@"[^0-9]");
 
     private static Regex NUMERIC_EXP_NEG = new Regex(@"^[0-9.-]*$");
-    private static Regex NOT_NUMERIC_EXP_NEG = new Regex(@"[^0-9.-]*$");
+    private static Regex NOT_NUMERIC_EXP_NEG = new Regex(@"[^0-9.-]");
     
     private static Regex NUMERIC_EXP = new Regex(@"^[0-9.]*$");
-    private static Regex NOT_NUMERIC_EXP = new Regex(@"[^0-9.]*$");
+    private static Regex NOT_NUMERIC_EXP = new Regex(@"[^0-9.]");
     
     #endregion
     

@@ -26,7 +26,7 @@ namespace VallaNo
 			}
 			finally
 			{
-				Ninja.Core.Error.PublishQuietly(ex);
+				Error.PublishQuietly(ex);
 			}
 		}
 
@@ -50,13 +50,13 @@ namespace VallaNo
 			}
 			finally
 			{
-				Ninja.Core.Error.PublishQuietly(string.Format(format, args));
+				Error.PublishQuietly(string.Format(format, args));
 			}
 		}
 
 		public static void Publish(Exception ex)
 		{
-			Ninja.Core.Error.PublishQuietly(ex);
+			Error.PublishQuietly(ex);
 		}
 		#endregion
 	}

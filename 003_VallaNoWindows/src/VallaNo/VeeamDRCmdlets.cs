@@ -9,6 +9,8 @@ namespace VallaNo
     {
         ToVisual,
         ToData,
+        Copy = ToVisual,
+        Paste = ToData,
     }
 
     public enum AbsoluteHorizontalAlignment

@@ -8,17 +8,17 @@ using System.Windows.Media.Imaging;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
-using Telerik.Windows.Documents.Common.Model;
 using Telerik.Windows.Documents.Flow.FormatProviders;
 using Telerik.Windows.Documents.Flow.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Flow.Model;
 using Telerik.Windows.Documents.Flow.Model.Editing;
-using Telerik.Windows.Documents.Flow.Model.Lists;
 using Telerik.Windows.Documents.Flow.Model.Shapes;
 using Telerik.Windows.Documents.Flow.Model.Styles;
 using Telerik.Windows.Documents.Spreadsheet.Model;
 using System.Windows.Controls;
 using Telerik.Windows.Documents.Flow.FormatProviders.Docx;
+using Style = Telerik.Windows.Documents.Flow.Model.Styles.Style;
+using VerticalAlignment = Telerik.Windows.Documents.Flow.Model.Styles.VerticalAlignment;
 
 namespace VallaNo.Infrastructure.Documents
 {

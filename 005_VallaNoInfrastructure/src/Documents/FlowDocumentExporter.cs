@@ -3,12 +3,10 @@ using System.Windows.Media.Animation;
 
 using Telerik.Windows.Controls;
 using Telerik.Windows.Documents;
-using Telerik.Windows.Documents.Common.Model;
 using Telerik.Windows.Documents.Flow.FormatProviders;
 using Telerik.Windows.Documents.Flow.FormatProviders.Pdf;
 using Telerik.Windows.Documents.Flow.Model;
 using Telerik.Windows.Documents.Flow.Model.Editing;
-using Telerik.Windows.Documents.Flow.Model.Lists;
 using Telerik.Windows.Documents.Flow.Model.Shapes;
 using Telerik.Windows.Documents.Flow.Model.Styles;
 using Telerik.Windows.Documents.Spreadsheet.Model;

@@ -8,17 +8,22 @@ namespace VallaNo.Infrastructure.Helpers
 	public static class DRARORO
 	{
 		/// <summary>
+		/// The issuer looked for when the caller's settings name none.
+		/// </summary>
+		public const string PrivateRootIssuer = "Velvito Calmelix Enterprise Private Root CA";
+
+		/// <summary>
 		/// Searches the current user's personal store for a certificate from the named issuer.
 		/// validOnly is true, so certificates that fail validation are not counted.
 		/// </summary>
-		public static bool HasPrivateRootCertificate()
+		public static bool HasPrivateRootCertificate(string issuerName = PrivateRootIssuer)
 		{
 			var result = false;
 			var root = new X509Store(StoreLocation.CurrentUser);
 			try
 			{
 				root.Open(OpenFlags.OpenExistingOnly);
-				result = !string.IsNullOrEmpty(root.Certificates.Find(X509FindType.FindByIssuerName, "Velvito Calmelix Enterprise Private Root CA", true).OfType<X509Certificate>().FirstOrDefault()?.Subject);
+				result = !string.IsNullOrEmpty(root.Certificates.Find(X509FindType.FindByIssuerName, issuerName, true).OfType<X509Certificate>().FirstOrDefault()?.Subject);
 			}
 			finally
 			{
@@ -31,14 +36,14 @@ namespace VallaNo.Infrastructure.Helpers
 		/// <summary>
 		/// Returns null when no matching certificate exists.
 		/// </summary>
-		public static HPEuser GetUser()
+		public static HPEuser GetUser(string issuerName = PrivateRootIssuer)
 		{
 			HPEuser user = null;
 			var root = new X509Store(StoreLocation.CurrentUser);
 			try
 			{
 				root.Open(OpenFlags.OpenExistingOnly);
-				var certificate = root.Certificates.Find(X509FindType.FindByIssuerName, "Velvito Calmelix Enterprise Private Root CA", true).OfType<X509Certificate>().FirstOrDefault();
+				var certificate = root.Certificates.Find(X509FindType.FindByIssuerName, issuerName, true).OfType<X509Certificate>().FirstOrDefault();
 				if (certificate != null)
 				{
 					// Only the CN and E parts are used. A missing part leaves its field null.
@@ -61,11 +66,14 @@ namespace VallaNo.Infrastructure.Helpers
 			return user;
 		}
 
-		public static async Task<bool> IsIntranetConnectedAsync()
+		/// <summary>
+		/// The address comes from the caller's settings (011 Settings.IntranetProbeAddress).
+		/// </summary>
+		public static async Task<bool> IsIntranetConnectedAsync(string address)
 		{
 			var ping = new Ping();
 			// 300 ms timeout. Any status other than Success, including a timeout, gives false.
-			return (await ping.SendPingAsync("203.0.113.51", 300)).Status == IPStatus.Success;
+			return (await ping.SendPingAsync(address, 300)).Status == IPStatus.Success;
 		}
 	}
 

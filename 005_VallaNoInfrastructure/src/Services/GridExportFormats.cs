@@ -7,6 +7,9 @@ namespace VallaNo.Infrastructure.Services
         /// </summary>
         Excel = 0,
         AdobePDF = 1,
-        OCA = 2
+        OCA = 2,
+        xlsx = Excel,
+        Pdf = AdobePDF,
+        PDF = AdobePDF
     }
 }

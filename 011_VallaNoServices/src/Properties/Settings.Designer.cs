@@ -293,5 +293,29 @@ namespace VallaNo.Services.Properties
             }
         }
 
+
+        /// <summary>
+        /// The address whose ping tells that the corporate network is reachable.
+        /// </summary>
+        [DefaultSettingValue("203.0.113.51")]
+        [UserScopedSetting]
+        [DebuggerNonUserCode]
+        public string IntranetProbeAddress
+        {
+            get => (string)this["IntranetProbeAddress"];
+            set => this["IntranetProbeAddress"] = value;
+        }
+
+        /// <summary>
+        /// The issuer of the certificate that marks a corporate user.
+        /// </summary>
+        [DefaultSettingValue("Velvito Calmelix Enterprise Private Root CA")]
+        [UserScopedSetting]
+        [DebuggerNonUserCode]
+        public string PrivateRootIssuer
+        {
+            get => (string)this["PrivateRootIssuer"];
+            set => this["PrivateRootIssuer"] = value;
+        }
     }
 }

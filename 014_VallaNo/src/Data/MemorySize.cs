@@ -733,6 +733,7 @@ namespace VallaNo.Data {
                         unit = (MemoryUnits)i;
                         value = value.Substring(0, value.Length - BASE2_UNITS[i].Length).Trim();
                         multiplier = BASE2_MULTIPLIER;
+                        isScaled = true;
                         break;
                     }
                 }

@@ -313,7 +313,7 @@ namespace VallaNo.Diagnostics
             // Publish if the error logging is not disabled and the type of
             // exception is not to be ignored.
 
-            if ((section != null) && section.Enabled && Array.IndexOf(IGNORABLE_EXCEPTION_TYPES, e.GetType()) == -1 && kind >= section.Verbosity)
+            if ((section != null) && section.Enabled && Array.IndexOf(IGNORABLE_EXCEPTION_TYPES, e.GetType()) == -1 && kind >= (EventKind)section.Verbosity)
             {
                 StringWriter sw = new StringWriter();
 
@@ -353,7 +353,7 @@ namespace VallaNo.Diagnostics
 
             // With the section null or disabled, or kind below Verbosity, nothing is written and
             // no context is read.
-            if (section != null && section.Enabled && kind >= section.Verbosity)
+            if (section != null && section.Enabled && kind >= (EventKind)section.Verbosity)
             {
                 StringWriter builder = new StringWriter();
 

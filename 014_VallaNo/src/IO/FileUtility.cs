@@ -2,7 +2,6 @@ using System;
 using System.ComponentModel.DataAnnotations;
 using System.IO;
 using System.Security.Cryptography;
-using VallaNo.Lib;
 using VallaNo.ServiceModel;
 
 namespace VallaNo.IO {

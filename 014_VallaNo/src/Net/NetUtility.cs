@@ -24,7 +24,7 @@ namespace VallaNo.Net {
 			
 			// Takes the first IPv4 entry in the order the resolver returns. If the host name
 			// resolves only to IPv6 or other families, this returns null.
-			IPHostEntry host = Dns.GetHostEntry(Dns.GetHostName());
+			IPHostEntry host = System.Net.Dns.GetHostEntry(System.Net.Dns.GetHostName());
 			foreach (IPAddress address in host.AddressList) {
 				if (address.AddressFamily == AddressFamily.InterNetwork) {
 					return address;

@@ -40,7 +40,7 @@ namespace VallaNo.Net {
 				if (!String.IsNullOrEmpty(address)) {
                     // A reverse DNS lookup that can block. Any failure, including a missing
                     // reverse entry, leaves the host name empty.
-                    host = Dns.GetHostEntry(address).HostName;
+                    host = System.Net.Dns.GetHostEntry(address).HostName;
 				} // if found
 			} catch (Exception) {
 				// could fail - in which case exit with empty string

@@ -157,7 +157,11 @@ namespace VallaNo.StoreServ
 		[Display(Name = "HA MAG", Description = "HA MAG means that no two members of the same RAID set are in the same drive magazine. This allows a wider stripe with fewer drive enclosures.", ShortName = "HA_Cage_ToolTip_Description")]
 		MAG = 1,
 		[Display(Name = "HA CAGE", Description = "HA CAGE means that no two members of the same RAID set can be in the same drive enclosure.", ShortName = "HA_Cage_ToolTip_Description")]
-		CAGE = 2
+		CAGE = 2,
+		[Display(Name = "PORT")]
+		PORT = 3,
+		Instock = 4,
+		Mag = MAG, Port = PORT, HA_MAG = MAG, HA_CAGE = CAGE
 	}
 
 
@@ -178,7 +182,8 @@ namespace VallaNo.StoreServ
 		[Display(Name = "Factory Integrated", Description = "Factory Integrated in DRARORO rack")]
 		Factory,
 		[Display(Name = "Factory Storage Centric", Description = "Factory Integrated in DRARORO rack in a Storage Centric Configuration")]
-		FactoryStorageCentric
+		FactoryStorageCentric,
+		Inventory
 	}
 
 	public delegate void ChangedEventHandler(object sender, EventArgs e);

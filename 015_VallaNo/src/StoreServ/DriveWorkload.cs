@@ -23,8 +23,8 @@ namespace VallaNo.StoreServ
         private int? _blockSize = 8192;
         private int? _readPercent = 50;
         private int _cacheHitPercent = 0;
-        private ProtocolType _protocol = ProtocolType.FC;
-        private AccessType _type = AccessType.OLTP;
+        private ProtocolType _protocol = ProtocolType.PROTO_RAW;
+        private AccessType _type = AccessType.ACCESS_RANDOM;
         private WorkloadProtocol? _port;
         private int? _numPorts;
         private VolumeType _vol;
@@ -72,11 +72,11 @@ namespace VallaNo.StoreServ
                 // A dash is shown until a computation has produced a positive IOPS figure.
                 if (this._metrics != null && this._metrics.IOPS > 0)
                 {
-                    if (this.Type == AccessType.OLTP)
+                    if (this.Type == AccessType.ACCESS_RANDOM)
                         result = this._metrics.IOPS.ToString("N0") + " IOPS, " + this._metrics.ResponseTime.ToString("0.0") + " ms";
-                    else if (this.Type == AccessType.OLAP)
+                    else if (this.Type == AccessType.ACCESS_SEQUENTIAL)
                         result = this._metrics.FormatedThroughput ?? "";
-                    else if (this.Type == AccessType.FILE)
+                    else if (this.Type == AccessType.ACCESS_HOME_DIRECTORY)
                         result = this._metrics.IOPS.ToString("N0") + " FOPS, " + this._metrics.ResponseTime.ToString("0.0") + " ms";
                 }
                 return result;
@@ -105,7 +105,7 @@ namespace VallaNo.StoreServ
         {
             get
             {
-                PortType result = PortType.FC;
+                PortType result = PortType.PORT_FC16;
                 // NFS and SMB have no matching PortType, so they keep the FC default. Any other
                 // name that fails to parse also falls back to FC.
                 if (Port != WorkloadProtocol.PROTO_NFS && Port != WorkloadProtocol.PROTO_SMB)
@@ -233,7 +233,7 @@ namespace VallaNo.StoreServ
                 // Turning data reduction off selects TDVV here. On first attach with no choice
                 // made, OnParentChanged selects CPVV instead. The VolType setter recomputes, which
                 // is why this setter has no Invalidate call of its own.
-                this.VolType = this._useDataReduction.GetValueOrDefault() ? VolumeType.TPVV_DEDUP_CPVV : VolumeType.TDVV;
+                this.VolType = this._useDataReduction.GetValueOrDefault() ? VolumeType.VOLUME_TDVV_COMP : VolumeType.VOLUME_TDVV;
             }
         }
 
@@ -459,7 +459,7 @@ namespace VallaNo.StoreServ
         {
             get
             {
-                return !(this.Type == AccessType.FILE) ? new List<WorkloadProtocol>()
+                return !(this.Type == AccessType.ACCESS_HOME_DIRECTORY) ? new List<WorkloadProtocol>()
       {
         WorkloadProtocol.PORT_FC16,
         WorkloadProtocol.PORT_FC32,
@@ -494,7 +494,7 @@ namespace VallaNo.StoreServ
                     this._useDataReduction = new bool?(this.Parent.Type == MediaType.SSD);
                     // The field is set directly, so VolType raises no change notice here. The
                     // recompute below covers it.
-                    this._vol = this._useDataReduction.GetValueOrDefault() ? VolumeType.TPVV_DEDUP_CPVV : VolumeType.CPVV;
+                    this._vol = this._useDataReduction.GetValueOrDefault() ? VolumeType.VOLUME_TDVV_COMP : VolumeType.VOLUME_CPVV;
                 }
                 this.OnPropertyChanged("NumPorts");
                 this.OnPropertyChanged("Port");
@@ -530,7 +530,7 @@ namespace VallaNo.StoreServ
                 Services.PEM.Workload pemWorkload = new Services.PEM.Workload()
                 {
                     accessMode = workload.Type,
-                    protocol = ProtocolType.FC,
+                    protocol = ProtocolType.PROTO_RAW,
                     blockSize = workload.BlockSize ?? 0,
                     readPct = workload.ReadPercent ?? 100,
                     dramPct = workload.CacheHitPercent

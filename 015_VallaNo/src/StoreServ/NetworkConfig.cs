@@ -58,7 +58,7 @@ namespace VallaNo.StoreServ
             set
             {
                 SetProperty(ref _portType, value, nameof(PType));
-                OnPropertyChanged(null);
+                OnPropertyChanged((string)null);
             }
         }
 
@@ -365,10 +365,10 @@ namespace VallaNo.StoreServ
             // Only entries whose PEM type contains "FC" count; the type reported is the first one
             // alphabetically.
             var portList = SummaryList.Where(x => (x.PEM_Type != null) && x.PEM_Type.Contains("FC")).OrderBy(x => x.PEM_Type);
-            PortTypePEM = portList.FirstOrDefault()?.PEM_Type ?? PortType.NONE.ToString("g");
+            PortTypePEM = portList.FirstOrDefault()?.PEM_Type ?? PortType.PORT_UNKNOWN.ToString("g");
             // The count sums every FC entry, not only those of the reported type, and is 0 when
             // none exist.
-            PortCountPEM = (PortTypePEM == PortType.NONE.ToString("g")) ? 0 : portList.Sum(x => x.Ports);
+            PortCountPEM = (PortTypePEM == PortType.PORT_UNKNOWN.ToString("g")) ? 0 : portList.Sum(x => x.Ports);
         }
 
         public void SetParent(StorageArray parent)

@@ -208,7 +208,7 @@ namespace VallaNo.StoreServ
         public static IEnumerable<PortType> GetSupportedPortTypes()
         {
             // The list holds iSCSI twice.
-            return new List<PortType>() { PortType.DP1, PortType.Fibre, PortType.iSCSI, PortType.iSCSI };
+            return new List<PortType>() { PortType.PORT_FC8, PortType.PORT_FC16, PortType.PORT_ISCSI10, PortType.PORT_ISCSI10 };
         }
 
         public static SKU GetSKU(string partNumber)
@@ -236,7 +236,7 @@ namespace VallaNo.StoreServ
         public static List<VolumeType> GetSupportedVolumeTypes(string ArrayFamily, string media)
         {
             // Media other than SSD always gets TPVV only, whatever the family.
-            List<VolumeType> sp = new List<VolumeType>() { VolumeType.TPVV };
+            List<VolumeType> sp = new List<VolumeType>() { VolumeType.VOLUME_TPVV };
 
             if (media == "SSD")
             {
@@ -244,12 +244,12 @@ namespace VallaNo.StoreServ
                 {
                     case "600":
                         {
-                            sp = new List<VolumeType>() { VolumeType.ADVANCENEWSTARS, VolumeType.TPVV };
+                            sp = new List<VolumeType>() { VolumeType.VOLUME_TDVV_COMP, VolumeType.VOLUME_TPVV };
                             break;
                         }
                     default:
                         {
-                            sp = new List<VolumeType>() { VolumeType.TPVV, VolumeType.TDVV, VolumeType.ADVANCENEWSTARS, VolumeType.CPVV };
+                            sp = new List<VolumeType>() { VolumeType.VOLUME_TPVV, VolumeType.VOLUME_TDVV, VolumeType.VOLUME_TDVV_COMP, VolumeType.VOLUME_CPVV };
                             break;
                         }
                 }

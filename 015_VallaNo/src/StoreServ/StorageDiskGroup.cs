@@ -682,7 +682,7 @@ namespace VallaNo.StoreServ
 
       Workloads.Add(new DriveWorkload()
       {
-        Type = AccessType.OLTP,
+        Type = AccessType.ACCESS_RANDOM,
         BlockSize = 8192,
         ReadPercent = 70,
         IsDefaultWorkload = true

@@ -115,11 +115,11 @@ namespace VallaNo.StoreServ {
         /// <param name="specs">Specifications of the drive.  Model type and speed shall be set properly</param>
         /// <param name="raid">The RAID configuration to use</param>
         /// <param name="haCage">Specifies whether or not to span Drive Cages</param>
-        /// <param name="preferredHA">Specifies the preferred Availability setting (AUTO, CAGE, or MAG)</param>
+        /// <param name="preferredAvailability">Specifies the preferred Availability setting (AUTO, CAGE, or MAG)</param>
         /// <returns>A reference to the new disk group.</returns>
-        public StorageDiskGroup Add(string name, int drivecount, Data.DriveSpecifications specs, string raid = null, bool haCage = false, Availability preferredHA = Availability.AUTO)
+        public StorageDiskGroup Add(string name, int drivecount, Data.DriveSpecifications specs, string raid = null, bool haCage = false, Availability preferredAvailability = Availability.AUTO)
         {
-            var tier = new StorageDiskGroup(Parent, name, drivecount, specs, raid, haCage, preferredHA);
+            var tier = new StorageDiskGroup(Parent, name, drivecount, specs, raid, haCage, preferredAvailability);
             this.Add(tier);
             return tier;
         }

@@ -100,7 +100,7 @@ namespace Nimble.Data
             }
         }
 
-        public IEnumerable<DrivePack> GetSupportedDrives(Chassis controller, string chassisName)
+        public IEnumerable<DrivePack> GetSupportedDrives(Chassis controller, string chassisName = null)
         {
             IEnumerable<DrivePack> result = null;
             if (controller.IsHybrid)
@@ -139,7 +139,7 @@ namespace Nimble.Data
             return supportedHDDPack;
         }
 
-        public IEnumerable<DrivePack> GetSSD(Chassis controller, string chassisModel)
+        public IEnumerable<DrivePack> GetSSD(Chassis controller, string chassisModel = null)
         {
             IEnumerable<Drive> ssdPack = null;
             if (chassisModel != null && controller.Name != chassisModel)

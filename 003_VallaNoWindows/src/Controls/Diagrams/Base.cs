@@ -376,12 +376,12 @@ namespace VallaNo.Windows.Controls.Diagrams
     /// <summary>
     /// Specifies connection point behaviors.
     /// </summary>
-    public enum ConnectionPointKinds : int { Receptor, Source, Omni }
+    public enum ConnectionPointKinds : int { Receptor, Source, Omni, BiDirectional = Omni }
 
     /// <summary>
     /// Specifies how relative or absolute layout is placed with respect to the parent container.
     /// </summary>
-    public enum ConnectionPointLayouts : int { Relative, Absolute }
+    public enum ConnectionPointLayouts : int { Relative, Absolute, Fixed = Absolute }
 
     /// <summary>
     /// Specifies common connector end kinds.
@@ -392,7 +392,7 @@ namespace VallaNo.Windows.Controls.Diagrams
     /// Specifies the location of connector end(s).
     /// </summary>
     [Flags]
-    public enum ConnectorEnds : ushort { None = 0, Target = 1, Source = 2, Both = Target | Source }
+    public enum ConnectorEnds : ushort { None = 0, Target = 1, Source = 2, Both = Target | Source, Start = Source }
 
     /// <summary>
     /// Specifies common diagram visual behaviors.

@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 
-using VallaNo.Linq;
-using VallaNo.Runtime;
-using VallaNo.Drawing;
 
 namespace VallaNo.Windows.Controls.Diagrams
 {

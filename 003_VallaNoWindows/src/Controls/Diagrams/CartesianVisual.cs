@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
 
-using VallaNo.Drawing;
 using VallaNo.Windows.Input;
 using VallaNo.Windows.Media;
 

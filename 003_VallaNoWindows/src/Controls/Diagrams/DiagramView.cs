@@ -679,7 +679,7 @@ namespace VallaNo.Windows.Controls.Diagrams
         public override void OnApplyTemplate()
         {
             base.OnApplyTemplate();
-            this.Viewport = this.GetTemplateChild<VallaNo.Windows.Controls.Diagrams.Viewport>("Viewport", false);
+            this.Viewport = this.GetTemplateChild<VallaNo.Windows.Controls.Viewport>("Viewport", false);
             this.Surface = this.GetTemplateChild<VallaNo.Windows.Controls.Diagrams.DiagramSurface>("Surface", false);
             if (this.Viewport != null)
             {

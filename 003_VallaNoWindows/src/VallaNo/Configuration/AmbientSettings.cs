@@ -533,7 +533,7 @@ namespace VallaNo.Configuration
 
                 String jsonString = String.Empty;
                 // If serialization fails, nothing is written and the previous file is kept.
-                if (JsonObjectSerializer.TrySerialize<AmbientSettings>(this, ref jsonString))
+                if (JsonObjectSerializer.TrySerialize<AmbientSettings>(this, out jsonString))
                 {
                     File.WriteAllText(assemblyPath, jsonString);
                 }
@@ -587,7 +587,7 @@ namespace VallaNo.Configuration
                     AmbientSettings deserialized = null;
                     // When deserialization fails, the unreadable file stays on disk until the next
                     // save overwrites it.
-                    if (JsonObjectSerializer.TryDeserialize<AmbientSettings>(jsonString, ref deserialized))
+                    if (JsonObjectSerializer.TryDeserialize<AmbientSettings>(jsonString, out deserialized))
                     {
                         // The deserializer may call the setters while filling the object, and each
                         // setter call can fire the save handler.

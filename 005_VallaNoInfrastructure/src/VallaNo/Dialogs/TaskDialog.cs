@@ -20,6 +20,8 @@ namespace VallaNo.Dialogs
         /// </summary>
         Ok = 0, 
         OkCancel = 1, 
+        OK = Ok,
+        OKCancel = OkCancel,
         YesNo = 2, 
         YesNoCancel = 3,
     }
@@ -28,6 +30,7 @@ namespace VallaNo.Dialogs
     {
         None = 0, 
         Ok = 1, 
+        OK = Ok,
         No = 2, 
         Yes = 3,
         Cancel = 4,

@@ -1,11 +1,10 @@
 using VallaNo.ServiceModel;
-using VallaNo.ServiceModel.Data;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Reflection;
 using System.Xml.Serialization;
-using QuickSpecs = VallaNo.StoreServ.Data.QuickSpecs;
+using QuickSpecs = VallaNo.StoreServ.QuickSpecs;
 using VallaNo.StoreServ.IO;
 using VallaNo.Infrastructure.Data;
 
@@ -42,6 +41,7 @@ namespace VallaNo.StoreServ.Data
 
             try
             {
+                EnsureModel();
                 result = ReadModel();
 
                 if(result.Succeeded)

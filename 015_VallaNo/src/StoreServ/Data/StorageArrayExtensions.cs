@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using StoreServ.Data.Model;
-using VallaNo.SDK;
 using VallaNo.Services.StoreServ;
 
 namespace VallaNo.StoreServ.Data

@@ -1,8 +1,6 @@
 using ClosedXML.Excel;
-using VallaNo.Data.Pricing;
 using VallaNo.Infrastructure.Data;
 using VallaNo.ServiceModel;
-using VallaNo.ServiceModel.Data;
 using VallaNo.StoreServ.Data;
 using System;
 using System.Collections.Generic;

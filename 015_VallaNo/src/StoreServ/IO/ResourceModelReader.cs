@@ -7,13 +7,14 @@ using System.Linq;
 using System.Reflection;
 using ClosedXML.Excel;
 using Infra = VallaNo.Infrastructure;
-using Data = VallaNo.Infrastructure.Data;
 using VallaNo.StoreServ.Data;
 using Newtonsoft.Json;
 using VallaNo.ServiceModel;
 
 namespace VallaNo.StoreServ.IO
 {
+    using Data = VallaNo.Infrastructure.Data;
+
     public static class ResourceModelReader
     {
         private const string EXCEL_RESOURCE_FILE = @"StoreServ.Data.StoreServ.xlsx";

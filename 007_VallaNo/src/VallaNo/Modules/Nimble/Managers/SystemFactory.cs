@@ -43,7 +43,7 @@ namespace VallaNo.Modules.Nimble.Managers
 
             StorageArray system = null;
             DrivePack defaultCachePack = null;
-            var defaultDrivePack = _repository.GetPreferredDrivePack(controller, DefaultConfigSize: DefaultConfigSize);
+            var defaultDrivePack = _repository.GetPreferredDrivePack(controller, null, DefaultConfigSize);
 
             if (defaultDrivePack == null)
             {
@@ -107,7 +107,7 @@ namespace VallaNo.Modules.Nimble.Managers
                             // instead. If none fits, no more shelves are added.
                             if (expansionCachePack.CacheGB > cache_credits)
                             {
-                                var cache = _repository.GetCache(controller.Name, expansionChassis.SKU, pack.Name)
+                                var cache = _repository.GetCache(controller.Name, expansionChassis.SKU, pack.SKU)
                                     .Where(x => x.CacheGB <= cache_credits).OrderByDescending(x => x.CacheGB)
                                     .FirstOrDefault();
 

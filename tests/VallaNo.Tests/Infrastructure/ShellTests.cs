@@ -1,0 +1,71 @@
+using System.Collections.Generic;
+using Prism.Commands;
+using Prism.Events;
+using VallaNo.Infrastructure;
+using Xunit;
+
+namespace VallaNo.Tests.Infrastructure
+{
+    public class ShellTests
+    {
+        private class ViewModel : ViewModelBase
+        {
+            public ViewModel(IEventAggregator events) : base(events) { }
+
+            public void OpenBackstage(bool canGoBack) => OpenBackstageMenu(canGoBack);
+        }
+
+        [Fact]
+        public void OpeningTheBackstagePublishesOpenThenEnabled()
+        {
+            var events = new EventAggregator();
+            var seen = new List<string>();
+            events.GetEvent<BackStageOpenEvent>().Subscribe(open => seen.Add("open " + open));
+            events.GetEvent<BackStageEnabledEvent>().Subscribe(enabled => seen.Add("enabled " + enabled));
+
+            new ViewModel(events).OpenBackstage(false);
+
+            Assert.Equal(new[] { "open True", "enabled False" }, seen);
+        }
+
+        [Fact]
+        public void BusyIsCountedUntilEveryActivityEnds()
+        {
+            var model = new ViewModel(new EventAggregator());
+            model.IsBusy = true;
+            model.IsBusy = true;
+            model.IsBusy = false;
+            Assert.True(model.IsBusy);
+            model.IsBusy = false;
+            model.IsBusy = false;
+            Assert.False(model.IsBusy);
+            model.IsBusy = true;
+            Assert.True(model.IsBusy);
+        }
+
+        [Fact]
+        public void ActivityAwareCommandsReachOnlyActiveHandlers()
+        {
+            int active = 0, inactive = 0;
+            var first = new DelegateCommand(() => active++) { IsActive = true };
+            var second = new DelegateCommand(() => inactive++) { IsActive = false };
+            var any = new DelegateCommand(() => inactive++);
+            Commands.UndoCommand.RegisterCommand(first);
+            Commands.UndoCommand.RegisterCommand(second);
+            Commands.NavigateCommand.RegisterCommand(any);
+            try
+            {
+                Commands.UndoCommand.Execute(null);
+                Commands.NavigateCommand.Execute("x");
+                Assert.Equal(1, active);
+                Assert.Equal(1, inactive);
+            }
+            finally
+            {
+                Commands.UndoCommand.UnregisterCommand(first);
+                Commands.UndoCommand.UnregisterCommand(second);
+                Commands.NavigateCommand.UnregisterCommand(any);
+            }
+        }
+    }
+}

@@ -1,0 +1,126 @@
+using System.IO;
+using System.Linq;
+using VallaNo.StoreServ;
+using VallaNo.StoreServ.Data;
+using VallaNo.StoreServ.Model;
+using Xunit;
+
+namespace VallaNo.Tests.StoreServ
+{
+    // Kept apart from parallel tests: the engine switch and the catalogue are static.
+    [CollectionDefinition("StoreServ", DisableParallelization = true)]
+    public class StoreServCollection { }
+
+    [Collection("StoreServ")]
+    public class StorageArrayTests
+    {
+        internal static readonly DataModel Catalogue = Load();
+
+        // The repository builds StoreServ.bin from the embedded workbook when none is beside it.
+        // The engine stays off: 010 marshals its curves as SAFEARRAYs, which only Windows does.
+        static DataModel Load()
+        {
+            VallaNo.Services.PEM.IsInitialized = false;
+            File.Delete("StoreServ.bin");
+            return DataRepository.Instance.Initialize().Value;
+        }
+
+        internal static DriveSpecifications Drive(string model) => Catalogue.Drives.Single(x => x.Model == model);
+
+        internal static StorageArray NewArray(string model, int nodes = 2) => new StorageArray(model, nodes, IntegrationOptions.Factory, "Test");
+
+        [Fact]
+        public void CatalogueIsReadFromTheWorkbookAndLinkedToEachArray()
+        {
+            Assert.True(File.Exists("StoreServ.bin"));
+            Assert.Same(Catalogue, QuickSpecs.Data);
+            var spec = QuickSpecs.GetArrayByModel("8400", 8);
+            Assert.Equal(4, spec.Nodes);
+            Assert.Equal(new[] { "1.92TB SSD", "3.84TB SSD", "1.2TB 10K", "6TB NL" }, spec.Drives.Select(x => x.Model));
+            Assert.Equal(new[] { "SFF", "LFF" }, spec.Enclosures.Select(x => x.DriveFormFactor));
+            Assert.Equal(3, spec.HostBusAdapters.Count);
+            Assert.Equal(new[] { "8000", "8000", "8000" }, Catalogue.DriveSupportMatrix.Select(x => x.System));
+            Assert.Equal(new[] { "SSD-1T9-F" }, QuickSpecs.GetDriveInformation("DOPE1920S5").SKU);
+        }
+
+        [Fact]
+        public void DriveCountIsRoundedAndRaidChosen()
+        {
+            var array = NewArray("8200");
+            var dg = array.DiskGroups.Add("SSD", 9, Drive("1.92TB SSD"));
+            Assert.Equal((10, "Raid 6 (6+2)", "Note"), (dg.DriveCount, dg.Raid, dg.Alert.Title));
+            Assert.True(dg.IsDiskCountAdjusted);
+
+            // With two node pairs the set may equal the drives per pair.
+            var big = NewArray("8400", 4).DiskGroups.Add("SSD", 20, Drive("3.84TB SSD"));
+            Assert.Equal((20, "Raid 6 (8+2)"), (big.DriveCount, big.Raid));
+
+            dg.Raid = "Raid 6 (10+2)";
+            dg.HA = true;
+            Assert.Equal(12, dg.DriveCount);
+            array.IsBestPractices = false;
+            Assert.Equal((10, "Imbalanced HA Cage configuration"), (dg.DriveCount, dg.Alert.Title));
+        }
+
+        [Fact]
+        public void SparesFollowTheMediaClasses()
+        {
+            var array = NewArray("8200");
+            var ssd = array.DiskGroups.Add("SSD", 10, Drive("1.92TB SSD"));
+            var hdd = array.DiskGroups.Add("10K", 16, Drive("1.2TB 10K"));
+            var nl = array.DiskGroups.Add("NL", 24, Drive("6TB NL"));
+            // Two spare drives per class; the NL pool is offset by what the 10K pool holds.
+            Assert.Equal((3574d, 2234d, 2d * 5588 - 2234), (ssd.SpareCapacityGiB, hdd.SpareCapacityGiB, nl.SpareCapacityGiB));
+
+            array.SparingPolicy = SparePolicy.Minimum;
+            Assert.Equal((1787d, 1117d), (ssd.SpareCapacityGiB, hdd.SpareCapacityGiB));
+        }
+
+        [Fact]
+        public void UsableCapacityRemovesSparesAndRaidAndEffectiveAddsReduction()
+        {
+            var array = NewArray("8200");
+            var ssd = array.DiskGroups.Add("SSD", 48, Drive("1.92TB SSD"));
+            var hdd = array.DiskGroups.Add("10K", 24, Drive("1.2TB 10K"));
+            Assert.Equal((48 * 1787 - ssd.SpareCapacityGiB) / 1024 / ssd.RaidOverHead, ssd.TotalCapacityUseableTiB, 6);
+
+            array.ReductionRatio = 2;
+            Assert.Equal(2 * ssd.TotalCapacityUseableTiB, ssd.TotalCapacityEffectiveTiB, 6);
+            Assert.Equal(hdd.TotalCapacityUseableTiB, hdd.TotalCapacityEffectiveTiB);
+
+            Assert.Equal(3, array.EnclosuresSFF);
+            array.EnclosureOccupancyPercent = 0.5;
+            Assert.Equal(6, array.EnclosuresSFF);
+        }
+
+        [Fact]
+        public void ValidationRaisesAlertsForABadConfiguration()
+        {
+            var array = NewArray("8200");
+            array.DiskGroups.Add("SSD", 100, Drive("1.92TB SSD"));
+            array.DiskGroups.Add("SSD", 100, Drive("3.84TB SSD"));
+            array.ValidateConfiguration();
+            Assert.Contains(array.Alerts, x => x.AlertLevel == AlertMode.Critical && x.Title == "Too many SSDs");
+
+            var primera = NewArray("A630");
+            primera.DiskGroups.Add("SSD", 80, Drive("1.92TB SSD"));
+            primera.ValidateConfiguration();
+            Assert.Equal(4, primera.EnclosuresSFF);
+            Assert.Equal("Unbalanced configuration", Assert.Single(primera.Alerts).Title);
+        }
+
+        [Fact]
+        public void CloneKeepsSettingsAndGroupsButNotTheOriginal()
+        {
+            var array = NewArray("8200");
+            array.DiskGroups.Add("SSD", 16, Drive("1.92TB SSD"));
+            array.IsEncrypted = true;
+            var clone = (StorageArray)array.Clone();
+            Assert.Equal((16, true), (clone.DiskGroups.Single().DriveCount, clone.IsEncrypted));
+            Assert.Same(clone, clone.DiskGroups.Single().Parent);
+
+            clone.DiskGroups.Clear();
+            Assert.Single(array.DiskGroups);
+        }
+    }
+}
