@@ -15,6 +15,7 @@ namespace VallaNo
 		/// An alias: Default and Information are both 1.
 		/// </summary>
 		Default = Information,
+		Info = Information,
 	}
 
 	/// <summary>

@@ -142,6 +142,7 @@ namespace Prism.Unity
             var shell = CreateShell();
             if (shell != null)
             {
+                ViewModelLocator.AutoWire(shell);
                 RegionManager.SetRegionManager(shell, _container.Resolve<IRegionManager>());
                 InitializeShell(shell);
             }

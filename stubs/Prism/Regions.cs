@@ -39,6 +39,7 @@ namespace Prism.Regions
     {
         IRegion this[string regionName] { get; }
         void Add(IRegion region);
+        bool Remove(string regionName);
         bool ContainsRegionWithName(string regionName);
     }
 
@@ -254,6 +255,7 @@ namespace Prism.Regions
                 _manager.OnRegionAdded(region);
             }
 
+            public bool Remove(string regionName) => _regions.Remove(regionName);
             public bool ContainsRegionWithName(string regionName) => _regions.ContainsKey(regionName);
             public IEnumerator<IRegion> GetEnumerator() => _regions.Values.GetEnumerator();
             System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator() => GetEnumerator();

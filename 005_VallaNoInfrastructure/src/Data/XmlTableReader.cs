@@ -28,7 +28,7 @@ namespace VallaNo.Infrastructure.Data
                 if (name.Length > 0 && !_columns.ContainsKey(name)) _columns.Add(name, column);
                 column++;
             }
-            _rows = table.DataRange?.Rows().ToList() ?? new List<IXLRangeRow>();
+            _rows = table.DataRange?.Rows().Cast<IXLRangeRow>().ToList() ?? new List<IXLRangeRow>();
         }
 
         public static XmlTableReader Create(XLWorkbook workbook, string sheetName) => new XmlTableReader(workbook.Worksheet(sheetName));

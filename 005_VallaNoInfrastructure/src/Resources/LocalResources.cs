@@ -1,10 +1,11 @@
 namespace VallaNo.Infrastructure.Resources
 {
     /// <summary>
-    /// Texts of this assembly's views and view models.
+    /// Texts of this assembly's view models.
     /// </summary>
     public static class LocalResources
     {
-        public static string Working => FrameworkResources.Working;
+        /// <summary>The default busy text.</summary>
+        public static string Working => "Working";
     }
 }

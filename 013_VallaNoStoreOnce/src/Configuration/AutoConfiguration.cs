@@ -1,7 +1,6 @@
 using VallaNo.Controls;
 using VallaNo.ServiceModel;
 using VallaNo.StoreOnce.Data;
-using VallaNo.StoreOnce.Products;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;

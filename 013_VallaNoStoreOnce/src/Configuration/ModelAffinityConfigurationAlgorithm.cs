@@ -5,7 +5,6 @@ using VallaNo.Data;
 using VallaNo.ServiceModel;
 using VallaNo.StoreOnce.Data;
 using VallaNo.StoreOnce.IO;
-using VallaNo.System;
 
 namespace VallaNo.StoreOnce.Configuration
 {

@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
 
@@ -26,6 +25,9 @@ namespace VallaNo.StoreOnce.Data
         NonDedupe,
         DbTransactionLogs,
         VirtualMachineImages,
-        TSMProgressive
+        TSMProgressive,
+        // The policy-export and form names of the types above.
+        Database = SQLServer, DB = Oracle, Email = Exchange, Files = FileAndPrint, File = FileAndPrint,
+        NotesMail = LotusNotes, VMware = VirtualMachineImages, Transactions = DbTransactionLogs, Tertiary = Mixed
     }
 }

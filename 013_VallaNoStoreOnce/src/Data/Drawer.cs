@@ -3,7 +3,6 @@ using System.Linq;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using VallaNo.Data;
-using VallaNo.System.Utilities;
 using VallaNo.StoreOnce.IO;
 using Newtonsoft.Json;
 

@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System.ComponentModel.DataAnnotations;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
@@ -16,6 +15,9 @@ namespace VallaNo.StoreOnce.Data
         [Display(Name = "4TB")]
         Prefer4TB,
         [Display(Name = "8TB")]
-        Prefer8TB
+        Prefer8TB,
+        All = Any,
+        /// <summary>Products of any stated drive size (not the drive-less ones).</summary>
+        SpecificDrives
     }
 }

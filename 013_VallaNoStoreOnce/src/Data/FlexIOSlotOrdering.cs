@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
 
@@ -12,6 +11,9 @@ namespace VallaNo.StoreOnce.Data
     {
         None,
         Forward,
-        Reverse
+        Reverse,
+        Primordial = None,
+        LeftAligned = Forward,
+        RightAligned = Reverse
     }
 }

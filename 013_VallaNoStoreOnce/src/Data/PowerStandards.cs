@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
 
@@ -12,6 +11,10 @@ namespace VallaNo.StoreOnce.Data
     {
         AC208 = 208,
         AC220 = 220,
-        AC240 = 240
+        AC240 = 240,
+        V208 = AC208,
+        V220 = AC220,
+        V240 = AC240,
+        PowerStandard240 = AC240
     }
 }

@@ -9,7 +9,6 @@ using Newtonsoft.Json;
 using VallaNo.Controls;
 using VallaNo.Data;
 using VallaNo.Infrastructure;
-using VallaNo.StoreOnce.Calculation.Rules;
 using VallaNo.StoreOnce.IO;
 using VallaNo.Windows.Data;
 

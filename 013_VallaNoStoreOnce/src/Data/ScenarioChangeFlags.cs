@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;

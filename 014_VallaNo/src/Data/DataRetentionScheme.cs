@@ -558,7 +558,7 @@ namespace VallaNo.Data
 		/// Incremental. A cycle of 14 gives 2 fulls and 12 incrementals. Model is set while Days is
 		/// still empty, so there is nothing to convert.
 		/// </summary>
-		public static DataRetentionScheme AsIncremental(int cycleDayLength, bool enableWeekly, bool enableMonthly, bool enableYearly, int retainWeekly, int retainMonthly, int retainYearly)
+		public static DataRetentionScheme AsIncremental(int cycleDayLength, bool enableWeekly, bool enableMonthly, bool enableYearly, int retainWeekly = 0, int retainMonthly = 0, int retainYearly = 0)
 		{
 			var scheme = new DataRetentionScheme();
 			scheme.Model = DataRetentionSchemeModels.Incremental;

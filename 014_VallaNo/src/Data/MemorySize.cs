@@ -570,8 +570,8 @@ namespace VallaNo.Data {
         /// The default here is base-10, unlike ToString(). ToString(2) on 1,536 bytes gives "1.54
         /// KB".
         /// </summary>
-        public string ToString(int decimals, MemoryUnits? formatUnit = null, bool base10 = true) {
-            return ToString(format: base10 ? "10" : string.Empty
+        public string ToString(int decimals, MemoryUnits? formatUnit = null, bool useDecimal = true) {
+            return ToString(format: useDecimal ? "10" : string.Empty
                            , decimals: decimals, formatUnit: formatUnit);
         }
 

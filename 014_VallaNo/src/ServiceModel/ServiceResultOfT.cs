@@ -17,6 +17,16 @@ namespace VallaNo.ServiceModel
 			get { return new ServiceResult<T>(); }
 		}
 
+		public static new ServiceResult<T> Empty
+		{
+			get { return new ServiceResult<T>() { Succeeded = false, Tag = string.Empty, ErrorMessage = string.Empty, Exception = string.Empty }; }
+		}
+
+		public static new ServiceResult<T> FromError(string format, params object[] args)
+		{
+			return new ServiceResult<T>() { Succeeded = false, ErrorMessage = string.Format(format, args) };
+		}
+
 		public static new ServiceResult<T> FromException(Exception ex)
 		{
 			return FromException<ServiceResult<T>>(ex);

@@ -161,7 +161,7 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
             if (table.StyleId != null) properties.Append(new W.TableStyle { Val = table.StyleId });
             if (table.PreferredWidth != null) properties.Append(Width<W.TableWidth>(table.PreferredWidth));
             if (table.Indent != 0) properties.Append(new W.TableIndentation { Width = (int)(table.Indent * Twips), Type = W.TableWidthUnitValues.Dxa });
-            var result = new W.Table(properties);
+            var result = new W.Table(properties, new W.TableGrid(Enumerable.Range(0, table.Rows.Select(r => r.Cells.Count).DefaultIfEmpty(0).Max()).Select(i => new W.GridColumn())));
             foreach (var row in table.Rows)
             {
                 var tableRow = new W.TableRow();

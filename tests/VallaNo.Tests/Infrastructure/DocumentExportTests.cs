@@ -41,7 +41,7 @@ namespace VallaNo.Tests.Infrastructure
                 using (var package = WordprocessingDocument.Open(path, false))
                 {
                     var body = package.MainDocumentPart.Document.Body;
-                    Assert.StartsWith("Bill of materials for HF40", body.Elements<W.Paragraph>().First().InnerText);
+                    Assert.Equal("Bill of materials for HF40", string.Concat(body.Elements<W.Paragraph>().First().Descendants<W.Text>().Select(t => t.Text)));
                     var cells = body.Elements<W.Table>().Single().Descendants<W.TableCell>().Select(c => c.InnerText);
                     Assert.Equal(new[] { "SKU", "Qty", "Q8B69A", "2" }, cells);
                 }

@@ -1,5 +1,4 @@
 using VallaNo.Data;
-using VallaNo.System;
 using System.Runtime.Serialization.Json;
 using System.Xml.Serialization;
 
@@ -12,6 +11,9 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
     {
         Fulls,
         Incrementals,
-        Differentials
+        Differentials,
+        FullsAndFulls = Fulls,
+        IncrementalsAndFulls = Incrementals,
+        DifferentialsAndFulls = Differentials
     }
 }

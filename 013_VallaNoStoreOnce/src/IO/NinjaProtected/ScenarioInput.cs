@@ -1,4 +1,3 @@
-using VallaNo.StoreOnce.Resources;
 using System;
 
 namespace VallaNo.StoreOnce.IO.NinjaProtected
