@@ -15,17 +15,17 @@ namespace VallaNo.Shell
     /// </summary>
     public static class ShellSetup
     {
-        public static void Register(IContainerRegistry registry)
+        /// <summary>The tracker is made by the caller: Analytics.CreateDefault needs Windows.</summary>
+        public static void Register(IContainerRegistry registry, IAnalytics tracker)
         {
             var settings = new GlobalSettingService();
-            var version = typeof(ShellSetup).Assembly.GetName().Version.ToString();
             registry.RegisterInstance<IGlobalSettingService>(settings)
                 .RegisterSingleton<ILoggerFacade, Logger>()
                 .RegisterSingleton<Dialogs.IDialogService, Dialogs.DialogService>()
                 .RegisterSingleton<IMessageBoxService, MessageBoxService>()
                 // One history, so a page's sub-view models record into the history its Undo reads.
                 .RegisterSingleton<ActionManager>()
-                .RegisterInstance<IAnalytics>(Analytics.CreateDefault("VallaNo", version), ServiceNames.TrackerService)
+                .RegisterInstance(tracker, ServiceNames.TrackerService)
                 .RegisterInstance<ILocalizerService>(new LocalizerService(settings.GetString("Language")), ServiceNames.LocalizerService);
         }
 

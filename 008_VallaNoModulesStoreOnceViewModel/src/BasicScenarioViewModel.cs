@@ -12,7 +12,6 @@ using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
-using static VallaNo.StoreOnce.Data.StorageConsumerSpecification;
 
 namespace VallaNo.Modules.StoreOnce.ViewModels
 {

@@ -1,19 +1,14 @@
 using Microsoft.Win32;
-using VallaNo.IO.Repositories;
-using VallaNo.Prism.Windows;
+using VallaNo.Infrastructure;
 using VallaNo.ServiceModel;
 using VallaNo.StoreOnce.Controls;
 using VallaNo.StoreOnce.Data;
-using VallaNo.StoreOnce.Data.Repositories;
-using VallaNo.StoreOnce.Data.Templates;
-using VallaNo.StoreOnce.IO.Repositories;
 using VallaNo.Windows;
 using VallaNo.Windows.Data;
 using VallaNo.Windows.Input;
 using Prism.Commands;
 using VallaNo.Infrastructure;
 using VallaNo.IO;
-using VallaNo.IO.Templates;
 using VallaNo.Modules.StoreOnce.Properties;
 
 namespace VallaNo.Modules.StoreOnce.ViewModels

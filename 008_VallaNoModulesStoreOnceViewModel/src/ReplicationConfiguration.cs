@@ -1,10 +1,8 @@
 using VallaNo.Data;
 using VallaNo.IO;
-using VallaNo.IO.Templates;
 using VallaNo.ServiceModel;
 using VallaNo.StoreOnce.Configuration;
 using VallaNo.StoreOnce.Data;
-using VallaNo.StoreOnce.Data.Repositories;
 using VallaNo.Windows.Data;
 using VallaNo.Windows.Input;
 using Prism.Events;

@@ -1,12 +1,8 @@
 using Newtonsoft.Json;
-using VallaNo.Common.Diagramming;
 using VallaNo.ComponentModel;
-using VallaNo.Events;
 using VallaNo.Infrastructure;
-using VallaNo.Modules.StoreOnce.Events;
 using VallaNo.Modules.StoreOnce.Notifications;
 using VallaNo.Modules.StoreOnce.Properties;
-using VallaNo.Serializers;
 using VallaNo.Services;
 using VallaNo.StoreOnce.Data;
 using VallaNo.Windows.Behaviors;

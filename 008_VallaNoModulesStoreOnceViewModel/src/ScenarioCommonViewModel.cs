@@ -8,7 +8,6 @@ using System.ComponentModel;
 using Prism.Commands;
 using Prism.Interactivity.InteractionRequest;
 
-using VallaNo.Commands;
 using VallaNo.ComponentModel;
 using VallaNo.Data;
 using VallaNo.Dialogs;
@@ -18,12 +17,10 @@ using VallaNo.StoreOnce.Data;
 using VallaNo.StoreOnce.IO;
 using VallaNo.Windows.Controls;
 using VallaNo.Windows.Data;
-using VallaNo.Windows.Presentation;
 
 using VallaNo.Modules.StoreOnce.Properties;
 using VallaNo.Modules.StoreOnce.Notifications;
 using VallaNo.Modules.StoreOnce.Views;
-using VallaNo.Windows.Controls.Primitives;
 
 namespace VallaNo.Modules.StoreOnce.ViewModels
 {

@@ -2366,7 +2366,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             // exceed projected for the check to pass.
             if (Scenario.AvailableCapacity > Scenario.ProjectedCapacity)
             {
-                this.EventItems.Add(new AnalysisEventItem(EventKind.Normal, 
+                this.EventItems.Add(new AnalysisEventItem(EventKind.Information, 
                     UIStrings.RequiredPerformance, 
                     UIStrings.EVENT_PerformanceVerified));
             }
@@ -2380,7 +2380,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
             if (Scenario.AvailableCapacity > Scenario.ProjectedCapacity)
             {
-                this.EventItems.Add(new AnalysisEventItem(EventKind.Normal, 
+                this.EventItems.Add(new AnalysisEventItem(EventKind.Information, 
                     UIStrings.Capacity, 
                     UIStrings.EVENT_CapacityVerified));
             }
@@ -2400,7 +2400,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             }
             else
             {
-                this.EventItems.Add(new AnalysisEventItem(EventKind.Normal, 
+                this.EventItems.Add(new AnalysisEventItem(EventKind.Information, 
                     UIStrings.Summary, 
                     UIStrings.EVENT_NoIssues));
             }

@@ -43,7 +43,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 this._EnableCardValidation = false;
 
                 this.DriveTypes = new ObservableCollection<DriveType>(DataModel.Current.DriveTypes);
-                ListResult<CatalogProduct> modelsResult = DataRepository.Instance.QueryProducts(CatalogProductKinds.System, DriveSizePreferences.All);
+                ListResult<CatalogProduct> modelsResult = DataRepository.Instance.QueryProducts(CatalogProductKinds.System, VallaNo.StoreOnce.Data.DriveSizePreferences.All);
                 if (modelsResult.Succeeded)
                 {
                     this.Models = new ObservableCollection<CatalogProduct>(modelsResult.Items);

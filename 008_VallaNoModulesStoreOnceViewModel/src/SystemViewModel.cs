@@ -7,7 +7,6 @@ using VallaNo.Infrastructure;
 using VallaNo.Modules.StoreOnce.Notifications;
 using VallaNo.ServiceModel;
 using VallaNo.Modules.StoreOnce.Properties;
-using VallaNo.Drawing;
 using VallaNo.Data;
 
 namespace VallaNo.Modules.StoreOnce.ViewModels

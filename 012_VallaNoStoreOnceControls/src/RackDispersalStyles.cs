@@ -10,6 +10,7 @@ namespace VallaNo.StoreOnce.Controls
   public enum RackDispersalStyles : ushort
   {
     TopDown,
-    VerticalAlternation
+    VerticalAlternation,
+    Normal = TopDown
   }
 }

@@ -1,4 +1,5 @@
 using Infosight.Models;
+using IdentityModel.Client;
 using Newtonsoft.Json;
 using System;
 using System.Diagnostics;

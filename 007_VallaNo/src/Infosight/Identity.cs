@@ -12,11 +12,11 @@ namespace Infosight
         /// </summary>
         public static async Task<TokenResponse> RequestTokenAsync(string authority)
         {
-            var disco = await DiscoveryClient.GetAsync(authority);
+            var client = new System.Net.Http.HttpClient();
+            var disco = await client.GetDiscoveryDocumentAsync(authority);
             if (disco.IsError) throw new Exception(disco.Error);
 
-            var tokenClient = new TokenClient(disco.TokenEndpoint, "<client-id>", "<client-secret>");
-            var tokenResponse = await tokenClient.RequestClientCredentialsAsync("api1");
+            var tokenResponse = await client.RequestClientCredentialsTokenAsync(new ClientCredentialsTokenRequest { Address = disco.TokenEndpoint, ClientId = "<client-id>", ClientSecret = "<client-secret>", Scope = "api1" });
             if (tokenResponse.IsError) throw new Exception(tokenResponse.Error);
 
             return tokenResponse;

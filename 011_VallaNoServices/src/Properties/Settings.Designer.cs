@@ -297,7 +297,7 @@ namespace VallaNo.Services.Properties
         /// <summary>
         /// The address whose ping tells that the corporate network is reachable.
         /// </summary>
-        [DefaultSettingValue("203.0.113.51")]
+        [DefaultSettingValue("127.0.0.1")]
         [UserScopedSetting]
         [DebuggerNonUserCode]
         public string IntranetProbeAddress

@@ -15,6 +15,7 @@ namespace VallaNo.StoreOnce.Data
         Networker,
         CommVault,
         Veeam,
-        Other
+        Other,
+        BackupExec = BackupExecutive
     }
 }

@@ -10,6 +10,7 @@ namespace VallaNo.StoreOnce.Data
     public enum BackupJobInstancing
     {
         BackedUpBy = 0,
-        ReplicatedTo
+        ReplicatedTo,
+        Independent
     }
 }

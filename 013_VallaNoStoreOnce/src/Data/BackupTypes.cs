@@ -13,6 +13,7 @@ namespace VallaNo.StoreOnce.Data
         Incremental,
         Differential,
         Progressive,
-        Synthetic
+        Synthetic,
+        Scattered
     }
 }

@@ -12,6 +12,9 @@ namespace VallaNo.StoreOnce.Data
         System,
         Drawer,
         CapacityKit,
-        Other
+        Other,
+        Model = System,
+        Kit = CapacityKit,
+        Capacitykit = CapacityKit
     }
 }

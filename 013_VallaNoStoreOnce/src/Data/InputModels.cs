@@ -12,6 +12,8 @@ namespace VallaNo.StoreOnce.Data
         Basic = 0,
         Advanced = 1,
         Manual = 2,
-        Simplivity = 3
+        Simplivity = 3,
+        Unknown = -1,
+        Target = Advanced
     }
 }

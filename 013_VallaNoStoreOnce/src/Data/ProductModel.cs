@@ -534,10 +534,8 @@ namespace VallaNo.StoreOnce.Data
                 {
                     total += drawer.Price;
 
-                    // Kit prices are added once per kit entry, without Quantity, while weight and
-                    // rack units above do multiply by Quantity.
                     foreach (CapacityKit kit in drawer.Kits)
-                        total += kit.Price;
+                        total += kit.Price * kit.Quantity;
                 }
 
                 return total;

@@ -15,6 +15,10 @@ namespace VallaNo.StoreOnce.Data
         EffectiveCapacity = 1,
         TotalRackUnits = 2,
         TotalWeight = 4,
-        Capacity =8
+        Capacity =8,
+        Cost = 16,
+        Images = 32,
+        InstallationImages = 64,
+        All = 127
     }
 }

@@ -20,6 +20,18 @@ namespace VallaNo.StoreOnce.Data
         [Display(Name = "Catalyst Low Bandwidth", ShortName = "Catalyst Low")]
         CatalystLowBand ,
         [Display(Name = "Catalyst High Bandwidth", ShortName = "Catalyst High")]
-        CatalystHighBand
+        CatalystHighBand,
+        StoreOnceSystem,
+        B24ELRBucket,
+        B24Tape,
+        B10Bucket,
+        B10Tape,
+        B24Bucket,
+        CIFS = NAS_CIFS,
+        NFS = NAS_NFS,
+        OST_LowBand = CatalystLowBand,
+        OST_HighBand = CatalystHighBand,
+        CLB_Low = CatalystLowBand,
+        CLB_High = CatalystHighBand
     }
 }

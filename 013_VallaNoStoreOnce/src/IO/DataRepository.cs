@@ -84,12 +84,12 @@ namespace VallaNo.StoreOnce.IO
             return children.Count == 1 && children[0].Kind == CatalogProductKinds.CapacityKit;
         }
 
-        public IList<DriveType> GetDriveTypes(ProductModel product)
+        public List<DriveType> GetDriveTypes(ProductModel product)
         {
             return GetDriveTypes(product.SKU);
         }
 
-        public IList<DriveType> GetDriveTypes(CatalogProduct product)
+        public List<DriveType> GetDriveTypes(CatalogProduct product)
         {
             return GetDriveTypes(product.SKU);
         }
@@ -314,7 +314,7 @@ namespace VallaNo.StoreOnce.IO
             return DataModel.Current.CatalogProducts.Where(item => item.IsValidChildOf(sku)).ToList();
         }
 
-        private IList<DriveType> GetDriveTypes(string sku)
+        private List<DriveType> GetDriveTypes(string sku)
         {
             var sizes = new HashSet<double>(GetChildProducts(sku).Select(item => item.DriveSize));
             return DataModel.Current.DriveTypes.Where(item => sizes.Contains(Terabytes(item.Size))).ToList();

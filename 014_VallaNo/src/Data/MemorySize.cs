@@ -477,14 +477,14 @@ namespace VallaNo.Data {
         /// Gets the natively scaled bit-wise representation of <see cref="Value"/>, which is always specified in <see cref="MemoryUnits.Bytes"/>, in it's natural, scaled unit value.
         /// </summary>
         /// <param name="decimals">Indicates the desired number of decimal places to include in the returned value.</param>
-        /// <param name="units">A value to indicate the largest unit in which the value should be returned in (if desiring auto-scaling).</param>
+        /// <param name="valueUnits">A value to indicate the largest unit in which the value should be returned in (if desiring auto-scaling).</param>
         /// <param name="asBase10">True when the value should be defined in terms of SI dimensional analysis, otherwise false when deriving the SI dimensions (in IEC Format).</param>
-        public double GetScaledValue(int decimals, MemoryUnits? units = null, bool asBase10 = false) {
+        public double GetScaledValue(int decimals = -1, MemoryUnits? valueUnits = null, bool asBase10 = false) {
             //Determine the largest unit in which the value can be represented in. (ex. 1024 Bytes => 1 KB | stores 1024 [bytes]).
             double multiplier = asBase10 ? BASE10_MULTIPLIER : BASE2_MULTIPLIER; //1000 or 1024
             // The cap check runs only after a step up, so the default of Bytes never matches and
             // sets no cap.
-            MemoryUnits maxUnit = units.HasValue ? units.Value : MemoryUnits.Bytes;
+            MemoryUnits maxUnit = valueUnits.HasValue ? valueUnits.Value : MemoryUnits.Bytes;
 
             double byteCount = this._Value;
             MemoryUnits unit = MemoryUnits.Bytes;

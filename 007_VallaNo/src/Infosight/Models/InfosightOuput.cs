@@ -1,5 +1,4 @@
 using Microsoft.CSharp.RuntimeBinder;
-using Nimble.Data.Infosight.RestInterface.Model;
 using System;
 using System.Collections.Generic;
 using System.Dynamic;

@@ -196,6 +196,9 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                                 while (itemDataEndIndex > 0)
                                 {
                                     var item = sourceData.Substring(0, itemDataEndIndex).Trim();
+                                    // The data array has ended; what follows is the export's closing brace.
+                                    if (item.StartsWith("]"))
+                                        break;
                                     if (item.StartsWith("{"))
                                         item = item.Substring(1);
                                     if (item.EndsWith("}"))

@@ -10,7 +10,7 @@ namespace VallaNo.Modules.StoreServ.Services
 {
     public class InfosightClient
     {
-        public string BaseUrl { get; set; } = "https://infosight.draroro.com";
+        public string BaseUrl { get; set; } = Properties.Settings.Default.InfosightUrl;
         public string DefaultFilter { get; set; } = "system.productFamily:8000";
         public string UserName { get; set; }
         public User User { get; set; }

@@ -24,6 +24,7 @@ using Prism.Logging;
 
 using ServiceStack;
 using ServiceStack.Text;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 using StoreServ.Data.Model;
 
@@ -565,7 +566,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     // xsi and xsd namespace declarations to the root element.
                     xmlNameSpaces.Add(string.Empty, string.Empty);
 
-                    var xmlSer = new XmlSerializer(oca.GetType());
+                    var xmlSer = new System.Xml.Serialization.XmlSerializer(oca.GetType());
                     using (var sw = new StreamWriter(settings.FileName))
                     using (var writer = XmlWriter.Create(sw, xmlSettings))
                     {
@@ -585,7 +586,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 
         private PriceFile OpenPriceFile(String filePath)
         {
-            return Data.ImportPriceFile(filePath);
+            return VallaNo.Services.MyPRS.Data.ImportPriceFile(filePath);
         }
 
        

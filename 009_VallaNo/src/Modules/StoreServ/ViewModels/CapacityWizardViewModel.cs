@@ -1,5 +1,4 @@
 using VallaNo.Infrastructure;
-using VallaNo.Modules.StoreServ.Domain;
 using VallaNo.Modules.StoreServ.Models;
 using VallaNo.StoreServ;
 using VallaNo.StoreServ.Data;
@@ -13,6 +12,7 @@ using System.Diagnostics;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
+using static MoreLinq.Extensions.DistinctByExtension;
 
 namespace VallaNo.Modules.StoreServ.ViewModels
 {
@@ -272,7 +272,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         /// <summary>
         /// The HA override selects Mag availability; otherwise Port is used.
         /// </summary>
-        public Availability PreferredAvailability => IsHAOverride ? Availability.Mag : Availability.Port;
+        public Availability PreferredAvailability => IsHAOverride ? Availability.MAG : Availability.PORT;
 
         /// <summary>
         /// Values in TB are converted with 0.909495 TiB per TB, so 100 TB becomes about 90.95 TiB.

@@ -2,7 +2,6 @@ using VallaNo.Controls.ConfigView.Model;
 using VallaNo.Infrastructure;
 using VallaNo.Services;
 using VallaNo.StoreServ;
-using VallaNo.StoreServ.QuickSpecs;
 using RackViewer;
 using RackViewer.Enclosures;
 using System;
@@ -10,20 +9,16 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Linq;
-using VallaNo.Controls.Reports.Export;
 using System.Data;
-using Telerik.Windows.Data;
 using System.Xml.Serialization;
 using System.ComponentModel.DataAnnotations;
 using VallaNo.Modules.StoreServ.ViewModels;
 using Prism.Regions;
-using VallaNo.Modules.StoreServ.Service;
 using Prism.Commands;
 using System.Windows.Media;
 using VallaNo.Modules.StoreServ.Views;
 using System.Dynamic;
 using System.Collections;
-using VallaNo.Services.Export;
 using VallaNo.StoreServ.Data;
 
 namespace VallaNo.Modules.StoreServ.ViewModels

@@ -3,9 +3,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.Linq;
 
-using VallaNo.Controls.PEMControls;
 using VallaNo.Services;
-using VallaNo.Services.Repositories;
 using VallaNo.StoreServ;
 using VallaNo.Modules.StoreServ.Models;
 

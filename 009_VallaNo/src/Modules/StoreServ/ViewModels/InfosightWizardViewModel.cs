@@ -4,7 +4,6 @@ using VallaNo.Services;
 using VallaNo.Services.Infosight;
 using VallaNo.StoreServ;
 using VallaNo.StoreServ.Data;
-using VallaNo.System.Dialogs;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;

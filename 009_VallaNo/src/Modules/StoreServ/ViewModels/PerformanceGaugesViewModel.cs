@@ -72,7 +72,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             int blocksize = (int)arg;
             // The block size is applied to every sequential workload, the radio-style check marks
             // are moved, and the choice is saved as the default before the gauges are recomputed.
-            Workloads.Where(x => x.Type == AccessType.Sequential).ToList().ForEach(x => x.BlockSize = blocksize);
+            Workloads.Where(x => x.Type == AccessType.ACCESS_SEQUENTIAL).ToList().ForEach(x => x.BlockSize = blocksize);
             BlockSizesSeq.ForEach(x => x.IsChecked = x.CommandParameter.Equals(blocksize));
             Properties.Settings.Default.DefaultBlockSizeSequential = blocksize;
             UpdateGauges();
@@ -83,7 +83,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             int blocksize = (int)arg;
             // Same as the sequential handler, but only for random workloads and the random
             // default.
-            Workloads.Where(x => x.Type == AccessType.Random).ToList().ForEach(x => x.BlockSize = blocksize);
+            Workloads.Where(x => x.Type == AccessType.ACCESS_RANDOM).ToList().ForEach(x => x.BlockSize = blocksize);
             BlockSizesRandom.ForEach(x => x.IsChecked = x.CommandParameter.Equals(blocksize));
             Properties.Settings.Default.DefaultBlockSizeRandom = blocksize;
             UpdateGauges();
@@ -123,9 +123,9 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     // The checked menu entry follows the first random workload's block size, with
                     // 8192 when it has none. Workloads is built first, so the saved default is
                     // normally used.
-                    var blocksize = Workloads.Where(x => x.Type == AccessType.Random).FirstOrDefault().BlockSize ?? 8192;
+                    var blocksize = Workloads.Where(x => x.Type == AccessType.ACCESS_RANDOM).FirstOrDefault().BlockSize ?? 8192;
 
-                    _blockSizesRandom = VallaNo.Services.PEM.GetSupportedBlockSizes(AccessType.Random).Select(x => new MenuItem { Text = x.Key, Command = SetBlockSizeCommand, CommandParameter = x.Value, IsChecked = x.Value.Equals(blocksize) }).ToList();
+                    _blockSizesRandom = VallaNo.Services.PEM.GetSupportedBlockSizes(AccessType.ACCESS_RANDOM).Select(x => new MenuItem { Text = x.Key, Command = SetBlockSizeCommand, CommandParameter = x.Value, IsChecked = x.Value.Equals(blocksize) }).ToList();
                 }
 
                 return _blockSizesRandom;
@@ -140,9 +140,9 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 {
                     // Same as the random list, with 262144 as the fallback for sequential
                     // workloads.
-                    var blocksize = Workloads.Where(x => x.Type == AccessType.Sequential).FirstOrDefault().BlockSize ?? 262144;
+                    var blocksize = Workloads.Where(x => x.Type == AccessType.ACCESS_SEQUENTIAL).FirstOrDefault().BlockSize ?? 262144;
 
-                    _blockSizesSeq = VallaNo.Services.PEM.GetSupportedBlockSizes(AccessType.Sequential).Select(x => new MenuItem { Text=x.Key, Command = SetBlockSizeSeqCommand, CommandParameter = x.Value, IsChecked = x.Value.Equals(blocksize)}).ToList();
+                    _blockSizesSeq = VallaNo.Services.PEM.GetSupportedBlockSizes(AccessType.ACCESS_SEQUENTIAL).Select(x => new MenuItem { Text=x.Key, Command = SetBlockSizeSeqCommand, CommandParameter = x.Value, IsChecked = x.Value.Equals(blocksize)}).ToList();
                 }
 
                 return _blockSizesSeq;
@@ -180,11 +180,11 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 					// design-time gauges.
 					_workloads = new BindingList<DriveWorkload>()
 					{
-						new DriveWorkload() { Type = AccessType.Random, BlockSize = blocksizeRandom, ReadPercent = 70, IsDefaultWorkload=true, Color="#ff614767" },
-						new DriveWorkload() { Type = AccessType.Random, BlockSize = blocksizeRandom, ReadPercent = 100, Color = "#ff2ad2c9" },
-						new DriveWorkload() { Type = AccessType.Random, BlockSize = blocksizeRandom, ReadPercent = 0, Color = "#ffff8d6d" },
-						new DriveWorkload() { Type = AccessType.Sequential, BlockSize = blocksizeSequential, ReadPercent = 100, Color = "#ff2ad2c9" },
-						new DriveWorkload() { Type = AccessType.Sequential, BlockSize = blocksizeSequential, ReadPercent = 0, Color = "#ffff8d6d" }
+						new DriveWorkload() { Type = AccessType.ACCESS_RANDOM, BlockSize = blocksizeRandom, ReadPercent = 70, IsDefaultWorkload=true, Color="#ff614767" },
+						new DriveWorkload() { Type = AccessType.ACCESS_RANDOM, BlockSize = blocksizeRandom, ReadPercent = 100, Color = "#ff2ad2c9" },
+						new DriveWorkload() { Type = AccessType.ACCESS_RANDOM, BlockSize = blocksizeRandom, ReadPercent = 0, Color = "#ffff8d6d" },
+						new DriveWorkload() { Type = AccessType.ACCESS_SEQUENTIAL, BlockSize = blocksizeSequential, ReadPercent = 100, Color = "#ff2ad2c9" },
+						new DriveWorkload() { Type = AccessType.ACCESS_SEQUENTIAL, BlockSize = blocksizeSequential, ReadPercent = 0, Color = "#ffff8d6d" }
 					};
 				}
 
@@ -335,12 +335,12 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 					// The volume type comes from the disk group's default workload, not from this
 					// workload, and falls back to Thick; the disclaimer later reports the VolType
 					// set here on this model's default workload.
-					workload.VolType = diskGroup.Workloads.FirstOrDefault(x => x.IsDefaultWorkload)?.VolType ?? VolumeType.Thick;
+					workload.VolType = diskGroup.Workloads.FirstOrDefault(x => x.IsDefaultWorkload)?.VolType ?? VolumeType.VOLUME_CPVV;
 
 					PortType portType;
 					// An unparseable or missing port type from the network config is treated as FC
 					// so the estimate can still run.
-					if ( !Enum.TryParse(SelectedArray.NetworkConfig.PortTypePEM, out portType) ) { portType = PortType.FC; }
+					if ( !Enum.TryParse(SelectedArray.NetworkConfig.PortTypePEM, out portType) ) { portType = PortType.PORT_FC16; }
 
 					VallaNo.Services.PEM.Config cfg = VallaNo.Services.PEM.NewConfig(model, nodes, raidLevel, diskType, diskGroup.DriveCount, workload.VolType, portType, ports);
 
@@ -396,7 +396,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 				// Read percent 0 is labelled WRITE, 100 READ, and anything between MIXED.
 				string box4 = (workload.ReadPercent == 0) ? "WRITE" : ((workload.ReadPercent == 100) ? "READ" : "MIXED");
 
-                if (workload.Type == AccessType.Random)
+                if (workload.Type == AccessType.ACCESS_RANDOM)
                 {
                     chartData.Add(new PerformanceSummary()
                     {
@@ -411,7 +411,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 					    }
                     });
                 }
-                else if (workload.Type == AccessType.Sequential)
+                else if (workload.Type == AccessType.ACCESS_SEQUENTIAL)
                 {
                     double bpsMax = Math.Max(workload.Metrics.BPS, workload.Metrics.UnthrottledBPS);
 

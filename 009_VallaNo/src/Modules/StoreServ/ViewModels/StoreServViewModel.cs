@@ -1,9 +1,7 @@
 using GuiLabs.Undo;
 using Microsoft.Win32;
-using VallaNo.Controls.RackView;
 using VallaNo.Dialogs;
 using VallaNo.Extensions;
-using VallaNo.Helper;
 using VallaNo.Infrastructure;
 using VallaNo.Infrastructure.Interfaces;
 using VallaNo.Infrastructure.Services;
@@ -14,12 +12,9 @@ using VallaNo.Modules.StoreServ.Properties;
 using VallaNo.Modules.StoreServ.Views;
 using VallaNo.Services;
 using VallaNo.StoreServ;
-using VallaNo.StoreServ.Configuration;
 using VallaNo.StoreServ.Data;
 using VallaNo.StoreServ.IO;
 using VallaNo.StoreServ.Model;
-using VallaNo.StoreServ.PEM;
-using VallaNo.StoreServ.Performance;
 using VallaNo.Windows.Controls;
 using Prism;
 using Prism.Commands;
@@ -164,7 +159,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         readonly IAnalytics _tracker;
         readonly ILocalizerService _localizerService;
         readonly IGlobalSettingService _settingsService;
-        readonly VallaNo.StoreServ.IO.DataRepository _repo = VallaNo.StoreServ.IO.DataRepository.Instance;
+        readonly VallaNo.StoreServ.Data.DataRepository _repo = VallaNo.StoreServ.Data.DataRepository.Instance;
 
         AlertItem _alert = new AlertItem();
         public AlertItem Alert
@@ -364,13 +359,13 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 UIServices.SetBusyState();
                 // The wizard is given the current array and the preferred media. The default unit
                 // follows the chosen number base: decimal gives TB, binary gives TiB.
-                PrismDialogService.ShowDialog("CapacityWizard", new DialogParameters
+                PrismDialogService.ShowDialog("StoreServCapacityWizard", new DialogParameters
                     {
                         { "Title", UIStrings.AddCapacity },
                         { "SelectedArray", SelectedArray },
                         { "Media", media },
                         { "DefaultCapacityUnit", CapacityNumBase == NumBase.TenToThe3rdPower ? "TB" : "TiB" },
-                        { "MagOverride", VallaNo.StoreServ.Availability.Instock },
+                        { "MagOverride", VallaNo.StoreServ.Availability.AUTO },
                         { "IsNew", false },
                     }, result =>
                     {
@@ -396,7 +391,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                                         return;
                                     }
                                 }
-                                var diskgroup = new StorageDiskGroup(SelectedArray, solution.Name, solution.Quantity, solution.Model, solution.RaidLevel, false, VallaNo.StoreServ.Availability.Instock);
+                                var diskgroup = new StorageDiskGroup(SelectedArray, solution.Name, solution.Quantity, solution.Model, solution.RaidLevel, false, VallaNo.StoreServ.Availability.AUTO);
                                 SelectedArray.DiskGroups.Add(diskgroup);
                                 // The new group is selected so the disk-group views and
                                 // RemoveDrive reflect it at once.
@@ -415,7 +410,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 
         void OnEnclosuresSettingsCommandExecute(string param)
         {
-            PrismDialogService.ShowDialog("EnclosurePopupView", new DialogParameters { { "SelectedArray", SelectedArray } }, result =>
+            PrismDialogService.ShowDialog("StoreServEnclosurePopupView", new DialogParameters { { "SelectedArray", SelectedArray } }, result =>
             {
                 if (result?.Result == ButtonResult.OK)
                 {
@@ -1785,13 +1780,13 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     string preferredMedia = "SSD";
                     if (showWizard)
                     {
-                        PrismDialogService.ShowDialog("CapacityWizard", new DialogParameters
+                        PrismDialogService.ShowDialog("StoreServCapacityWizard", new DialogParameters
                             {
                                 { "Title", "Base Configuration Capacity" },
                                 { "SelectedArray", newArray },
                                 { "Media", preferredMedia },
                             { "DefaultCapacityUnit", CapacityNumBase == NumBase.TenToThe3rdPower ? "TB" : "TiB" },
-                                { "MagOverride", VallaNo.StoreServ.Availability.Instock },
+                                { "MagOverride", VallaNo.StoreServ.Availability.AUTO },
                                 { "IsNew", true },
                             }, result =>
                             {
@@ -1803,7 +1798,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                                         // The node count comes from the wizard's solution and is
                                         // set before the disk group is added.
                                         newArray.Nodes = solution.Nodes;
-                                        var diskgroup = new StorageDiskGroup(newArray, solution.Name, solution.Quantity, solution.Model, solution.RaidLevel, false, VallaNo.StoreServ.Availability.Instock);
+                                        var diskgroup = new StorageDiskGroup(newArray, solution.Name, solution.Quantity, solution.Model, solution.RaidLevel, false, VallaNo.StoreServ.Availability.AUTO);
                                         newArray.DiskGroups.Add(diskgroup);
                                     }
                                 }
@@ -1879,7 +1874,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             try
             {
                 UIServices.SetBusyState();
-                PrismDialogService.ShowDialog("InfosightWizard", new DialogParameters { }, result =>
+                PrismDialogService.ShowDialog("StoreServInfosightWizard", new DialogParameters { }, result =>
                 {
                     if (result?.Result == ButtonResult.OK)
                     {
@@ -1910,7 +1905,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             // The dialog works on clones of the datasets, and the project receives a new list only
             // on OK.
             var dsList = new List<ApplicationDataset>(_manager.Project.ApplicationDatasets.Select(x => (ApplicationDataset)x.Clone()).ToList());
-            PrismDialogService.ShowDialog("DataReductionCalculator", new DialogParameters { { "ApplicationDatasets", dsList } }, result =>
+            PrismDialogService.ShowDialog("StoreServDataReductionCalculator", new DialogParameters { { "ApplicationDatasets", dsList } }, result =>
             {
                 if (result?.Result == ButtonResult.OK)
                 {

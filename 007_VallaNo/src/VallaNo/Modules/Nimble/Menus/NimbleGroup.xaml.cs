@@ -7,7 +7,7 @@ namespace VallaNo.Modules.Nimble.Menus
     /// <summary>
     /// Interaction logic for NimbleGroup.xaml
     /// </summary>
-    public partial class NimbleGroup : UserControl
+    public partial class NimbleGroup : UserControl, IOutlookBarGroup
     {
         /// <summary>
         /// The view model is injected through the constructor and becomes the DataContext for every

@@ -89,5 +89,20 @@ namespace VallaNo.Modules.Nimble.Properties
                 this["ServiceDMR"] = value;
             }
         }
+
+        [global::System.Configuration.UserScopedSettingAttribute()]
+        [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
+        [global::System.Configuration.DefaultSettingValueAttribute("http://127.0.0.1:12800")]
+        public string InfosightServiceUri
+        {
+            get
+            {
+                return ((string)(this["InfosightServiceUri"]));
+            }
+            set
+            {
+                this["InfosightServiceUri"] = value;
+            }
+        }
     }
 }

@@ -33,7 +33,6 @@ using System.Dynamic;
 using Telerik.Windows.Controls.ChartView;
 using Prism.Services.Dialogs;
 using Prism.Regions;
-using VallaNo.Modules.Nimble.DataObjects;
 
 using IDialogService = VallaNo.Dialogs.IDialogService;
 
@@ -49,7 +48,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
         private readonly IContainerExtension _container;
         private bool used = false;
 
-        private const string InfosightUri = "http://infosight-host.example:12800";
+        private static string InfosightUri => Settings.Default.InfosightServiceUri;
 
         ILocalizerService _localizerService;
         RecommendationsViewModel _viewModel;
@@ -554,7 +553,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 {
                     using (var pingTester = new Ping())
                     {
-                        var reply = await pingTester.SendPingAsync("infosight-host.example", 1000);
+                        var reply = await pingTester.SendPingAsync(new Uri(InfosightUri).Host, 1000);
                         result = (reply.Status == IPStatus.Success);
                     }
                 }
@@ -651,7 +650,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             ErrorMessage = null;
             InfosightInputs.selectedSeries = GetSelectedArrayCategories();
 
-            var inputs = new IO.Swagger.Model.InputParameters(
+            var inputs = new InputParameters(
                     answer: JsonConvert.SerializeObject(InfosightInputs),
                     async: true);
 

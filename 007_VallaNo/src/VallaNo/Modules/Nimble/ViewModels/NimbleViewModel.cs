@@ -12,6 +12,7 @@ using VallaNo.Modules.Nimble.Properties;
 using VallaNo.Modules.Nimble.Views;
 using VallaNo.Services;
 using VallaNo.Services.MyPRS;
+using Prism;
 using Prism.Commands;
 using Prism.Events;
 using Prism.Ioc;
@@ -2335,7 +2336,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                     {
                         // A file without its own currency gets the one saved after the last
                         // selection prompt.
-                        _repository.PriceSKUs.SetCurrency((Currency)_settingsService.Get("PriceFileCurrency"));
+                        _repository.PriceSKUs.SetCurrency(_repository.GetCurrencies().FirstOrDefault(x => x.IsoSymbol == _settingsService.GetString("PriceFileCurrency")));
                     }
                     RaisePropertyChanged(nameof(CurrencySymbol));
                     UnloadPriceFileCommand.RaiseCanExecuteChanged();

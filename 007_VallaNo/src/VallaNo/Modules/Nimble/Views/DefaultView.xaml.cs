@@ -1,0 +1,21 @@
+using System.Windows.Controls;
+using VallaNo.Modules.Nimble.ViewModels;
+
+namespace VallaNo.Modules.Nimble.Views
+{
+    /// <summary>
+    /// The Nimble page: the main view model, with the bill of materials, performance and cache
+    /// panels on the view models that share it.
+    /// </summary>
+    public partial class DefaultView : UserControl
+    {
+        public DefaultView(NimbleViewModel viewModel, BillOfMaterialsViewModel bom, PerformanceGaugesViewModel performance, CacheSummaryViewModel cache)
+        {
+            InitializeComponent();
+            DataContext = viewModel;
+            BomPanel.DataContext = bom;
+            PerformancePanel.DataContext = performance;
+            CachePanel.DataContext = cache;
+        }
+    }
+}

@@ -1,0 +1,76 @@
+using System.IO;
+using System.Linq;
+using System.Runtime.CompilerServices;
+using GuiLabs.Undo;
+using Prism.Ioc;
+using Prism.Logging;
+using Prism.Modularity;
+using Prism.Regions;
+using Prism.Unity;
+using VallaNo.Infrastructure;
+using VallaNo.Infrastructure.Loggers;
+using VallaNo.Services;
+using VallaNo.Shell;
+using Xunit;
+
+namespace VallaNo.Tests.Shell
+{
+    public class StartTests
+    {
+        [Fact]
+        public void CatalogueListsEachModule()
+        {
+            var catalog = new ModuleCatalog();
+            ShellSetup.AddModules(catalog);
+            Assert.Equal(new[] { "HomeModule" }, catalog.Modules.Select(m => m.ModuleName));
+        }
+
+        [Fact]
+        public void RegistrationsResolveWhatTheViewModelsAskFor()
+        {
+            var container = new UnityContainerExtension();
+            // What PrismApplication registers before the app's types.
+            container.RegisterInstance(typeof(IContainerExtension), container)
+                .RegisterSingleton(typeof(IRegionBehaviorFactory), typeof(RegionBehaviorFactory))
+                .RegisterSingleton(typeof(IRegionManager), typeof(RegionManager));
+            var tracker = (IAnalytics)RuntimeHelpers.GetUninitializedObject(typeof(Analytics));
+            ShellSetup.Register(container, tracker);
+            Assert.IsType<Logger>(container.Resolve(typeof(ILoggerFacade)));
+            Assert.IsType<GlobalSettingService>(container.Resolve(typeof(IGlobalSettingService)));
+            Assert.IsType<MessageBoxService>(container.Resolve(typeof(IMessageBoxService)));
+            Assert.IsType<Dialogs.DialogService>(container.Resolve(typeof(Dialogs.IDialogService)));
+            Assert.Same(tracker, container.Resolve(typeof(IAnalytics), ServiceNames.TrackerService));
+            Assert.IsType<LocalizerService>(container.Resolve(typeof(ILocalizerService), ServiceNames.LocalizerService));
+            Assert.Same(container.Resolve(typeof(ActionManager)), container.Resolve(typeof(ActionManager)));
+        }
+
+        [Fact]
+        public void ProjectTypePicksTheModulePage()
+        {
+            var path = Path.GetTempFileName();
+            try
+            {
+                File.WriteAllText(path, "{\"Configurations\":[{\"Type\":\"SSD\"}],\"Type\":\"Nimble\"}");
+                var target = ProjectRouter.NavigationPath(path);
+                Assert.StartsWith("VallaNo.Modules.Nimble.Views.DefaultView?", target);
+                Assert.Equal(path, new NavigationParameters(target.Substring(target.IndexOf('?')))[NavParameterNames.Open]);
+                File.WriteAllText(path, "{\"Type\":\"Unknown\"}");
+                Assert.Null(ProjectRouter.NavigationPath(path));
+            }
+            finally { File.Delete(path); }
+        }
+
+        [Fact]
+        public void RecentFilesFollowTheMRUCommands()
+        {
+            string stored = null;
+            var list = new RecentFilesList("a.ns|b.ns", s => stored = s);
+            Commands.AddToMRUCommand.Execute("b.ns");
+            Commands.RemoveFromMRUCommand.Execute("a.ns");
+            Assert.Equal("b.ns", stored);
+            for (int i = 0; i < 12; i++) Commands.AddToMRUCommand.Execute(i + ".ns");
+            Assert.Equal(RecentFilesList.MaxCount, list.RecentFiles.Count);
+            Assert.Equal("11.ns", list.RecentFiles[0]);
+        }
+    }
+}
