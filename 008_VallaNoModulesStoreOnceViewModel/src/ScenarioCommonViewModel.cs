@@ -808,7 +808,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
 
 
-          Scenario.RaiseValueChanged();
+          //TMP
         }
       }
       catch( Exception ex ) {
