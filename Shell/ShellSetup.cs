@@ -33,6 +33,8 @@ namespace VallaNo.Shell
         public static void AddModules(IModuleCatalog catalog)
         {
             catalog.AddModule<HomeModule>();
+            catalog.AddModule<VallaNo.Modules.StoreServModule>();
+            catalog.AddModule<VallaNo.Modules.StoreOnce.StoreOnceModule>();
         }
     }
 }

@@ -8,7 +8,6 @@ using Prism.Logging;
 using Prism.Regions;
 using VallaNo.Dialogs;
 using VallaNo.Infrastructure;
-using VallaNo.Windows.Data;
 
 namespace VallaNo.Modules.StoreOnce.ViewModels
 {
@@ -16,9 +15,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
     /// Base of the view models shown by an interaction request: the view hands in the Notification;
     /// Confirm and Cancel ask OnConfirm/OnCancel, record the answer in the notification (when it is a
     /// confirmation) and finish the interaction. Text typed in bound controls arrives through
-    /// OnPropertyBindingChanged.
+    /// OnPropertyBindingChanged (the view hands it on).
     /// </summary>
-    public class InteractionViewModel : ViewModelBase, IInteractionRequestAware, IPropertyBinding
+    public class InteractionViewModel : ViewModelBase, IInteractionRequestAware
     {
         private INotification _Notification;
         private DelegateCommand _ConfirmCommand;

@@ -808,7 +808,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
 
 
-          //TMP
+          Scenario.RaiseChanged();
         }
       }
       catch( Exception ex ) {

@@ -61,7 +61,6 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         {
             try
             {
-                Session.RemoveEmptyScenarios();
                 var project = new ProjectFile { Name = Path.GetFileNameWithoutExtension(fileName), Date = DateTime.Now, Session = Session };
                 var json = JsonConvert.SerializeObject(project, Formatting.Indented);
                 await Task.Run(() => File.WriteAllText(fileName, json));

@@ -68,11 +68,11 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             // The metrics must exist before UpdateThroughput, which fills in a rate for each one.
             // They are only built when editing.
             EmulationPerformanceMetrics.Clear();
-            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CLB_High, UIStrings.CatalystHighBand_Abbreviated, 0 ) );
-            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CLB_Low, UIStrings.CatalystLowBand_Abbreviated, 0 ) );
-            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CIFS, UIStrings.NAS_CIFS, 0 ) );
-            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.NFS, UIStrings.NAS_NFS, 0 ) );
-            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.VTL, UIStrings.VTL_Abbreviated, 0 ) );
+            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CLB_High, UIStrings.CatalystHighBand_Abbreviated ) );
+            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CLB_Low, UIStrings.CatalystLowBand_Abbreviated ) );
+            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.CIFS, UIStrings.NAS_CIFS ) );
+            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.NFS, UIStrings.NAS_NFS ) );
+            EmulationPerformanceMetrics.Add( new EmulationPerformanceMetric( TargetEmulation.VTL, UIStrings.VTL_Abbreviated ) );
 
             UpdateThroughput();
          }

@@ -13,6 +13,7 @@ using VallaNo.Modules.Merlin.Properties;
 using VallaNo.Services;
 using VallaNo.Services.MyPRS;
 using VallaNo.StoreServ;
+using VallaNo.Modules.StoreServ;
 using VallaNo.StoreServ.Data;
 using VallaNo.StoreServ.IO;
 using VallaNo.Infrastructure;
@@ -26,6 +27,7 @@ using Prism.Mvvm;
 using ServiceStack.Text;
 using SKU = VallaNo.StoreServ.Data.SKU;
 using ServiceStack;
+using static MoreLinq.Extensions.DistinctByExtension;
 using static VallaNo.Dialogs.InteractionResult;
 using static VallaNo.Infrastructure.UIServices;
 using BOM = System.Collections.Generic.List<VallaNo.StoreServ.Material>;
@@ -597,7 +599,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             }
             catch (Exception ex)
             {
-                MessageBoxService.Show(null, ex.Message, MessageBoxButtons.OK, MessageBoxImage.Error);
+                MessageBoxService.Show(null, ex.Message, MessageBoxButtons.Ok, MessageBoxImage.Error);
             }
         }
 
@@ -663,7 +665,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
                     // adding the xsi and xsd namespace declarations to the root element.
                     namespaces.Add(string.Empty, string.Empty);
 
-                    var serializer = new XmlSerializer(manifest.GetType());
+                    var serializer = new System.Xml.Serialization.XmlSerializer(manifest.GetType());
 
                     using (var writer = new StreamWriter(settings.FileName))
                     {

@@ -1,4 +1,3 @@
-using VallaNo.Calculator;
 using VallaNo.Data;
 using VallaNo.Dialogs;
 using VallaNo.Extensions;
@@ -6,8 +5,10 @@ using VallaNo.Infrastructure;
 using VallaNo.IO;
 using VallaNo.Modules.Merlin.Properties;
 using VallaNo.Modules.Merlin.Views;
+using VallaNo.Modules.StoreServ;
 using VallaNo.Modules.StoreServ.Managers;
 using VallaNo.Modules.StoreServ.Models;
+using VallaNo.Modules.StoreServ.ViewModels;
 using VallaNo.Modules.StoreServ.Services;
 using VallaNo.Services;
 using VallaNo.StoreServ;
@@ -29,24 +30,18 @@ using System.Media;
 using System.Windows;
 using System.Windows.Input;
 using System.Windows.Media;
-using VallaNo.Infrastructure.Events;
 using System.Collections.ObjectModel;
 using System.Windows.Data;
 using System.Collections.Specialized;
 using GuiLabs.Undo;
 using VallaNo.Windows.Controls;
-using VallaNo.Modules.Merlin.Services;
 using System.Windows.Threading;
 using ServiceStack.Text;
-using VallaNo.Infrastructure.Extensions;
 using VallaNo.Infrastructure.Interfaces;
 using VallaNo.StoreServ.IO;
-using VallaNo.Modules.StoreServ.Models.VisualAccess;
-using VallaNo.Infrastructure.Modules;
 using VallaNo.Infrastructure.Resources;
 using Microsoft.Win32;
 using VallaNo.Modules.Merlin.Views.Dialogs;
-using VallaNo.Modules.Merlin.ViewModels.Dialogs;
 
 namespace VallaNo.Modules.Merlin.ViewModels
 {
@@ -345,7 +340,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             get
             {
                 if (_NetworkSelectionViewModel == null)
-                    _NetworkSelectionViewModel = new NetworkSelectionViewModel(this, null, EventAggregator, Logger);
+                    _NetworkSelectionViewModel = new NetworkSelectionViewModel(null, EventAggregator, Logger);
 
                 return _NetworkSelectionViewModel;
             }
@@ -1555,7 +1550,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
                 // Minimal sparing is refused with an information message, and the current policy
                 // stays as it is.
-                if (sparePolicy == SparePolicy.Minimal)
+                if (sparePolicy == SparePolicy.Minimum)
                 {
                     MessageBoxService.Show("Sparing", strMinimalSparePolicyWarning, MessageBoxButtons.Ok, MessageBoxImage.Information);
                     return;

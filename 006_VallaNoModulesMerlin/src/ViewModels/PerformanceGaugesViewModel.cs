@@ -74,7 +74,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
       // The cast requires the command parameter to be a boxed int, as set on the menu items.
       int blocksize = (int)arg;
 
-      Workloads.Where(x => x.Type == PEMData.AccessType.Sequential)
+      Workloads.Where(x => x.Type == PEMData.AccessType.ACCESS_SEQUENTIAL)
         .ToList()
         .ForEach(x => {
           x.BlockSize = blocksize;
@@ -95,7 +95,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
     {
       int blocksize = (int)arg;
 
-      Workloads.Where(x => x.Type == PEMData.AccessType.Random)
+      Workloads.Where(x => x.Type == PEMData.AccessType.ACCESS_RANDOM)
         .ToList()
         .ForEach(x => {
           x.BlockSize = blocksize;
@@ -133,12 +133,12 @@ namespace VallaNo.Modules.Merlin.ViewModels
           // Built once, on first access. The initial check mark follows the first random
           // workload's block size, or 8192 when it has none. Later changes are kept in sync by the
           // command handlers, not by rebuilding this list.
-          int blocksize = Workloads.Where(x => x.Type == PEMData.AccessType.Random)
+          int blocksize = Workloads.Where(x => x.Type == PEMData.AccessType.ACCESS_RANDOM)
             .FirstOrDefault()
             .BlockSize
             ?? 8192;
 
-          _blockSizesRandom = VallaNo.Services.PEM.GetSupportedBlockSizes(PEMData.AccessType.Random)
+          _blockSizesRandom = VallaNo.Services.PEM.GetSupportedBlockSizes(PEMData.AccessType.ACCESS_RANDOM)
             .Select(x => {
               return new MenuItem {
                 Text = x.Key,
@@ -163,12 +163,12 @@ namespace VallaNo.Modules.Merlin.ViewModels
         {
           // Same as the random list, with 262144 used when the first sequential workload has no
           // block size.
-          int blocksize = Workloads.Where(x => x.Type == PEMData.AccessType.Sequential)
+          int blocksize = Workloads.Where(x => x.Type == PEMData.AccessType.ACCESS_SEQUENTIAL)
             .FirstOrDefault()
             .BlockSize
             ?? 262144;
 
-          _blockSizesSeq = VallaNo.Services.PEM.GetSupportedBlockSizes(PEMData.AccessType.Sequential)
+          _blockSizesSeq = VallaNo.Services.PEM.GetSupportedBlockSizes(PEMData.AccessType.ACCESS_SEQUENTIAL)
             .Select(x => {
               return new MenuItem {
                 Text = x.Key,
@@ -250,7 +250,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
           {
             new DriveWorkload {
               // This is the only workload marked as default, so it alone controls the disclaimer.
-              Type = PEMData.AccessType.Random,
+              Type = PEMData.AccessType.ACCESS_RANDOM,
               BlockSize = _defaultBlockSizeRandom,
               ReadPercent = 70,
               IsDefaultWorkload = true,
@@ -258,25 +258,25 @@ namespace VallaNo.Modules.Merlin.ViewModels
               UseDataReduction =  _defaultRedux
             },
             new DriveWorkload {
-              Type = PEMData.AccessType.Random,
+              Type = PEMData.AccessType.ACCESS_RANDOM,
               BlockSize = _defaultBlockSizeRandom,
               ReadPercent = 100,
               Color = "#ff2ad2c9"
             },
             new DriveWorkload {
-              Type = PEMData.AccessType.Random,
+              Type = PEMData.AccessType.ACCESS_RANDOM,
               BlockSize = _defaultBlockSizeRandom,
               ReadPercent = 0 ,
               Color = "#ffff8d6d"
             },
             new DriveWorkload {
-              Type = PEMData.AccessType.Sequential,
+              Type = PEMData.AccessType.ACCESS_SEQUENTIAL,
               BlockSize = _defaultBlockSizeSeq,
               ReadPercent = 100,
               Color = "#ff2ad2c9"
             },
             new DriveWorkload {
-              Type = PEMData.AccessType.Sequential,
+              Type = PEMData.AccessType.ACCESS_SEQUENTIAL,
               BlockSize = _defaultBlockSizeSeq,
               ReadPercent = 0 ,
               Color = "#ffff8d6d"
@@ -530,13 +530,13 @@ namespace VallaNo.Modules.Merlin.ViewModels
           // is shown.
           workload.UseDataReduction =  diskgroup.Workloads.FirstOrDefault()?.UseDataReduction ?? true;
           workload.VolType          =  workload.UseDataReduction.GetValueOrDefault()
-            ? PEMData.VolumeType.Dedup
-            : PEMData.VolumeType.Awarezero;
+            ? PEMData.VolumeType.VOLUME_TDVV
+            : PEMData.VolumeType.VOLUME_TPVV;
 
           // A port type name that does not parse as a PortType falls back to FC.
           if (!System.Enum.TryParse(SelectedArray.NetworkConfig.PortTypePEM, out PEMData.PortType portType))
           {
-            portType = PEMData.PortType.FC;
+            portType = PEMData.PortType.PORT_FC16;
           }
 
           // Equivalent of PemConfig
@@ -594,7 +594,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
           // MIXED.
           var workType  =  workload.ReadPercent == 0 ? "WRITE" : (workload.ReadPercent == 100 ? "READ" : "MIXED");
 
-          if (workload.Type ==  PEMData.AccessType.Random)
+          if (workload.Type ==  PEMData.AccessType.ACCESS_RANDOM)
           {
             results.Add(new PerformanceSummary
             {
@@ -617,7 +617,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
               }
             });
           }
-          else if (workload.Type ==  PEMData.AccessType.Sequential)
+          else if (workload.Type ==  PEMData.AccessType.ACCESS_SEQUENTIAL)
           {
             // Sequential gauges use the same two-slice layout, measured in bytes per second
             // instead of IOPS. For example, BPS 5.2 and UnthrottledBPS 7.3 leave a remainder of

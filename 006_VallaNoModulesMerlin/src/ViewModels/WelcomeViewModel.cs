@@ -1,4 +1,5 @@
 using VallaNo.StoreServ.IO;
+using VallaNo.StoreServ.Data;
 using System;
 using Prism.Events;
 using Prism.Ioc;

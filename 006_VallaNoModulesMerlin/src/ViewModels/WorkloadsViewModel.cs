@@ -3,6 +3,7 @@ using Microsoft.Win32;
 using VallaNo.Dialogs;
 using VallaNo.Infrastructure;
 using VallaNo.StoreServ;
+using VallaNo.Modules.StoreServ;
 using VallaNo.Windows.Data;
 using Prism.Events;
 using Prism.Ioc;

@@ -1,4 +1,3 @@
-using VallaNo.Infrastructure.Extensions;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;

@@ -1,5 +1,7 @@
+using System.Windows;
 using System.Windows.Controls;
 using VallaNo.Modules.StoreOnce.ViewModels;
+using VallaNo.Windows.Data;
 
 namespace VallaNo.Modules.StoreOnce.Views
 {
@@ -11,6 +13,18 @@ namespace VallaNo.Modules.StoreOnce.Views
             InitializeComponent();
             DataContext = viewModel;
             SchemeEditorHost.Content = schemeEditor;
+            JobName.PropertyBinding = new PropertyBinding(viewModel);
+        }
+
+        /// <summary>Hands the text typed in the job name on to the view model, which suggests a data type from it.</summary>
+        private sealed class PropertyBinding : IPropertyBinding
+        {
+            private readonly InteractionViewModel _Model;
+
+            public PropertyBinding(InteractionViewModel model) { _Model = model; }
+
+            public void OnPropertyBindingChanged(FrameworkElement source, string property, object oldValue, object newValue)
+                => _Model.OnPropertyBindingChanged(source, property, oldValue, newValue);
         }
     }
 

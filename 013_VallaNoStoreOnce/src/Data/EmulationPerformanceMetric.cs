@@ -17,7 +17,7 @@ namespace VallaNo.StoreOnce.Data
 
     public EmulationPerformanceMetric() { }
 
-    public EmulationPerformanceMetric(TargetEmulation emulation, string name, double value)
+    public EmulationPerformanceMetric(TargetEmulation emulation, string name, double value = 0)
     {
       Emulation = emulation;
       Name = name;

@@ -35,22 +35,21 @@ namespace VallaNo.Tests.NimbleModule
         {
             var array = Factory.CreateConfiguration(Repo.GetController("HF20"), ConfigBaseSize.SmallExpansion, 1.5);
             Assert.Equal("Nimble HF20", array.Name);
-            Assert.Equal(new[] { "HF20", "ES3", "ES3", "ES3" }, array.Enclosures.Select(x => x.Name));
+            Assert.Equal(new[] { "HF20", "ES3", "ES3" }, array.Enclosures.Select(x => x.Name));
             Assert.True(array.RawTB <= array.Controller.MaxCapacityTB && array.TotalCacheGB <= array.Controller.MaxCacheTB * 1000);
             Assert.All(array.Enclosures, x => Assert.NotNull(x.CachePack));
-            Assert.Same(array, array.Enclosures[3].Parent);
+            Assert.Same(array, array.Enclosures[2].Parent);
             Assert.Same(array.ControllerShelf, array.SelectedEnclosure);
-            Assert.Equal(4, array.Network.Slots.Sum(x => x.Ports));
-            Assert.Equal("QF", array.Network.NetworkKey);
+            Assert.Equal(("2F", 2), (array.Network.NetworkKey, array.Network.Slots.Sum(x => x.Ports)));
             Assert.Equal((1, 3), (array.Services.ServiceType, array.Services.Years));
         }
 
         [Fact]
         public void FactoryBuildsFromCapacityNeedsAndFromASku()
         {
-            var array = Factory.CreateConfiguration("HF20", 60, 2, 1.5);
-            Assert.True(array.MaxRecommendedEffectiveUsableTB >= 60);
-            Assert.Equal("ES3", array.Enclosures.Last().Name);
+            var array = Factory.CreateConfiguration("HF20", 120, 2, 1.5);
+            Assert.Equal(new[] { "84T", "42T" }, array.Enclosures.Select(x => x.DrivePack.Name));
+            Assert.True(array.MaxRecommendedEffectiveUsableTB >= 120);
 
             array = Factory.CreateConfiguration("CS4000-4F-21T-480GB");
             Assert.Equal(("CS4000", "21T", "480GB"), (array.Model, array.ControllerShelf.DrivePack.Name, array.ControllerShelf.CachePack.Name));
@@ -147,9 +146,10 @@ namespace VallaNo.Tests.NimbleModule
             calculator.OnDialogOpened(new DialogParameters
             {
                 { "ApplicationDatasets", new List<ApplicationDataset> { new ApplicationDataset { App = app, Capacity = 30 }, new ApplicationDataset { Capacity = 10 } } },
-                { "IncludeThinP", true },
             });
-            var expected = 40 / (30 / (app.GuaranteedRatio * 1.5) + 10);
+            Assert.Equal(40 / (30 / app.GuaranteedRatio + 10), calculator.OverallRatio, 6);
+            calculator.IncludeThinP = true;
+            var expected = 40 / (30 / (app.GuaranteedRatio * 1.5) + 10 / 1.0);
             Assert.Equal(expected, calculator.OverallRatio, 6);
 
             IDialogResult result = null;
@@ -162,10 +162,11 @@ namespace VallaNo.Tests.NimbleModule
         [Fact]
         public void CapacityRequirementsProjectGrowthAndSnapshots()
         {
-            var requirements = new CapacityRequirements { RequestedCapacity = 100, AnnualGrowthRate = 0.1, Years = 2, DailyChangeRate = 0.01, SnapshotRetentionDays = 10, CurrentArrayCapacity = 150 };
-            Assert.Equal(121 + 10, requirements.ArrayCapacityRequired, 6);
-            Assert.Equal(19, requirements.Delta, 6);
-            Assert.Equal(new[] { 100, 110, 121.0 }, requirements.CapacityProjection.Select(x => Math.Round(x.Value, 6)));
+            var requirements = new CapacityRequirements { RequestedCapacity = 100, AnnualGrowthRate = 0.1, Years = 3, DailyChangeRate = 0.01, SnapshotRetentionDays = 10, CurrentArrayCapacity = 150 };
+            Assert.Equal(133.1 + 10, requirements.ArrayCapacityRequired, 6);
+            Assert.Equal(6.9, requirements.Delta, 6);
+            // The series steps up a year at a time and holds its last value to the end date.
+            Assert.Equal(new[] { 100, 110, 121, 121.0 }, requirements.CapacityProjection.Select(x => x.Value));
         }
 
         [Fact]

@@ -18,17 +18,21 @@ namespace VallaNo.Tests.StoreOnceModule
         public async Task ScenariosSavedToAProjectAreReopened()
         {
             var session = SessionViewModel.Instance;
-            var advanced = new Scenario { Name = "Advanced", InputModel = InputModels.Advanced, IsConfigured = true };
+            var basic = new Scenario { Name = "Basic", InputModel = InputModels.Basic, ExplicitCapacity = 25e12 };
+            var advanced = new Scenario { Name = "Advanced", InputModel = InputModels.Advanced };
             advanced.Jobs.Add(new BackupJob { Name = "Mail", Size = 1e12, DataType = BackupDataTypes.Exchange });
-            session.OnScenarioCreated(new Scenario { Name = "Basic", InputModel = InputModels.Basic, ExplicitCapacity = 25e12, IsConfigured = true });
-            session.OnScenarioCreated(advanced);
+            foreach (var scenario in new[] { basic, advanced })
+            {
+                scenario.Products.Add(DataModel.Current.Models.First());
+                session.OnScenarioCreated(scenario);
+            }
             var names = session.Session.Items.Select(s => s.Name).ToList();
             var file = Path.ChangeExtension(Path.GetTempFileName(), ".ns");
 
             var saved = await session.SaveProject(file);
             Assert.True(saved.Succeeded, saved.ErrorMessage);
             Assert.Equal("StoreOnce", ProjectRouter.ReadType(file));
-            session.OnScenarioCreated(new Scenario { Name = "Unsaved", IsConfigured = true });
+            session.Session.Items.Remove(basic);
             var opened = await session.OpenProject(file);
             Assert.True(opened.Succeeded, opened.ErrorMessage);
 

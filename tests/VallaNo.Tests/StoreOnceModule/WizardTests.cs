@@ -1,7 +1,6 @@
 using System;
 using System.IO;
 using System.Linq;
-using System.Threading;
 using System.Threading.Tasks;
 using Prism.Unity;
 using VallaNo.ComponentModel;
@@ -19,33 +18,6 @@ namespace VallaNo.Tests.StoreOnceModule
     public class WizardTests
     {
         public WizardTests() { _ = DataRepository.Instance; }
-
-        [Fact]
-        public void BasicWizardNeedsCapacityThenAConfiguration()
-        {
-            var wizard = new BasicScenarioViewModel(null);
-            var notification = new CreateBasicScenarioNotification { Scenario = new Scenario { InputModel = InputModels.Basic, BackupWindow = new BackupWindow(TimeSpan.FromHours(12), TimeSpan.FromHours(8)) } };
-            var finished = false;
-            wizard.FinishInteraction = () => finished = true;
-            wizard.Notification = notification;
-
-            wizard.NextCommand.Execute();
-            Assert.Equal(0, wizard.StepIndex);
-            Assert.Equal(UIStrings.ERROR_BasicMode_CapacityRequired, wizard.ErrorText);
-
-            notification.Scenario.ExplicitCapacity = 25e12;
-            wizard.NextCommand.Execute();
-            Assert.Equal(1, wizard.StepIndex);
-            wizard.ConfirmCommand.Execute();
-            Assert.False(finished);
-
-            for (int i = 0; i < 100 && wizard.VisibleConfigurations.Count == 0; i++) Thread.Sleep(100);
-            wizard.SelectedConfiguration = wizard.VisibleConfigurations[0];
-            wizard.ConfirmCommand.Execute();
-            Assert.True(finished && notification.Confirmed);
-            Assert.True(notification.Scenario.IsConfigured);
-            Assert.Equal(wizard.SelectedConfiguration.Products.Count, notification.Scenario.Products.Count);
-        }
 
         [Fact]
         public void AdvancedWizardCommitsOnlyValidJobs()

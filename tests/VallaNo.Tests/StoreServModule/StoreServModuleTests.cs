@@ -34,8 +34,11 @@ namespace VallaNo.Tests.StoreServModule
             wizard.RequestedSpace = 20;
             wizard.RefreshIfDirtyCommand.Execute();
 
-            var solutions = wizard.Solutions.ToList();
-            System.Console.WriteLine(string.Join("\n", solutions.Select(s => $"{s.Model} {s.Quantity} {s.UsableTiB} {s.Price} {s.PriceScore} {s.QuantityScore} {s.PerformanceScore} {s.RaidLevel}")));
+            // Equal totals (the engine is off, so no performance score): the smaller capacity leads.
+            Assert.Equal(new[] { ("3.84TB SSD", 10, 1, 3), ("1.92TB SSD", 18, 3, 1) },
+                wizard.Solutions.Select(x => (x.Model, x.Quantity, x.PriceScore, x.QuantityScore)));
+            Assert.All(wizard.Solutions, x => Assert.InRange(x.UsableTiB, 20, 25));
+            // The wizard sizes a copy; the caller's array is left as it was.
             Assert.Empty(array.DiskGroups);
         }
 
@@ -63,7 +66,7 @@ namespace VallaNo.Tests.StoreServModule
             {
                 Assert.Equal(new[] { "A", "B" }, project.Configurations.Select(x => x.Name));
                 var dg = project.Configurations[0].DiskGroups.Single();
-                Assert.Equal(("3.84TB SSD", 16, array.DiskGroups[0].Raid), (dg.Model, dg.DriveCount, dg.Raid));
+                Assert.Equal(("3.84TB SSD", 16, array.DiskGroups[0].Raid, array.DiskGroups[0].TotalCapacityEffectiveTiB), (dg.Model, dg.DriveCount, dg.Raid, dg.TotalCapacityEffectiveTiB));
                 Assert.Same(project.Configurations[0], dg.Parent);
                 Assert.Equal(3, project.DataReductionRatio);
             }

@@ -1,5 +1,9 @@
+using System;
 using System.IO;
+using System.Linq;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
+using VallaNo.StoreServ;
 
 namespace VallaNo.Modules.StoreServ.Managers
 {
@@ -10,6 +14,8 @@ namespace VallaNo.Modules.StoreServ.Managers
     /// </summary>
     public class ProjectManager
     {
+        static readonly JsonSerializerSettings JsonSettings = new JsonSerializerSettings { Converters = { new StorageArrayReader() } };
+
         public StoreServProject Project { get; } = new StoreServProject();
 
         /// <summary>
@@ -20,15 +26,47 @@ namespace VallaNo.Modules.StoreServ.Managers
             var json = File.ReadAllText(path);
             Project.Configurations.Clear();
             Project.ApplicationDatasets.Clear();
-            JsonConvert.PopulateObject(json, Project);
+            JsonConvert.PopulateObject(json, Project, JsonSettings);
             return true;
         }
 
         public bool Save(string path)
         {
-            Project.Date = System.DateTime.Now;
-            File.WriteAllText(path, JsonConvert.SerializeObject(Project, Formatting.Indented));
+            Project.Date = DateTime.Now;
+            File.WriteAllText(path, JsonConvert.SerializeObject(Project, Formatting.Indented, JsonSettings));
             return true;
+        }
+
+        /// <summary>
+        /// Rebuilds an array from its constructor values, then its settings, host adapters, SCM
+        /// card, chosen licences and drive groups, which its constructor has already created.
+        /// </summary>
+        class StorageArrayReader : JsonConverter<StorageArray>
+        {
+            public override bool CanWrite => false;
+
+            public override void WriteJson(JsonWriter writer, StorageArray value, JsonSerializer serializer) => throw new NotSupportedException();
+
+            public override StorageArray ReadJson(JsonReader reader, Type objectType, StorageArray existingValue, bool hasExistingValue, JsonSerializer serializer)
+            {
+                var json = JObject.Load(reader);
+                var array = new StorageArray((string)json["Model"], (int)json["Nodes"], json["Integration"].ToObject<IntegrationOptions>(), (string)json["Name"], (double)json["ReductionRatio"]);
+                var parts = new[] { "DiskGroups", "NetworkConfig", "SCMConfig", "Licenses" }.ToDictionary(x => x, x => json[x]);
+                foreach (var name in parts.Keys) json.Remove(name);
+                serializer.Populate(json.CreateReader(), array);
+                serializer.Populate(parts["NetworkConfig"].CreateReader(), array.NetworkConfig);
+                serializer.Populate(parts["SCMConfig"].CreateReader(), array.SCMConfig);
+                foreach (var license in array.Licenses)
+                    license.IsSelected = (bool?)parts["Licenses"].FirstOrDefault(x => (string)x["Key"] == license.Key)?["IsSelected"] ?? license.IsSelected;
+                foreach (var dg in parts["DiskGroups"])
+                {
+                    // A group counts its drives only once it has its array.
+                    var group = dg.ToObject<StorageDiskGroup>(serializer);
+                    array.DiskGroups.Add(group);
+                    group.DriveCount = (int)dg["DriveCount"];
+                }
+                return array;
+            }
         }
     }
 }
