@@ -35,6 +35,7 @@ namespace VallaNo.Shell
             catalog.AddModule<HomeModule>();
             catalog.AddModule<VallaNo.Modules.StoreServModule>();
             catalog.AddModule<VallaNo.Modules.StoreOnce.StoreOnceModule>();
+            catalog.AddModule<VallaNo.Modules.NimbleModule>();
         }
     }
 }

@@ -15,8 +15,7 @@ namespace VallaNo.Modules.Merlin.Views
     public partial class ConfigurationView : VallaNo.Infrastructure.ViewBase
     {
         /// <summary>
-        /// The DataContext is the ConfigurationDetailsViewModel that the XAML creates for this
-        /// view.
+        /// The DataContext is inherited from the main page (MerlinViewModel).
         /// </summary>
         public ConfigurationView()
             : base()

@@ -14,7 +14,7 @@ namespace VallaNo.Modules.Merlin.Views
         private void OnCopyToClipboard(object sender, RoutedEventArgs e)
         {
             // Captures only the Gauges items control, not the CPU gauge in the other row.
-            Clipboard.SetImage(ImageCapturer.CaptureScreen(this.Gauges));
+            Clipboard.SetImage(ImageCapturer.CaptureScreen(this.Gauges, 96, 96));
         }
 
         private void OnSaveAs(object sender, RoutedEventArgs e)

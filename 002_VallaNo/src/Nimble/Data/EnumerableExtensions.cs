@@ -41,21 +41,5 @@ namespace Nimble.Data
         {
             return drives.Combinations().Where(x => x.Sum(d => d.num_ssd) <= 6);
         }
-
-        /// <summary>
-        /// The first item for each key (net48 has no Enumerable.DistinctBy); internal so that callers
-        /// outside this assembly keep their own.
-        /// </summary>
-        internal static IEnumerable<T> DistinctBy<T, TKey>(this IEnumerable<T> items, System.Func<T, TKey> key)
-        {
-            var seen = new HashSet<TKey>();
-            foreach (var item in items)
-            {
-                if (seen.Add(key(item)))
-                {
-                    yield return item;
-                }
-            }
-        }
     }
 }

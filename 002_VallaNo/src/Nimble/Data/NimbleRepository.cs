@@ -12,6 +12,7 @@ using System.Diagnostics;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using static MoreLinq.Extensions.DistinctByExtension;
 using System.Reflection;
 
 namespace Nimble.Data

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel.DataAnnotations;
 using System.Diagnostics;
 using System.Linq;
+using static MoreLinq.Extensions.DistinctByExtension;
 using System.Threading;
 using System.Threading.Tasks;
 

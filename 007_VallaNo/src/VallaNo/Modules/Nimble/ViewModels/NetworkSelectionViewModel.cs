@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
+using static MoreLinq.Extensions.DistinctByExtension;
 using System.Windows;
 using GuiLabs.Undo;
 using Microsoft.Win32;

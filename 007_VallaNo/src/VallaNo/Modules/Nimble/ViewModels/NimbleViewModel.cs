@@ -27,6 +27,7 @@ using System.Data;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using static MoreLinq.Extensions.DistinctByExtension;
 using System.Linq.Expressions;
 using System.Reactive;
 using System.Reactive.Concurrency;
