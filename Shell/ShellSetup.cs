@@ -36,6 +36,7 @@ namespace VallaNo.Shell
             catalog.AddModule<VallaNo.Modules.StoreServModule>();
             catalog.AddModule<VallaNo.Modules.StoreOnce.StoreOnceModule>();
             catalog.AddModule<VallaNo.Modules.NimbleModule>();
+            catalog.AddModule<VallaNo.Modules.MerlinModule>();
         }
     }
 }

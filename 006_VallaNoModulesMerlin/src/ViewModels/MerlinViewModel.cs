@@ -1121,6 +1121,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
                 if (OpenCommand != null) OpenCommand.IsActive = value;
                 if (SaveCommand != null) SaveCommand.IsActive = value;
+                UndoCommand.IsActive = value;
+                RedoCommand.IsActive = value;
 
                 // These null checks always pass. Reading either property creates its command and
                 // registers it with the global command on first access.
@@ -1839,7 +1841,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
                         Filter = "VallaNo Documents (*.ns)|*.ns|All Files (*.*)|*.*",
                         CheckFileExists = true,
                         AddExtension = true,
-                        DefaultExt = "sto",
+                        DefaultExt = "ns",
                         Multiselect = false
                     };
 

@@ -22,7 +22,7 @@ namespace VallaNo.Tests.Shell
         {
             var catalog = new ModuleCatalog();
             ShellSetup.AddModules(catalog);
-            Assert.Equal(new[] { "HomeModule", "StoreServModule", "StoreOnceModule", "NimbleModule" }, catalog.Modules.Select(m => m.ModuleName));
+            Assert.Equal(new[] { "HomeModule", "StoreServModule", "StoreOnceModule", "NimbleModule", "MerlinModule" }, catalog.Modules.Select(m => m.ModuleName));
         }
 
         [Fact]

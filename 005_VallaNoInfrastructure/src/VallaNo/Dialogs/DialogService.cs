@@ -33,7 +33,7 @@ namespace VallaNo.Dialogs
         public IEnumerable<string> ShowOpenFileDialog(IFileDialog settings)
         {
             var dialog = new OpenFileDialog { Multiselect = settings.Multiselect };
-            if (Show(dialog, settings) != true) return Enumerable.Empty<string>();
+            if (Show(dialog, settings) != true) return null; // the callers read null as cancelled
             settings.FileNames = dialog.FileNames;
             return dialog.FileNames;
         }

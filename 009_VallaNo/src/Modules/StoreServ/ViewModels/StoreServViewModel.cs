@@ -143,6 +143,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 {
                     ToggleNumBaseCommand.IsActive = value;
                 }
+                UndoCommand.IsActive = RedoCommand.IsActive = value;
 
                 IsActiveChanged(this, EventArgs.Empty);
             }
