@@ -11,17 +11,12 @@ namespace VallaNo.Infrastructure
     {
         public MenuItemsCollection() { }
 
-        public MenuItemsCollection(MenuItem owner)
-        {
-            Owner = owner;
-        }
+        public MenuItemsCollection(MenuItem owner) { }
 
         public MenuItemsCollection(IEnumerable<MenuItem> items)
         {
             AddRange(items);
         }
-
-        public MenuItem Owner { get; }
 
         public void AddRange(IEnumerable<MenuItem> items)
         {

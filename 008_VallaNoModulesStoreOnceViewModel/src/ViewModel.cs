@@ -63,12 +63,12 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
         protected virtual void OnDataModelLoaded(DataModel model) { }
 
-        /// <summary>A project named by the navigation's Open parameter (see NavParameterNames) is opened.</summary>
+        /// <summary>A project named by the navigation's Open parameter (see NavParameterNames) is opened by the active page's Open command.</summary>
         public override void OnNavigatedTo(NavigationContext navigationContext)
         {
             base.OnNavigatedTo(navigationContext);
             if (navigationContext.Parameters[NavParameterNames.Open] is string file && !string.IsNullOrEmpty(file))
-                _ = SessionViewModel.Instance.OpenProject(file);
+                VallaNo.Infrastructure.Commands.OpenCommand.Execute(file);
         }
 
         public virtual void OnObjectReceived(string context, object data)

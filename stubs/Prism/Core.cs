@@ -129,19 +129,19 @@ namespace Prism.Events
         sealed class Subscription
         {
             public Delegate Strong; public WeakReference Target; public MethodInfo Method;
-            public ThreadOption Thread; public Func<object, bool> Filter;
+            public ThreadOption Thread;
             public Delegate Get(Type type) => Strong ?? (Target.Target is object t ? Method.CreateDelegate(type, t) : null);
         }
 
-        protected void InternalSubscribe(Delegate action, ThreadOption thread, bool keepAlive, Func<object, bool> filter)
+        protected void InternalSubscribe(Delegate action, ThreadOption thread, bool keepAlive)
         {
-            var s = new Subscription { Thread = thread, Filter = filter };
+            var s = new Subscription { Thread = thread };
             if (keepAlive || action.Target == null) s.Strong = action;
             else { s.Target = new WeakReference(action.Target); s.Method = action.Method; }
             lock (_subscriptions) _subscriptions.Add(s);
         }
 
-        protected void InternalPublish(Type delegateType, object payload, Action<Delegate> invoke)
+        protected void InternalPublish(Type delegateType, Action<Delegate> invoke)
         {
             var live = new List<(Subscription, Delegate)>();
             lock (_subscriptions)
@@ -149,7 +149,6 @@ namespace Prism.Events
                     if (s.Get(delegateType) is Delegate d) live.Add((s, d)); else _subscriptions.Remove(s);
             foreach (var (s, d) in live)
             {
-                if (s.Filter != null && !s.Filter(payload)) continue;
                 if (s.Thread == ThreadOption.BackgroundThread) ThreadPool.QueueUserWorkItem(_ => invoke(d));
                 else if (s.Thread == ThreadOption.UIThread && Context != null && Context != SynchronizationContext.Current) Context.Post(_ => invoke(d), null);
                 else invoke(d);
@@ -160,16 +159,16 @@ namespace Prism.Events
     public class PubSubEvent : EventBase
     {
         public virtual void Subscribe(Action action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
-            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive, null);
+            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive);
 
-        public virtual void Publish() => InternalPublish(typeof(Action), null, d => ((Action)d)());
+        public virtual void Publish() => InternalPublish(typeof(Action), d => ((Action)d)());
     }
 
     public class PubSubEvent<TPayload> : EventBase
     {
-        public virtual void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false, Predicate<TPayload> filter = null)
-            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive, filter == null ? null : (Func<object, bool>)(p => filter((TPayload)p)));
+        public virtual void Subscribe(Action<TPayload> action, ThreadOption threadOption = ThreadOption.PublisherThread, bool keepSubscriberReferenceAlive = false)
+            => InternalSubscribe(action, threadOption, keepSubscriberReferenceAlive);
 
-        public virtual void Publish(TPayload payload) => InternalPublish(typeof(Action<TPayload>), payload, d => ((Action<TPayload>)d)(payload));
+        public virtual void Publish(TPayload payload) => InternalPublish(typeof(Action<TPayload>), d => ((Action<TPayload>)d)(payload));
     }
 }

@@ -41,8 +41,7 @@ namespace Microsoft.WindowsAPICodePack.Net
     [Flags]
     public enum ConnectivityStates
     {
-        None = 0, IPv4NoTraffic = 1, IPv6NoTraffic = 2, IPv4Subnet = 0x10, IPv4LocalNetwork = 0x20, IPv4Internet = 0x40,
-        IPv6Subnet = 0x100, IPv6LocalNetwork = 0x200, IPv6Internet = 0x400,
+        None = 0, IPv4Subnet = 0x10, IPv4Internet = 0x40, IPv6Subnet = 0x100, IPv6Internet = 0x400,
     }
 
     /// <summary>The machine's network state, read from its working non-loopback interfaces: an address

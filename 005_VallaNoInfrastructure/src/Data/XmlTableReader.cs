@@ -53,7 +53,6 @@ namespace VallaNo.Infrastructure.Data
         public double GetDouble(string column) => Get(column, Double, 0d);
         public double GetDouble(string column, double defaultValue) => TryGet(column, Double, defaultValue);
 
-        public bool GetBoolean(string column) => Get(column, Boolean, false);
         public bool GetBoolean(string column, bool defaultValue) => TryGet(column, Boolean, defaultValue);
 
         public DateTime GetDateTime(string column) => Get(column, Date, default(DateTime));

@@ -11,6 +11,6 @@ namespace VallaNo.StoreOnce.Data
     {
         BackedUpBy = 0,
         ReplicatedTo,
-        Independent
+        Independent = BackedUpBy
     }
 }

@@ -18,6 +18,6 @@ namespace VallaNo.StoreOnce.Data
         Prefer8TB,
         All = Any,
         /// <summary>Products of any stated drive size (not the drive-less ones).</summary>
-        SpecificDrives
+        SpecificDrives = 3
     }
 }

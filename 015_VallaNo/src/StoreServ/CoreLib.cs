@@ -160,7 +160,6 @@ namespace VallaNo.StoreServ
 		CAGE = 2,
 		[Display(Name = "PORT")]
 		PORT = 3,
-		Instock = 4,
 		Mag = MAG, Port = PORT, HA_MAG = MAG, HA_CAGE = CAGE
 	}
 

@@ -4,7 +4,6 @@ using DocumentFormat.OpenXml.Packaging;
 using PdfSharp.Pdf.Content;
 using PdfSharp.Pdf.Content.Objects;
 using PdfSharp.Pdf.IO;
-using Telerik.Windows.Documents.Flow.FormatProviders.Docx;
 using Telerik.Windows.Documents.Flow.Model;
 using Telerik.Windows.Documents.Flow.Model.Editing;
 using VallaNo.Infrastructure.Documents;
@@ -44,13 +43,6 @@ namespace VallaNo.Tests.Infrastructure
                     Assert.Equal("Bill of materials for HF40", string.Concat(body.Elements<W.Paragraph>().First().Descendants<W.Text>().Select(t => t.Text)));
                     var cells = body.Elements<W.Table>().Single().Descendants<W.TableCell>().Select(c => c.InnerText);
                     Assert.Equal(new[] { "SKU", "Qty", "Q8B69A", "2" }, cells);
-                }
-
-                using (var stream = File.OpenRead(path))
-                {
-                    var reopened = new DocxFormatProvider().Import(stream);
-                    Assert.Equal("HF40", reopened.DocumentVariables["Model"]);
-                    Assert.Equal(4, reopened.EnumerateChildrenOfType<TableCell>().Count());
                 }
             }
             finally

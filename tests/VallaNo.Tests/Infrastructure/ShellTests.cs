@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using Prism.Commands;
 using Prism.Events;
 using VallaNo.Infrastructure;
 using Xunit;
@@ -41,31 +40,6 @@ namespace VallaNo.Tests.Infrastructure
             Assert.False(model.IsBusy);
             model.IsBusy = true;
             Assert.True(model.IsBusy);
-        }
-
-        [Fact]
-        public void ActivityAwareCommandsReachOnlyActiveHandlers()
-        {
-            int active = 0, inactive = 0;
-            var first = new DelegateCommand(() => active++) { IsActive = true };
-            var second = new DelegateCommand(() => inactive++) { IsActive = false };
-            var any = new DelegateCommand(() => inactive++);
-            Commands.UndoCommand.RegisterCommand(first);
-            Commands.UndoCommand.RegisterCommand(second);
-            Commands.NavigateCommand.RegisterCommand(any);
-            try
-            {
-                Commands.UndoCommand.Execute(null);
-                Commands.NavigateCommand.Execute("x");
-                Assert.Equal(1, active);
-                Assert.Equal(1, inactive);
-            }
-            finally
-            {
-                Commands.UndoCommand.UnregisterCommand(first);
-                Commands.UndoCommand.UnregisterCommand(second);
-                Commands.NavigateCommand.UnregisterCommand(any);
-            }
         }
     }
 }

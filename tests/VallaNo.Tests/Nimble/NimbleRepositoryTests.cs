@@ -19,7 +19,7 @@ namespace VallaNo.Tests.Nimble
             var read = ResourceModelReader.Read();
             Assert.True(read.Succeeded, read.ErrorMessage);
             Assert.Equal(read.Value.Chassis.Select(x => x.SKU), Repo.Components.Chassis.Select(x => x.SKU));
-            Assert.Equal(read.Value.Cache.Count, Repo.Components.Cache.Count);
+            Assert.Equal((read.Value.Cache.Count, read.Value.DRARORO_SKUs.Count), (Repo.Components.Cache.Count, Repo.Components.DRARORO_SKUs.Count));
             Assert.Equal(read.Value.CacheRules.Count, Repo.Components.CacheRules.Count);
         }
 

@@ -62,6 +62,7 @@ namespace VallaNo.Tests.NimbleModule
                 Assert.Equal((2, 10.0), (lines["Q8H80A"].Quantity, lines["Q8H80A"].Price));
                 Assert.Null(lines["Q8G27A"].Price);
                 Assert.Contains("HT6Z0A3", lines.Keys);
+                Assert.DoesNotContain("ERROR", lines.Keys);
                 Assert.Equal(1010, bom.TotalPrice);
                 Assert.Equal("USD", repo.PriceSKUs.Currency);
             }

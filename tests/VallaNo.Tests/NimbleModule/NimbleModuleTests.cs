@@ -17,6 +17,7 @@ using Nimble.Data;
 using Nimble.Data.Model;
 using Prism.Events;
 using Prism.Services.Dialogs;
+using Reactive.Bindings.Extensions;
 using VallaNo.Modules.Nimble.Events;
 using VallaNo.Modules.Nimble.Managers;
 using VallaNo.Modules.Nimble.Models;
@@ -62,14 +63,19 @@ namespace VallaNo.Tests.NimbleModule
         {
             var events = new EventAggregator();
             var seen = new List<NimbleComponent>();
-            events.GetEvent<ConfigurationChangedEvent>().Subscribe(e => seen.Add(e.Component), keepSubscriberReferenceAlive: true);
+            StorageArray array = null;
+            // Other test classes build arrays at the same time; only this one's events count.
+            events.GetEvent<ConfigurationChangedEvent>().Subscribe(e => { if (e.StorageArray == array) seen.Add(e.Component); }, keepSubscriberReferenceAlive: true);
             StorageArray.EventAggregator = events;
             try
             {
-                var array = Factory.CreateConfiguration(Repo.GetController("AF40"), ConfigBaseSize.S);
+                array = Factory.CreateConfiguration(Repo.GetController("AF40"), ConfigBaseSize.S);
                 var shelf = array.ControllerShelf;
                 var bigger = Repo.GetSSD(array.Controller).Single(x => x.Name == "46T");
                 var manager = new ActionManager();
+                // The page takes a ratio push after a selection as the user's edit of the project ratio.
+                var ratioPushes = 0;
+                array.ObserveProperty(x => x.ReductionRatio).Subscribe(_ => ratioPushes++);
                 seen.Clear();
                 manager.SetProperty(shelf, "DrivePack", bigger);
                 Assert.Equal(46, array.RawTB);
@@ -78,8 +84,9 @@ namespace VallaNo.Tests.NimbleModule
                 Assert.Equal(11, array.RawTB);
                 manager.Redo();
                 Assert.Equal(46, array.RawTB);
+                seen.Clear();
                 manager.AddItem(array.Enclosures, new Enclosure(Repo.GetChassis("AF40").Single(), bigger));
-                Assert.Equal(92, array.RawTB);
+                Assert.Equal((92, NimbleComponent.DrivePack, 1), (array.RawTB, seen.Single(), ratioPushes));
                 manager.Undo();
                 Assert.Single(array.Enclosures);
             }

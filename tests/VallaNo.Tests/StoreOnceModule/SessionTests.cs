@@ -38,7 +38,9 @@ namespace VallaNo.Tests.StoreOnceModule
 
             Assert.Equal(names, session.Session.Items.Select(s => s.Name));
             Assert.Same(session.Session.Items[0], session.Session.SelectedItem);
-            Assert.Equal(25e12, session.Session.Items.Single(s => s.Name == "Basic").ExplicitCapacity);
+            var reopened = session.Session.Items.Single(s => s.Name == "Basic");
+            Assert.Equal(25e12, reopened.ExplicitCapacity);
+            Assert.Equal(basic.Products.Single().Capacity, reopened.Products.Single().Capacity);
             Assert.Equal(BackupDataTypes.Exchange, session.Session.Items.Single(s => s.Name == "Advanced").Jobs.Single().DataType);
         }
 

@@ -3,7 +3,11 @@ using System.IO;
 using System.Linq;
 using System.Xml.Linq;
 using System.Xml.Serialization;
-using ClosedXML.Excel;
+using Prism.Events;
+using Prism.Unity;
+using VallaNo.Infrastructure.Loggers;
+using VallaNo.Modules.StoreServ;
+using VallaNo.Modules.StoreServ.ViewModels;
 using StoreServ.Data.Model;
 using VallaNo.StoreServ;
 using VallaNo.StoreServ.Data;
@@ -28,22 +32,19 @@ namespace VallaNo.Tests.StoreServ
         public void BomIsPricedFromAPriceFile()
         {
             _ = Catalogue;
-            var bom = EncryptedArray().ToBOM();
+            var array = EncryptedArray();
             Assert.Equal(new[] { "CH-8400 1", "A8400-BASE 1", "A8400-NP 1", "ENC-LFF8 1", "SSD-1T9-F 40", "HDD-6T 24", "SP-PHYS 1", "LIC-ENC8 1" },
-                bom.Select(x => $"{x.PartNumber} {x.Quantity}"));
+                array.ToBOM().Select(x => $"{x.PartNumber} {x.Quantity}"));
 
-            string path = Path.Combine(Directory.CreateTempSubdirectory("storeserv").FullName, "prices.xlsx");
-            using (var wb = new XLWorkbook())
-            {
-                var ws = wb.Worksheets.Add("Prices");
-                ws.Cell(1, 1).Value = "PN";
-                ws.Cell(1, 2).Value = "Description (US-USD-1-A-2024-1-31-EN)";
-                ws.Cell(1, 3).Value = "Price";
-                ws.Cell(2, 1).InsertData(QuickSpecs.Data.SKUs.Select(x => new object[] { x.PartNumber, x.Description, x.Price }));
-                wb.SaveAs(path);
-            }
-            var prices = VallaNo.Services.MyPRS.Data.ImportPriceFile(path).PriceDict;
-            Assert.Equal(152600, bom.Sum(x => prices[x.PartNumber].Price * x.Quantity));
+            // The module's pane builds the list of the selected array and prices it.
+            var events = new EventAggregator();
+            var pane = new BillOfMaterialsViewModel(new UnityContainerExtension(), events, new Logger(), null, null);
+            events.GetEvent<StorageArraySelectedEvent>().Publish(array);
+            var path = Path.GetTempFileName();
+            File.WriteAllLines(path, new[] { "PN Basket:", "List\t(US-USD-1-A-2024-1-31-EN)\tx", "PN\tDescription\tPrice" }
+                .Concat(QuickSpecs.Data.SKUs.Select(x => $"{x.PartNumber}\t{x.Description}\t{x.Price}")));
+            pane.PriceList = VallaNo.Services.MyPRS.Data.ImportPriceFile(path);
+            Assert.Equal(152600, pane.TotalPrice);
         }
 
         [Fact]

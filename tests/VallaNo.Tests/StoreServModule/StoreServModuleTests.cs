@@ -48,6 +48,7 @@ namespace VallaNo.Tests.StoreServModule
             var manager = new ProjectManager();
             var array = NewArray("A");
             array.DiskGroups.Add("SSD", 16, QuickSpecs.Data.Drives.Single(x => x.Model == "3.84TB SSD"));
+            array.EnclosuresSFF += 2;
             manager.Project.Configurations.Add(array);
             manager.Project.Configurations.Add(NewArray("B"));
             manager.Project.DataReductionRatio = 3;
@@ -66,7 +67,7 @@ namespace VallaNo.Tests.StoreServModule
             {
                 Assert.Equal(new[] { "A", "B" }, project.Configurations.Select(x => x.Name));
                 var dg = project.Configurations[0].DiskGroups.Single();
-                Assert.Equal(("3.84TB SSD", 16, array.DiskGroups[0].Raid, array.DiskGroups[0].TotalCapacityEffectiveTiB), (dg.Model, dg.DriveCount, dg.Raid, dg.TotalCapacityEffectiveTiB));
+                Assert.Equal(("3.84TB SSD", 16, array.DiskGroups[0].Raid, array.DiskGroups[0].TotalCapacityEffectiveTiB, 3), (dg.Model, dg.DriveCount, dg.Raid, dg.TotalCapacityEffectiveTiB, dg.Parent.EnclosuresSFF));
                 Assert.Same(project.Configurations[0], dg.Parent);
                 Assert.Equal(3, project.DataReductionRatio);
             }

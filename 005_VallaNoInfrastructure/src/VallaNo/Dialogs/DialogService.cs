@@ -34,7 +34,6 @@ namespace VallaNo.Dialogs
         {
             var dialog = new OpenFileDialog { Multiselect = settings.Multiselect };
             if (Show(dialog, settings) != true) return null; // the callers read null as cancelled
-            settings.FileNames = dialog.FileNames;
             return dialog.FileNames;
         }
 

@@ -65,6 +65,11 @@ namespace VallaNo.Modules.StoreServ.Managers
                     array.DiskGroups.Add(group);
                     group.DriveCount = (int)dg["DriveCount"];
                 }
+                // The groups recounted the enclosures as they came in: the counts chosen come back and
+                // the groups are validated against them.
+                array.EnclosuresSFF = (int)json["EnclosuresSFF"];
+                array.EnclosuresLFF = (int)json["EnclosuresLFF"];
+                array.Invalidate();
                 return array;
             }
         }

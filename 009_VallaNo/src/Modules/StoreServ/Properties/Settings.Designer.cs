@@ -27,7 +27,7 @@ namespace VallaNo.Modules.StoreServ.Properties {
         
         [global::System.Configuration.UserScopedSettingAttribute()]
         [global::System.Diagnostics.DebuggerNonUserCodeAttribute()]
-        [global::System.Configuration.DefaultSettingValueAttribute("16384")]
+        [global::System.Configuration.DefaultSettingValueAttribute("8192")]
         public int DefaultBlockSizeRandom {
             get {
                 return ((int)(this["DefaultBlockSizeRandom"]));

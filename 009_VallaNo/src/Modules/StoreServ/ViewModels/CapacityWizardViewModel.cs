@@ -272,7 +272,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         /// <summary>
         /// The HA override selects Mag availability; otherwise Port is used.
         /// </summary>
-        public Availability PreferredAvailability => IsHAOverride ? Availability.MAG : Availability.PORT;
+        public Availability PreferredAvailability => IsHAOverride ? Availability.Mag : Availability.Port;
 
         /// <summary>
         /// Values in TB are converted with 0.909495 TiB per TB, so 100 TB becomes about 90.95 TiB.

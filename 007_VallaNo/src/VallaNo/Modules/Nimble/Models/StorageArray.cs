@@ -154,7 +154,9 @@ namespace VallaNo.Modules.Nimble.Models
 
         public void OnConfigurationChanged(NimbleComponent component)
         {
-            RaisePropertyChanged(string.Empty);
+            // The derived figures by name: the page observes ReductionRatio and Services for user edits only.
+            foreach (var derived in new[] { nameof(ControllerShelf), nameof(Controller), nameof(Model), nameof(Description), nameof(NimbleSKU), nameof(Network), nameof(IsHybrid), nameof(IsGen5), nameof(GenType), nameof(CanDedup), nameof(RawTB), nameof(UsableTB), nameof(UsableTiB), nameof(TotalCacheGB), nameof(CacheTB), nameof(FlashToDiskRatio), nameof(CDC), nameof(MaxRecommendedEffectiveUsableTB), nameof(MaxRecommendedEffectiveUsableTiB) })
+                RaisePropertyChanged(derived);
             EventAggregator?.GetEvent<ConfigurationChangedEvent>().Publish(new ConfigurationChangedEventArg(component, this));
         }
 
@@ -178,7 +180,7 @@ namespace VallaNo.Modules.Nimble.Models
             {
                 enclosure.Parent = this;
             }
-            OnConfigurationChanged(NimbleComponent.Array);
+            OnConfigurationChanged(NimbleComponent.DrivePack);
         }
     }
 }
