@@ -1,5 +1,6 @@
 using System.Windows.Controls;
 using VallaNo.Modules.Merlin.ViewModels;
+using VallaNo.Modules.StoreServ;
 
 namespace VallaNo.Modules.Merlin.Views
 {
@@ -13,6 +14,14 @@ namespace VallaNo.Modules.Merlin.Views
             InitializeComponent();
             DataContext = viewModel;
             WorkloadsView.DataContext = workloads;
+            viewModel.BOM.VisualAccessService = BomView;
+            viewModel.EventAggregator.GetEvent<ExportDocumentEvent>().Subscribe(OnExportDocument);
+        }
+
+        // StoreServ publishes the same event, so only the active page exports its bill of materials.
+        void OnExportDocument(object extension)
+        {
+            if (((MerlinViewModel)DataContext).IsActive) BomView.Export(extension.ToString());
         }
     }
 }

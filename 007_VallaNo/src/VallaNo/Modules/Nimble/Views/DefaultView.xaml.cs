@@ -1,4 +1,7 @@
+using System;
 using System.Windows.Controls;
+using VallaNo.Infrastructure.Services;
+using VallaNo.Modules.Nimble.Events;
 using VallaNo.Modules.Nimble.ViewModels;
 
 namespace VallaNo.Modules.Nimble.Views
@@ -16,6 +19,13 @@ namespace VallaNo.Modules.Nimble.Views
             BomPanel.DataContext = bom;
             PerformancePanel.DataContext = performance;
             CachePanel.DataContext = cache;
+            viewModel.EventAggregator.GetEvent<ExportGridEvent>().Subscribe(OnExportGrid);
+        }
+
+        // The payload names the format ("xlsx"); the grid goes out through the save dialog.
+        void OnExportGrid(string format)
+        {
+            if (Enum.TryParse(format, true, out GridExportFormats f)) new GridExporter().Export(BomGrid, f);
         }
     }
 }
