@@ -29,7 +29,7 @@ namespace VallaNo.Modules.Merlin.Views
         }
 
         public static readonly DependencyProperty ExpertModeProperty =
-            DependencyProperty.Register("ExpertMode", typeof(bool), typeof(Workloads), new PropertyMetadata(null));
+            DependencyProperty.Register("ExpertMode", typeof(bool), typeof(Workloads), new PropertyMetadata(false));
 
         public bool ExpertMode
         {
