@@ -387,7 +387,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                         MemorySize cumulativeJobSize = new MemorySize(Scenario.Jobs.Sum(x => x.Size));
                         MemorySize cumulativeCompressedJobSize = new MemorySize(Scenario.Jobs.Sum(x => x.FullCompressedSize));
 
-                        summary = string.Format(UIStrings.JobSummary, Scenario.Jobs.Count, cumulativeJobSize.ToString(DIGITS, null, toBase2), cumulativeCompressedJobSize.ToString(DIGITS, null, toBase2));
+                        summary = string.Format(UIStrings.JobSummary, Scenario.Jobs.Count, cumulativeJobSize.ToString(DIGITS, null, !toBase2), cumulativeCompressedJobSize.ToString(DIGITS, null, !toBase2));
                     }
                     else
                     {
@@ -399,7 +399,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                     if (Scenario.SizeForYears > 0 && Scenario.AnnualGrowth > 0)
                     {
                         MemorySize projectedCapacity = new MemorySize(Scenario.ProjectedCapacity);
-                        summary += string.Format(UIStrings.ScenarioGrowthFormat, projectedCapacity.ToString(DIGITS, null, toBase2));
+                        summary += string.Format(UIStrings.ScenarioGrowthFormat, projectedCapacity.ToString(DIGITS, null, !toBase2));
                     }
                 }
                 return summary;

@@ -272,7 +272,8 @@ namespace VallaNo.StoreOnce.Data
             }
         }
 
-        [JsonProperty]
+        // Drawers that are not plain Drawers (a NullDrawer) carry their type, so they reopen as themselves.
+        [JsonProperty(ItemTypeNameHandling = TypeNameHandling.Auto)]
         public ObservableCollection<Drawer> Drawers
         {
             get

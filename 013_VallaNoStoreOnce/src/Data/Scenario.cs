@@ -370,10 +370,9 @@ namespace VallaNo.StoreOnce.Data {
           jobs.Add(new BackupJobInstance(job, BackupJobInstancing.BackedUpBy));
         }
       }
-      // Routing JobIds are matched by prefix to the unit and by suffix to the job, so they appear
-      // to be the unit id followed by the job id. Any prefix or suffix match counts, so similar
-      // ids can collide.
-      foreach (ReplicationRouting routing in Routings.Where(routing => routing.JobId.StartsWith(instance.UnitId))) {
+      // Routing JobIds are the unit id, a '.', then the job id: matched by the unit id up to its
+      // separator and by suffix to the job.
+      foreach (ReplicationRouting routing in Routings.Where(routing => routing.JobId.StartsWith(instance.UnitId + "."))) {
         BackupJob matchJob = Jobs.Where(job => routing.JobId.EndsWith(job.Id)).FirstOrDefault();
         if (matchJob != null) {
           if (jobs.Where(item => item.Id == matchJob.Id).FirstOrDefault() == null) { 
@@ -386,9 +385,8 @@ namespace VallaNo.StoreOnce.Data {
 
     public List<BackupJobInstance> GetReplicatedJobsForSystem(ProductModel instance) {
       List<BackupJobInstance> jobs = new List<BackupJobInstance>();
-      // Routings are matched on TargetHost prefix. A target id that begins with another unit's id
-      // also matches that unit.
-      foreach (ReplicationRouting routing in Routings.Where(routing => routing.TargetHost.StartsWith(instance.UnitId))) {
+      // Routings are matched on the TargetHost's unit id, up to its '.' separator.
+      foreach (ReplicationRouting routing in Routings.Where(routing => routing.TargetHost.StartsWith(instance.UnitId + "."))) {
         BackupJob job = Jobs.Where(item => routing.JobId.EndsWith(item.Id)).FirstOrDefault();
         if (job != null) { 
           jobs.Add(new BackupJobInstance(job, BackupJobInstancing.ReplicatedTo));

@@ -94,17 +94,22 @@ namespace VallaNo.Tests.StoreOnce
         [Fact]
         public void RoutedJobsAreBackedUpByTheSourceAndReplicatedToTheTarget()
         {
+            // Routing ends are "unit id.point id"; SO1 must not take SO12's ends as its own.
             var scenario = new Scenario();
-            var source = new ProductModel { UnitId = "SO-A" };
-            var target = new ProductModel { UnitId = "SO-B" };
-            scenario.Products.Add(source);
-            scenario.Products.Add(target);
-            var job = new BackupJob { Name = "Files", UnitId = "SO-A" };
-            scenario.Jobs.Add(job);
-            scenario.Routings.Add(new ReplicationRouting { JobId = "SO-A" + job.Id, TargetHost = "SO-B" });
+            var so1 = new ProductModel { UnitId = "SO1" };
+            var so12 = new ProductModel { UnitId = "SO12" };
+            var a = new BackupJob { Name = "A", UnitId = "SO1" };
+            var b = new BackupJob { Name = "B", UnitId = "SO12" };
+            scenario.Jobs.Add(a);
+            scenario.Jobs.Add(b);
+            scenario.Routings.Add(new ReplicationRouting { JobId = "SO12." + b.Id, TargetHost = "SO1.In" });
+            scenario.Routings.Add(new ReplicationRouting { JobId = "SO1." + a.Id, TargetHost = "SO12.In" });
 
-            Assert.Equal(BackupJobInstancing.BackedUpBy, scenario.GetJobsForSystem(source).Single().Instancing);
-            Assert.Equal(BackupJobInstancing.ReplicatedTo, scenario.GetJobsForSystem(target).Single().Instancing);
+            Assert.Equal(new[] { (a.Id, BackupJobInstancing.BackedUpBy), (b.Id, BackupJobInstancing.ReplicatedTo) },
+                scenario.GetJobsForSystem(so1).Select(j => (j.Id, j.Instancing)));
+            Assert.Equal(new[] { (b.Id, BackupJobInstancing.BackedUpBy), (a.Id, BackupJobInstancing.ReplicatedTo) },
+                scenario.GetJobsForSystem(so12).Select(j => (j.Id, j.Instancing)));
+            Assert.Equal(b.Id, scenario.GetReplicatedJobsForSystem(so1).Single().Id);
         }
     }
 }

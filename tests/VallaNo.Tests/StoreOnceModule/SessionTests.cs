@@ -23,7 +23,7 @@ namespace VallaNo.Tests.StoreOnceModule
             advanced.Jobs.Add(new BackupJob { Name = "Mail", Size = 1e12, DataType = BackupDataTypes.Exchange });
             foreach (var scenario in new[] { basic, advanced })
             {
-                scenario.Products.Add(DataModel.Current.Models.First());
+                scenario.Products.Add(ModelConfigurations.GetConfigurationsOf("SOA100", false)[0]);
                 session.OnScenarioCreated(scenario);
             }
             var names = session.Session.Items.Select(s => s.Name).ToList();
@@ -41,6 +41,8 @@ namespace VallaNo.Tests.StoreOnceModule
             var reopened = session.Session.Items.Single(s => s.Name == "Basic");
             Assert.Equal(25e12, reopened.ExplicitCapacity);
             Assert.Equal(basic.Products.Single().Capacity, reopened.Products.Single().Capacity);
+            Assert.Equal(basic.Products.Single().ToString(), reopened.Products.Single().ToString());
+            Assert.Equal(basic.Products.Single().Drawers.Select(d => d.GetType()), reopened.Products.Single().Drawers.Select(d => d.GetType()));
             Assert.Equal(BackupDataTypes.Exchange, session.Session.Items.Single(s => s.Name == "Advanced").Jobs.Single().DataType);
         }
 

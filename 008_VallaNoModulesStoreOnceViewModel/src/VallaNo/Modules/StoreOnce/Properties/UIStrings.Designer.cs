@@ -1626,7 +1626,7 @@ namespace VallaNo.Modules.StoreOnce.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Job Summary.
+        ///   Looks up a localized string similar to {0} job(s) totaling {1} ({2} compressed).
         /// </summary>
         public static string JobSummary {
             get {
@@ -1635,7 +1635,7 @@ namespace VallaNo.Modules.StoreOnce.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Job Summary.
+        ///   Looks up a localized string similar to {0} job(s).
         /// </summary>
         public static string JobSummarySimple {
             get {
@@ -2032,7 +2032,7 @@ namespace VallaNo.Modules.StoreOnce.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Projected Metrics for {0}-Year Planning Horizon.
+        ///   Looks up a localized string similar to Projected Metrics: {0} projected capacity, {1} minimum capacity, {2:0.##}:1 compression, {3} minimum throughput.
         /// </summary>
         public static string ProjectedMetricsFormat {
             get {
@@ -2401,7 +2401,7 @@ namespace VallaNo.Modules.StoreOnce.Properties {
         }
         
         /// <summary>
-        ///   Looks up a localized string similar to Data Outside of First-Year Backups Contribute {0:#.##}% YoY Growth.
+        ///   Looks up a localized string similar to  Projected capacity with growth: {0}.
         /// </summary>
         public static string ScenarioGrowthFormat {
             get {
