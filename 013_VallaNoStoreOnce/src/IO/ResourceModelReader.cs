@@ -636,6 +636,12 @@ namespace VallaNo.StoreOnce.IO
                         resultItem.ThroughputMetrics.Add( TargetEmulation.VTL, reader.GetDouble( "VTL_Throughput", 0.0 ) );
                         resultItem.ThroughputMetrics.Add( TargetEmulation.CatalystHighBand, reader.GetDouble( "CatalystHBW_Throughput", 0.0 ) );
                         resultItem.ThroughputMetrics.Add( TargetEmulation.CatalystLowBand, reader.GetDouble( "CatalystLBW_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.StoreOnceSystem, reader.GetDouble( "StoreOnceSystem_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.B24ELRBucket, reader.GetDouble( "B24ELRBucket_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.B24Tape, reader.GetDouble( "B24Tape_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.B10Bucket, reader.GetDouble( "B10Bucket_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.B10Tape, reader.GetDouble( "B10Tape_Throughput", 0.0 ) );
+                        resultItem.ThroughputMetrics.Add( TargetEmulation.B24Bucket, reader.GetDouble( "B24Bucket_Throughput", 0.0 ) );
 
                         model.PerformanceMetrics.Add( resultItem );
                     }

@@ -23,6 +23,7 @@ namespace VallaNo.Tests.StoreOnce
             Assert.Equal(3, model.BackupDataTypes.Single(t => t.DataType == BackupDataTypes.Mixed).StockRetentionSchemes.Count);
             Assert.Contains(model.BackupModels, m => m.Application == BackupApplications.Veeam && m.Emulation == TargetEmulation.NAS_NFS);
             Assert.Equal(100, model.PowerMetrics["SOB220"].NormalPower[PowerStandards.V240].Watts);
+            Assert.All(model.PerformanceMetrics, m => Assert.All(System.Enum.GetValues<TargetEmulation>(), e => Assert.True(m.ThroughputMetrics[e] > 0)));
         }
 
         [Fact]
@@ -46,9 +47,11 @@ namespace VallaNo.Tests.StoreOnce
         [Fact]
         public void AutoConfigurationYieldsCheapestSetsMeetingTheMinimums()
         {
-            var result = AutoConfiguration.Query(new AutoConfigurationQuery { MinimumCapacity = 60e12, MinimumTransferRate = 1000 });
+            // The hyper-converged wizard's default target.
+            var result = AutoConfiguration.Query(new AutoConfigurationQuery { MinimumCapacity = 60e12, MinimumTransferRate = 1000, TargetEmulation = TargetEmulation.B24ELRBucket });
 
             Assert.True(result.Succeeded);
+            Assert.NotEmpty(result.Items);
             Assert.All(result.Items, c => Assert.True(c.Capacity >= 60e12 && c.Performance >= 1000));
             Assert.Equal(result.Items.Select(c => c.Price).OrderBy(p => p), result.Items.Select(c => c.Price));
 
