@@ -566,8 +566,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             get
             {
                 var capacity = new MemorySize(Scenario.ProjectedCapacity);
-                // The "10" format argument is passed only when the sizing base is binary.
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return capacity.ToString(toBase2, 0);
             }
         }
@@ -579,7 +578,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 // The required transfer rate is interpreted as megabytes, and the result is shown
                 // with "/s", for example "250.00 MB/s".
                 var rate = new MemorySize(Scenario.RequiredTransferRate, MemoryUnits.MegaByte);
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return $"{rate.ToString(toBase2, 2)}/s";
 
             }
@@ -589,7 +588,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         {
             get
             {
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return String.Format(
                           UIStrings.ProjectedMetricsFormat
                         , new MemorySize(Scenario.ProjectedCapacity).ToString(toBase2, 2)
