@@ -387,7 +387,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                         MemorySize cumulativeJobSize = new MemorySize(Scenario.Jobs.Sum(x => x.Size));
                         MemorySize cumulativeCompressedJobSize = new MemorySize(Scenario.Jobs.Sum(x => x.FullCompressedSize));
 
-                        summary = string.Format(UIStrings.JobSummary, Scenario.Jobs.Count, cumulativeJobSize.ToString(DIGITS, null, toBase2), cumulativeCompressedJobSize.ToString(DIGITS, null, toBase2));
+                        summary = string.Format(UIStrings.JobSummary, Scenario.Jobs.Count, cumulativeJobSize.ToString(DIGITS, null, !toBase2), cumulativeCompressedJobSize.ToString(DIGITS, null, !toBase2));
                     }
                     else
                     {
@@ -399,7 +399,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                     if (Scenario.SizeForYears > 0 && Scenario.AnnualGrowth > 0)
                     {
                         MemorySize projectedCapacity = new MemorySize(Scenario.ProjectedCapacity);
-                        summary += string.Format(UIStrings.ScenarioGrowthFormat, projectedCapacity.ToString(DIGITS, null, toBase2));
+                        summary += string.Format(UIStrings.ScenarioGrowthFormat, projectedCapacity.ToString(DIGITS, null, !toBase2));
                     }
                 }
                 return summary;
@@ -566,8 +566,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             get
             {
                 var capacity = new MemorySize(Scenario.ProjectedCapacity);
-                // The "10" format argument is passed only when the sizing base is binary.
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return capacity.ToString(toBase2, 0);
             }
         }
@@ -579,7 +578,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 // The required transfer rate is interpreted as megabytes, and the result is shown
                 // with "/s", for example "250.00 MB/s".
                 var rate = new MemorySize(Scenario.RequiredTransferRate, MemoryUnits.MegaByte);
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return $"{rate.ToString(toBase2, 2)}/s";
 
             }
@@ -589,7 +588,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         {
             get
             {
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? "10" : string.Empty;
+                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return String.Format(
                           UIStrings.ProjectedMetricsFormat
                         , new MemorySize(Scenario.ProjectedCapacity).ToString(toBase2, 2)

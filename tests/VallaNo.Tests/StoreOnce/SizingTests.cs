@@ -23,6 +23,7 @@ namespace VallaNo.Tests.StoreOnce
             Assert.Equal(3, model.BackupDataTypes.Single(t => t.DataType == BackupDataTypes.Mixed).StockRetentionSchemes.Count);
             Assert.Contains(model.BackupModels, m => m.Application == BackupApplications.Veeam && m.Emulation == TargetEmulation.NAS_NFS);
             Assert.Equal(100, model.PowerMetrics["SOB220"].NormalPower[PowerStandards.V240].Watts);
+            Assert.All(model.PerformanceMetrics, m => Assert.All(System.Enum.GetValues<TargetEmulation>(), e => Assert.True(m.ThroughputMetrics[e] > 0)));
         }
 
         [Fact]
@@ -46,9 +47,11 @@ namespace VallaNo.Tests.StoreOnce
         [Fact]
         public void AutoConfigurationYieldsCheapestSetsMeetingTheMinimums()
         {
-            var result = AutoConfiguration.Query(new AutoConfigurationQuery { MinimumCapacity = 60e12, MinimumTransferRate = 1000 });
+            // The hyper-converged wizard's default target.
+            var result = AutoConfiguration.Query(new AutoConfigurationQuery { MinimumCapacity = 60e12, MinimumTransferRate = 1000, TargetEmulation = TargetEmulation.B24ELRBucket });
 
             Assert.True(result.Succeeded);
+            Assert.NotEmpty(result.Items);
             Assert.All(result.Items, c => Assert.True(c.Capacity >= 60e12 && c.Performance >= 1000));
             Assert.Equal(result.Items.Select(c => c.Price).OrderBy(p => p), result.Items.Select(c => c.Price));
 
@@ -94,17 +97,22 @@ namespace VallaNo.Tests.StoreOnce
         [Fact]
         public void RoutedJobsAreBackedUpByTheSourceAndReplicatedToTheTarget()
         {
+            // Routing ends are "unit id.point id"; SO1 must not take SO12's ends as its own.
             var scenario = new Scenario();
-            var source = new ProductModel { UnitId = "SO-A" };
-            var target = new ProductModel { UnitId = "SO-B" };
-            scenario.Products.Add(source);
-            scenario.Products.Add(target);
-            var job = new BackupJob { Name = "Files", UnitId = "SO-A" };
-            scenario.Jobs.Add(job);
-            scenario.Routings.Add(new ReplicationRouting { JobId = "SO-A" + job.Id, TargetHost = "SO-B" });
+            var so1 = new ProductModel { UnitId = "SO1" };
+            var so12 = new ProductModel { UnitId = "SO12" };
+            var a = new BackupJob { Name = "A", UnitId = "SO1" };
+            var b = new BackupJob { Name = "B", UnitId = "SO12" };
+            scenario.Jobs.Add(a);
+            scenario.Jobs.Add(b);
+            scenario.Routings.Add(new ReplicationRouting { JobId = "SO12." + b.Id, TargetHost = "SO1.In" });
+            scenario.Routings.Add(new ReplicationRouting { JobId = "SO1." + a.Id, TargetHost = "SO12.In" });
 
-            Assert.Equal(BackupJobInstancing.BackedUpBy, scenario.GetJobsForSystem(source).Single().Instancing);
-            Assert.Equal(BackupJobInstancing.ReplicatedTo, scenario.GetJobsForSystem(target).Single().Instancing);
+            Assert.Equal(new[] { (a.Id, BackupJobInstancing.BackedUpBy), (b.Id, BackupJobInstancing.ReplicatedTo) },
+                scenario.GetJobsForSystem(so1).Select(j => (j.Id, j.Instancing)));
+            Assert.Equal(new[] { (b.Id, BackupJobInstancing.BackedUpBy), (a.Id, BackupJobInstancing.ReplicatedTo) },
+                scenario.GetJobsForSystem(so12).Select(j => (j.Id, j.Instancing)));
+            Assert.Equal(b.Id, scenario.GetReplicatedJobsForSystem(so1).Single().Id);
         }
     }
 }
