@@ -3,14 +3,15 @@ using Prism.Ioc;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using VallaNo.Configuration;
 using VallaNo.Infrastructure;
 using VallaNo.Services;
 
 namespace VallaNo.Shell
 {
     /// <summary>
-    /// The program start: registrations, module catalogue, theme, shell window, then the home page
-    /// and the project file given on the command line.
+    /// The program start: registrations, module catalogue, theme, shell window, then the home page,
+    /// the project file given on the command line and a silent update check.
     /// </summary>
     public partial class App : PrismApplication
     {
@@ -44,6 +45,8 @@ namespace VallaNo.Shell
             base.OnInitialized();
             Commands.NavigateCommand.Execute(NavParameterNames.HomePage);
             if (_args.Length > 0) Container.Resolve<ShellViewModel>().OpenProject(_args[0]);
+            Updater.CheckForUpdates(ShellSettings.Current.UpdateServiceUri, Container.Resolve<ILocalizerService>(ServiceNames.LocalizerService),
+                Container.Resolve<IAnalytics>(ServiceNames.TrackerService));
         }
     }
 }

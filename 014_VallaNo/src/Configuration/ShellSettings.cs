@@ -9,7 +9,7 @@ namespace VallaNo.Configuration {
         public ShellSettings() {
             EnableTheming = true;
             ThemeProviderTypeName = null;
-            UpdateServiceUri = "https://update-service.example/updates/ns_update.json";
+            UpdateServiceUri = "http://127.0.0.1:8090/updates/ns_update.json";
         }
 
         /// <summary>
