@@ -72,14 +72,13 @@ namespace VallaNo.Modules.Merlin.ViewModels
             BOM = bomViewModel;
             PerformanceViewModel = performanceViewModel;
 
-            // Commands exist before anything can query their CanExecute. The Title hook is
-            // installed before Title is set below, so the initial title is published through
-            // TitleUpdateEvent.
+            // Commands exist before anything can query their CanExecute. Title is set before the
+            // hook is installed: the module builds this page at start, and the shell hears its
+            // title only when the page is shown (OnNavigatedTo).
+            Title = "Primera Sizer";
             InitializeCommands();
             SubscribeEvents();
             LoadSettings();
-
-            Title = "Primera Sizer";
         }
 
         /// <summary>
@@ -1958,6 +1957,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             }
             if (FilteredConfigurations.IsEmpty)
                 OpenBackstageMenu(false);
+            EventAggregator.GetEvent<ViewActivateEvent>().Publish(Title);
             SaveCommand.RaiseCanExecuteChanged();
         }
 

@@ -91,6 +91,18 @@ namespace VallaNo.Tests.Merlin
             Assert.Equal("PRIMERA", other.Project.Configurations.Single().Specifications.Brand);
         }
 
+        // The module builds the page at start, behind the Home page: the shell's title events
+        // carry the page's title only once the page is shown (OnNavigatedTo needs WPF here).
+        [Fact]
+        public void BuildingThePageLeavesTheShellTitleAlone()
+        {
+            var titles = new System.Collections.Generic.List<string>();
+            events.GetEvent<TitleUpdateEvent>().Subscribe(titles.Add);
+            events.GetEvent<ViewActivateEvent>().Subscribe(titles.Add);
+            Assert.Equal("Primera Sizer", NewViewModel().Title);
+            Assert.Empty(titles);
+        }
+
         [Fact]
         public void UndoAndRedoReachTheArrayThroughTheGlobalCommands()
         {
