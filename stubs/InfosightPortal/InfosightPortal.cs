@@ -1,7 +1,7 @@
 // Stand-in for the telemetry portal that the StoreServ module imports installed arrays from.
 // It listens on 127.0.0.1 only and answers the calls the module's client makes: sign in and out
 // (a session cookie), the signed-in user, the list of systems (filters "f", paging by start and
-// count) and each system's node pairs and disks.
+// count) and each system's node pairs and disks. Program.cs starts it as its own process.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -18,29 +18,34 @@ namespace InfosightPortal
     {
         const string Cookie = "session";
         readonly HttpListener _listener = new HttpListener();
-        readonly string _userName, _password;
+        readonly Dictionary<string, string> _users = new Dictionary<string, string>();
         readonly List<JObject> _systems = new List<JObject>();
         readonly Dictionary<string, JArray> _lists = new Dictionary<string, JArray>();
-        readonly HashSet<string> _sessions = new HashSet<string>();
+        readonly Dictionary<string, string> _sessions = new Dictionary<string, string>();
 
         /// <summary>
         /// Starts the portal on a free port of this machine for one user.
         /// </summary>
-        public InfosightPortal(string userName, string password)
+        public InfosightPortal(string userName, string password) : this(null) => AddUser(userName, password);
+
+        /// <summary>
+        /// Starts the portal at baseUrl, or on a free port of this machine when it is null.
+        /// </summary>
+        public InfosightPortal(string baseUrl)
         {
-            _userName = userName;
-            _password = password;
             var probe = new TcpListener(IPAddress.Loopback, 0);
             probe.Start();
             var port = ((IPEndPoint)probe.LocalEndpoint).Port;
             probe.Stop();
-            BaseUrl = $"http://127.0.0.1:{port}/";
+            BaseUrl = baseUrl ?? $"http://127.0.0.1:{port}/";
             _listener.Prefixes.Add(BaseUrl);
             _listener.Start();
             new Thread(Serve) { IsBackground = true }.Start();
         }
 
         public string BaseUrl { get; }
+
+        public void AddUser(string userName, string password) => _users[userName] = password;
 
         /// <summary>
         /// Adds a system; its nodePairs.membersUri and disks.membersUri are set to this portal's
@@ -75,26 +80,27 @@ namespace InfosightPortal
         {
             var path = request.Url.AbsolutePath.Trim('/');
             var session = request.Cookies[Cookie]?.Value;
-            var signedIn = session != null && _sessions.Contains(session);
+            string userName = null;
+            var signedIn = session != null && _sessions.TryGetValue(session, out userName);
             if (path == "auth/authenticate" && request.HttpMethod == "POST")
             {
                 var form = new StreamReader(request.InputStream).ReadToEnd().Split('&').Select(p => p.Split('=')).ToDictionary(p => WebUtility.UrlDecode(p[0]), p => WebUtility.UrlDecode(p.Length > 1 ? p[1] : ""));
-                if (!form.TryGetValue("username", out var user) || user != _userName || !form.TryGetValue("password", out var password) || password != _password)
+                if (!form.TryGetValue("username", out var user) || !_users.TryGetValue(user, out var known) || !form.TryGetValue("password", out var password) || password != known)
                 {
                     response.StatusCode = 401;
                     return;
                 }
                 session = Guid.NewGuid().ToString("N");
-                _sessions.Add(session);
+                _sessions.Add(session, user);
                 response.Headers.Add("Set-Cookie", $"{Cookie}={session}; Path=/");
-                Write(response, User());
+                Write(response, User(user));
             }
             else if (path == "auth/authenticate" && request.HttpMethod == "DELETE")
                 _sessions.Remove(session ?? "");
             else if (!signedIn)
                 response.StatusCode = 401;
             else if (path == "auth/authenticate" || path == "auth/user")
-                Write(response, User());
+                Write(response, User(userName));
             else if (path == "api/storeserv/systems")
                 Write(response, Systems(request.QueryString));
             else if (_lists.TryGetValue(path, out var list))
@@ -103,7 +109,7 @@ namespace InfosightPortal
                 response.StatusCode = 404;
         }
 
-        JObject User() => new JObject { ["userName"] = _userName, ["expires"] = DateTime.UtcNow.AddHours(1) };
+        JObject User(string userName) => new JObject { ["userName"] = userName, ["expires"] = DateTime.UtcNow.AddHours(1) };
 
         /// <summary>
         /// Every "f" must match: "field:value" compares the value at the dotted field path; a

@@ -1,7 +1,8 @@
 // Stand-in for the remote sizing service, written for this project: an HttpListener on this
 // machine answering the two calls the module's client makes. POST /login hands out a token;
 // POST /api/InfosightService/1.0 (with that token) works out the workloads' capacity needs, each
-// model's expected CPU load and cache need, and the workload histograms from the request.
+// model's expected CPU load and cache need, and the workload histograms from the request. The
+// models and the address it serves on when started (Program.cs) come from InfosightService.json.
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using System;
@@ -15,14 +16,11 @@ namespace InfosightService
 {
     public sealed class InfosightStandIn : IDisposable
     {
+        internal static readonly JObject Data = JObject.Parse(File.ReadAllText(Path.Combine(Path.GetDirectoryName(typeof(InfosightStandIn).Assembly.Location), "InfosightService.json")));
+
         // Model, series, IOPS at full load, hybrid.
         static readonly (string Model, string Series, double Iops, bool Hybrid)[] Models =
-        {
-            ("HF20", "Adaptive Flash Array (Gen5)", 100000, true),
-            ("HF40", "Adaptive Flash Array (Gen5)", 200000, true),
-            ("AF40", "All Flash Array (Gen5)", 300000, false),
-            ("CS4000", "Adaptive Flash Array", 80000, true),
-        };
+            Data["models"].Select(m => ((string)m["model"], (string)m["series"], (double)m["iops"], (bool)m["hybrid"])).ToArray();
 
         readonly HttpListener _listener = new HttpListener();
         readonly string _token = Guid.NewGuid().ToString("N");
