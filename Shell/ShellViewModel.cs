@@ -28,7 +28,12 @@ namespace VallaNo.Shell
             _dialogs = dialogs;
             _messages = messages;
             RecentFiles = new RecentFilesList(RecentSettings.GetString("RecentFiles"), s => RecentSettings.SetString("RecentFiles", s));
-            Commands.NavigateCommand.RegisterCommand(new DelegateCommand<string>(path => regions.RequestNavigate(RegionNames.ContentRegion, path)));
+            // The home page publishes no title of its own: it shows the program's.
+            Commands.NavigateCommand.RegisterCommand(new DelegateCommand<string>(path =>
+            {
+                regions.RequestNavigate(RegionNames.ContentRegion, path);
+                if (path == NavParameterNames.HomePage) SetTitle(null);
+            }));
             events.GetEvent<BackStageOpenEvent>().Subscribe(open => IsBackstageOpen = open, ThreadOption.UIThread);
             events.GetEvent<BackStageEnabledEvent>().Subscribe(enabled => IsBackstageEnabled = enabled, ThreadOption.UIThread);
             events.GetEvent<TitleUpdateEvent>().Subscribe(SetTitle, ThreadOption.UIThread);
