@@ -2,6 +2,7 @@ using System.IO;
 using System.Linq;
 using VallaNo.StoreServ;
 using VallaNo.StoreServ.Data;
+using VallaNo.StoreServ.IO;
 using VallaNo.StoreServ.Model;
 using Xunit;
 
@@ -121,6 +122,36 @@ namespace VallaNo.Tests.StoreServ
 
             clone.DiskGroups.Clear();
             Assert.Single(array.DiskGroups);
+        }
+    }
+
+    [Collection("StoreServ")]
+    public class CatalogueFallbackTests
+    {
+        // A folder in the way of StoreServ.bin: none to read and none can be written, so the
+        // repository reads the catalogue the assembly ships, which is the workbook and matrix read.
+        [Fact]
+        public void ShippedCatalogueIsReadWhenTheWorkingFolderHasNone()
+        {
+            var (data, current) = (QuickSpecs.Data, DataModel.Current);
+            if (File.Exists("StoreServ.bin")) File.Move("StoreServ.bin", "StoreServ.kept");
+            Directory.CreateDirectory("StoreServ.bin");
+            try
+            {
+                var shipped = DataRepository.Instance.Initialize();
+                Assert.True(shipped.Succeeded, shipped.ErrorMessage);
+                var read = ResourceModelReader.Read().Value;
+                Assert.Equal(read.StorageArrays.Select(x => x.PartNumber), shipped.Value.StorageArrays.Select(x => x.PartNumber));
+                Assert.Equal(read.Drives.Select(x => x.PartNumber), shipped.Value.Drives.Select(x => x.PartNumber));
+                Assert.Equal(read.Enclosures.Select(x => x.PartNumber), shipped.Value.Enclosures.Select(x => x.PartNumber));
+                Assert.Equal(DriveMatrixModelReader.Read().Select(x => x.Model), shipped.Value.DriveSupportMatrix.Select(x => x.Model));
+            }
+            finally
+            {
+                Directory.Delete("StoreServ.bin");
+                if (File.Exists("StoreServ.kept")) File.Move("StoreServ.kept", "StoreServ.bin");
+                (QuickSpecs.Data, DataModel.Current) = (data, current);
+            }
         }
     }
 }
