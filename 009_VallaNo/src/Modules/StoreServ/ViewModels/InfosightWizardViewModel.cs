@@ -285,7 +285,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                         // If we don't have an exact part number, then match based on Capacity and Type.
                         driveMatchFromDRARORO = QuickSpecs.Data.Drives
                             .Where(x => (x.CapacityGiB / 1024d).ToString("N1") == diskModel.SizeTiB.ToString("N1"))
-                            .Where(x => x.MediaType == diskModel.Type.ToLower())
+                            .Where(x => x.MediaType.ToLower() == diskModel.Type.ToLower())
                             .FirstOrDefault();
                     }
 
@@ -365,14 +365,15 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         }
         /// <summary>
         /// Runs on every change to FilterText and is not debounced. When the filter narrows the
-        /// list to a single system, the wizard moves straight to the next step.
+        /// list to a single system, that system is selected and the wizard moves straight to the next step.
         /// </summary>
         private async void OnFilterTextChangedAsync()
         {
             await GetSystemsAsync();
             if (Members?.Count == 1)
             {
-                StepIndex = 1;
+                CurrentItem = Members[0];
+                NextCommand.Execute();
             }
         }
         private async void OnPageIndexCommandExecute(object param)
