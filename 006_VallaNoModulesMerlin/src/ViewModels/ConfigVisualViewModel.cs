@@ -179,7 +179,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
                 if (sffCount > 0)
                 {
-                    var sffEnclosure = (from x in QuickSpecs.StoreServ.GetSupportedEnclosures(StoreServ.Model, string.Empty)
+                    var sffEnclosure = (from x in QuickSpecs.StoreServ.GetSupportedEnclosures(StoreServ.Model, StoreServ.Integration.ToString())
                                         where x.DriveFormFactor == "SFF"
                                         select x).FirstOrDefault();
 
@@ -220,7 +220,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
                 int lffCount = StoreServ.EnclosuresLFF;
                 if (lffCount > 0)
                 {
-                    var lffEnclosure = (from x in QuickSpecs.StoreServ.GetSupportedEnclosures(StoreServ.Model, string.Empty)
+                    var lffEnclosure = (from x in QuickSpecs.StoreServ.GetSupportedEnclosures(StoreServ.Model, StoreServ.Integration.ToString())
                                         where x.DriveFormFactor == "LFF"
                                         select x).FirstOrDefault();
 

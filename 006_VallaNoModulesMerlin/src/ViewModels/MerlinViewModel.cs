@@ -965,6 +965,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             OnBackStageStateChanged();
 
             AvailableNodeList = GetAvailableNodes(_SelectedArray);
+            Alert = SelectedArray?.Alerts.FirstOrDefault() ?? new AlertItem();
 
             ConfigDiagramViewModel.Update(SelectedArray);
 

@@ -1,9 +1,11 @@
+using System;
 using System.IO;
 using System.Linq;
 using System.Reflection;
 using System.Runtime.CompilerServices;
 using GuiLabs.Undo;
 using Prism.Events;
+using Prism.Services.Dialogs;
 using Prism.Unity;
 using VallaNo.Infrastructure;
 using VallaNo.Infrastructure.Loggers;
@@ -106,6 +108,31 @@ namespace VallaNo.Tests.Merlin
                 Assert.Equal("Renamed", array.Name);
             }
             finally { vm.IsActive = false; }
+        }
+
+        // The capacity wizard's 40 TB of 1.92 TB drives is 28 drives, more than the controller
+        // enclosure's 24 bays: the array takes a shelf, which the rack finds under the array's
+        // integration. Selecting it shows its alert; the rack is then drawn with WPF types
+        // (brushes, enclosure controls), which do not load here. WPF registers the pack scheme.
+        [Fact]
+        public void ArrayNeedingAShelfFindsItAndShowsItsAlert()
+        {
+            var vm = NewViewModel();
+            var array = NewArray(vm);
+            var wizard = new VallaNo.Modules.StoreServ.ViewModels.CapacityWizardViewModel();
+            wizard.OnDialogOpened(new DialogParameters { { "Title", "Add" }, { "IsNew", true }, { "MagOverride", false }, { "DefaultCapacityUnit", "TB" }, { "SelectedArray", array } });
+            wizard.RequestedSpace = 40;
+            wizard.RefreshIfDirtyCommand.Execute();
+            var solution = wizard.Solutions.Single(x => x.Model == "1.92TB SSD");
+            array.DiskGroups.Clear();
+            array.DiskGroups.Add(new StorageDiskGroup(array, solution.Name, solution.Quantity, solution.Model, solution.RaidLevel, solution.isHA, Availability.HA_CAGE));
+            array.ValidateConfiguration();
+            Assert.Equal((28, 2), (array.DiskGroups.Single().DriveCount, array.EnclosuresSFF));
+            Assert.Equal("ENC-SFF6", QuickSpecs.StoreServ.GetSupportedEnclosures(array.Model, array.Integration.ToString()).Single(x => x.DriveFormFactor == "SFF").PartNumber);
+
+            if (!UriParser.IsKnownScheme("pack")) UriParser.Register(new GenericUriParser(GenericUriParserOptions.GenericAuthority), "pack", -1);
+            Assert.IsType<FileNotFoundException>(Record.Exception(() => vm.SelectedArray = array));
+            Assert.Same(array.Alerts.Single(), vm.Alert);
         }
     }
 }
