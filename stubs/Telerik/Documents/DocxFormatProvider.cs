@@ -1,6 +1,6 @@
 // Stand-in for the Telerik DOCX format provider, written for this project: writes and reads the flow
 // document model through DocumentFormat.OpenXml (paragraphs, runs, fields, tables, images, headers,
-// footers and document variables).
+// footers, document variables, the styles part and the page size and margins).
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,6 +27,10 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                 var main = package.AddMainDocumentPart();
                 var body = new W.Body();
                 main.Document = new W.Document(body);
+                if (document.StylesPart != null)
+                {
+                    using (var styles = new MemoryStream(document.StylesPart)) main.AddNewPart<StyleDefinitionsPart>().FeedData(styles);
+                }
                 var sectionProperties = new W.SectionProperties();
                 foreach (var section in document.Sections)
                 {
@@ -43,6 +47,12 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                         part.Footer = new W.Footer(WriteBlocks(part, section.Footers.Default));
                         sectionProperties.Append(new W.FooterReference { Type = W.HeaderFooterValues.Default, Id = main.GetIdOfPart(part) });
                     }
+                }
+                var first = document.Sections.FirstOrDefault();
+                if (first != null)
+                {
+                    sectionProperties.Append(new W.PageSize { Width = (uint)Math.Round(first.PageWidth * Twips), Height = (uint)Math.Round(first.PageHeight * Twips) });
+                    if (first.PageMargins != null) sectionProperties.Append(first.PageMargins.CloneNode(true));
                 }
                 body.Append(sectionProperties);
                 if (document.DocumentVariables.Any())
@@ -62,6 +72,23 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Docx
                 var main = package.MainDocumentPart;
                 var section = document.Sections.AddSection();
                 ReadBlocks(main.Document.Body, section);
+                var sectionProperties = main.Document.Body.GetFirstChild<W.SectionProperties>();
+                var pageSize = sectionProperties?.GetFirstChild<W.PageSize>();
+                if (pageSize?.Width != null && pageSize.Height != null)
+                {
+                    section.PageWidth = pageSize.Width.Value / Twips;
+                    section.PageHeight = pageSize.Height.Value / Twips;
+                }
+                section.PageMargins = sectionProperties?.GetFirstChild<W.PageMargin>()?.CloneNode(true) as W.PageMargin;
+                if (main.StyleDefinitionsPart != null)
+                {
+                    using (var styles = main.StyleDefinitionsPart.GetStream())
+                    using (var copy = new MemoryStream())
+                    {
+                        styles.CopyTo(copy);
+                        document.StylesPart = copy.ToArray();
+                    }
+                }
                 var header = main.HeaderParts.FirstOrDefault();
                 if (header?.Header != null) ReadBlocks(header.Header, section.Headers.Add());
                 var footer = main.FooterParts.FirstOrDefault();

@@ -72,6 +72,9 @@ namespace Telerik.Windows.Documents.Flow.Model
 
         public StyleRepository StyleRepository { get; } = new StyleRepository();
 
+        /// <summary>The template's styles part as read; the DOCX export writes it back.</summary>
+        internal byte[] StylesPart { get; set; }
+
         internal override IEnumerable<DocumentElementBase> Children
             => Sections.SelectMany(s => s.Headers.Concat<DocumentElementBase>(new[] { s }).Concat(s.Footers));
 
@@ -157,6 +160,13 @@ namespace Telerik.Windows.Documents.Flow.Model
         public HeaderFooterCollection<Header> Headers { get; }
 
         public HeaderFooterCollection<Footer> Footers { get; }
+
+        /// <summary>Page size in device-independent pixels (twips / 15), A4 unless a template gives one.</summary>
+        internal double PageWidth { get; set; } = 11906 / 15.0;
+        internal double PageHeight { get; set; } = 16838 / 15.0;
+
+        /// <summary>The template's page margins (w:pgMar) as read; the DOCX export writes them back.</summary>
+        internal DocumentFormat.OpenXml.Wordprocessing.PageMargin PageMargins { get; set; }
     }
 
     public class HeaderFooterCollection<T> : IEnumerable<T> where T : BlockContainerBase

@@ -1,6 +1,6 @@
 // Stand-in for the Telerik flow-document PDF format provider, written for this project: lays the
-// document out on A4 pages (paragraphs wrapped by word, tables as ruled grids, images, the first
-// section's header and footer on every page) and writes it through PDFsharp.
+// document out on pages of each section's size (paragraphs wrapped by word, tables as ruled grids,
+// images, the first section's header and footer on every page) and writes it through PDFsharp.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,7 +50,8 @@ namespace Telerik.Windows.Documents.Flow.FormatProviders.Pdf
         {
             gfx?.Dispose();
             page = pdf.AddPage();
-            page.Size = PdfSharp.PageSize.A4;
+            page.Width = XUnit.FromPoint(section.PageWidth * Points);
+            page.Height = XUnit.FromPoint(section.PageHeight * Points);
             gfx = XGraphics.FromPdfPage(page);
             double width = page.Width.Point - 2 * Margin;
             if (section.Footers.Default != null)

@@ -19,7 +19,8 @@ namespace VallaNo.Tests.Nimble
             var read = ResourceModelReader.Read();
             Assert.True(read.Succeeded, read.ErrorMessage);
             Assert.Equal(read.Value.Chassis.Select(x => x.SKU), Repo.Components.Chassis.Select(x => x.SKU));
-            Assert.Equal((read.Value.Cache.Count, read.Value.DRARORO_SKUs.Count), (Repo.Components.Cache.Count, Repo.Components.DRARORO_SKUs.Count));
+            Assert.Equal((read.Value.Cache.Count, read.Value.DRARORO_SKUs.Count, read.Value.PowerCords.Count, read.Value.SASCables.Count),
+                (Repo.Components.Cache.Count, Repo.Components.DRARORO_SKUs.Count, Repo.Components.PowerCords.Count, Repo.Components.SASCables.Count));
             Assert.Equal(read.Value.CacheRules.Count, Repo.Components.CacheRules.Count);
         }
 
@@ -89,6 +90,8 @@ namespace VallaNo.Tests.Nimble
             Assert.Equal("Q8H81A", Repo.GetPowerCord("C13", "NEMA5-15P", "Gen5").SKU);
             Assert.Equal(new[] { 1, 3 }, Repo.GetSASCables("Gen5", "Adaptive Flash Array").Select(x => x.Length));
             Assert.Equal("Q8H92A", Repo.GetDefaultSASCable("Gen5", "All Flash Array").SKU);
+            Assert.Equal("Q8H80A", Repo.GetPowerCord("C13", "C14", "Legacy").SKU);
+            Assert.Equal(new[] { 1, 3 }, Repo.GetSASCables("Legacy", "Adaptive Flash Array").Select(x => x.Length));
         }
 
         [Fact]

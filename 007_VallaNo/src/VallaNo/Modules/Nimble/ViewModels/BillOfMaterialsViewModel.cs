@@ -208,8 +208,10 @@ namespace VallaNo.Modules.Nimble.ViewModels
         /// </summary>
         private async Task<BOM> GenerateBOMAsync(StorageArray system)
         {
+            // The shelves are taken on this thread: the factory may still be adding to the list.
+            var enclosures = system?.Enclosures.ToList();
             return await Task.Run(() => {
-                return GenerateBOM(system);
+                return GenerateBOM(system, enclosures);
             });
         }
 
@@ -217,7 +219,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
         /// Returns null when the array or its controller is missing; TotalPrice is then left
         /// unchanged.
         /// </summary>
-        private BOM GenerateBOM(StorageArray system)
+        private BOM GenerateBOM(StorageArray system, List<Enclosure> enclosures)
         {
             var timer = Stopwatch.StartNew();
             BOM bom = null;
@@ -227,7 +229,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 bom = new BOM() { Header = system.Model, SubHeader = system.Description };
 
                 // Shelf
-                foreach (var enclosure in system.Enclosures)
+                foreach (var enclosure in enclosures)
                 {
                     // Shelves match on NimbleSKU, while network cards and drives match on
                     // PartNumber.
@@ -291,7 +293,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                                 Description = UseShortDescription ? cable.ShortDescription : cable.LongDescription,
                                 Quantity = 2,
                                 GroupName = system.Name,
-                                Price = GetPrice(cable.SKU)
+                                Price = GetPrice(cable.SKU) * 2
                             });
                         }
                     }
@@ -349,7 +351,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
                 string genType = system.IsGen5 ? "Gen5" : "Legacy";
                 // PowerCord
-                foreach (var req in system.Enclosures.GroupBy(x => x.Specifications.PowerConnector).Select(x => new { Connector = x.Key, Quantity = x.Count() * 2 }))
+                foreach (var req in enclosures.GroupBy(x => x.Specifications.PowerConnector).Select(x => new { Connector = x.Key, Quantity = x.Count() * 2 }))
                 {
                     var item = _repository.GetPowerCord(req.Connector, NimbleViewModel.CountryPowerCord, genType);
                     if (item != null)
@@ -360,7 +362,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                             Description = UseShortDescription ? item.ShortDescription : item.LongDescription,
                             Quantity = req.Quantity,
                             GroupName = system.Name,
-                            Price = GetPrice(item.SKU)
+                            Price = GetPrice(item.SKU) * req.Quantity
                         });
                     }
                 }

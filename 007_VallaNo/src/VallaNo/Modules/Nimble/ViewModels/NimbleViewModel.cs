@@ -642,7 +642,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             {
                 if (ButtonResult.OK == r?.Result)
                 {
-                    var system_sku = "HF40-2QT-21T-J";
+                    var system_sku = r.Parameters.GetValue<string>("SKU");
 
                     if (string.IsNullOrEmpty(system_sku))
                     {
