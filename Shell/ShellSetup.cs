@@ -23,10 +23,12 @@ namespace VallaNo.Shell
                 .RegisterSingleton<ILoggerFacade, Logger>()
                 .RegisterSingleton<Dialogs.IDialogService, Dialogs.DialogService>()
                 .RegisterSingleton<IMessageBoxService, MessageBoxService>()
-                // One history, so a page's sub-view models record into the history its Undo reads.
-                .RegisterSingleton<ActionManager>()
                 .RegisterInstance(tracker, ServiceNames.TrackerService)
                 .RegisterInstance<ILocalizerService>(new LocalizerService(settings.GetString("Language")), ServiceNames.LocalizerService);
+            // One history per module page, under its module's name: the page's view models ask for it by that
+            // name, so they record into the history its Undo reads, and another page's Undo leaves it alone.
+            foreach (var page in new[] { nameof(Modules.StoreServModule), nameof(Modules.StoreOnce.StoreOnceModule), nameof(Modules.NimbleModule), nameof(Modules.MerlinModule) })
+                registry.RegisterSingleton<ActionManager, ActionManager>(page);
         }
 
         /// <summary>Each module in the build: one line each (its project referenced by Shell.csproj).</summary>

@@ -36,7 +36,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         DelegateCommand _RemoveScheduleCommand = null;
         DataRetentionModelFlags _AllowedModels = DataRetentionModelFlags.CloudDirect | DataRetentionModelFlags.VTLOnly | DataRetentionModelFlags.VFC;
 
-        public BackupSchemeEditorViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, IDialogService dialogService, IMessageBoxService messageBoxService, ActionManager actionManager, DataRepository repository, IGlobalSettingService settingsService)
+        public BackupSchemeEditorViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, IDialogService dialogService, IMessageBoxService messageBoxService, [Unity.Dependency(nameof(StoreOnceModule))] ActionManager actionManager, DataRepository repository, IGlobalSettingService settingsService)
             : base(unityContainer, regionManager, eventAggregator, loggerFacade, dialogService, messageBoxService, actionManager, settingsService)
         {
             // Opened through the "EditBackupScheme" broadcast; the editor ends by sending

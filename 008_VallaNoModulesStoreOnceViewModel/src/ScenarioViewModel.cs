@@ -151,7 +151,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         /// Shared open, save, undo and redo are registered once here. Their IsActive flag later
         /// limits them to this view while it is active.
         /// </summary>
-        public ScenarioViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, IDialogService dialogService, IMessageBoxService messageBoxService, ActionManager actionManager, DataRepository repository, IGlobalSettingService settingsService)
+        public ScenarioViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, IDialogService dialogService, IMessageBoxService messageBoxService, [Unity.Dependency(nameof(StoreOnceModule))] ActionManager actionManager, DataRepository repository, IGlobalSettingService settingsService)
             : base(unityContainer, regionManager, eventAggregator, loggerFacade, dialogService, messageBoxService, actionManager, settingsService)
         {
             this.Title = UIStrings.StoreOnce_Sizer;

@@ -57,7 +57,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
         public MerlinViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator,
              ILoggerFacade loggerFacade, VallaNo.Dialogs.IDialogService dialogService, IMessageBoxService messageBoxService,
-             ProjectManager projMgr, BillOfMaterialsViewModel bomViewModel, PerformanceGaugesViewModel performanceViewModel, ActionManager actionManager, IGlobalSettingService settings, Prism.Services.Dialogs.IDialogService prismDialogService)
+             ProjectManager projMgr, BillOfMaterialsViewModel bomViewModel, PerformanceGaugesViewModel performanceViewModel, [Unity.Dependency(nameof(MerlinModule))] ActionManager actionManager, IGlobalSettingService settings, Prism.Services.Dialogs.IDialogService prismDialogService)
              : base(unityContainer, regionManager, eventAggregator, loggerFacade, dialogService, messageBoxService, prismDialogService)
         {
             _actionManager = actionManager;

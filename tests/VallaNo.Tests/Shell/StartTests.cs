@@ -1,5 +1,8 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
 using GuiLabs.Undo;
 using Prism.Ioc;
@@ -7,6 +10,10 @@ using Prism.Logging;
 using Prism.Modularity;
 using Prism.Regions;
 using Prism.Unity;
+using VallaNo.Modules.Merlin.ViewModels;
+using VallaNo.Modules.Nimble.ViewModels;
+using VallaNo.Modules.StoreOnce.ViewModels;
+using VallaNo.Modules.StoreServ.ViewModels;
 using VallaNo.Infrastructure;
 using VallaNo.Infrastructure.Loggers;
 using VallaNo.Services;
@@ -25,23 +32,46 @@ namespace VallaNo.Tests.Shell
             Assert.Equal(new[] { "HomeModule", "StoreServModule", "StoreOnceModule", "NimbleModule", "MerlinModule" }, catalog.Modules.Select(m => m.ModuleName));
         }
 
-        [Fact]
-        public void RegistrationsResolveWhatTheViewModelsAskFor()
+        static UnityContainerExtension NewContainer(IAnalytics tracker)
         {
             var container = new UnityContainerExtension();
             // What PrismApplication registers before the app's types.
             container.RegisterInstance(typeof(IContainerExtension), container)
                 .RegisterSingleton(typeof(IRegionBehaviorFactory), typeof(RegionBehaviorFactory))
                 .RegisterSingleton(typeof(IRegionManager), typeof(RegionManager));
-            var tracker = (IAnalytics)RuntimeHelpers.GetUninitializedObject(typeof(Analytics));
             ShellSetup.Register(container, tracker);
+            return container;
+        }
+
+        [Fact]
+        public void RegistrationsResolveWhatTheViewModelsAskFor()
+        {
+            var tracker = (IAnalytics)RuntimeHelpers.GetUninitializedObject(typeof(Analytics));
+            var container = NewContainer(tracker);
             Assert.IsType<Logger>(container.Resolve(typeof(ILoggerFacade)));
             Assert.IsType<GlobalSettingService>(container.Resolve(typeof(IGlobalSettingService)));
             Assert.IsType<MessageBoxService>(container.Resolve(typeof(IMessageBoxService)));
             Assert.IsType<Dialogs.DialogService>(container.Resolve(typeof(Dialogs.IDialogService)));
             Assert.Same(tracker, container.Resolve(typeof(IAnalytics), ServiceNames.TrackerService));
             Assert.IsType<LocalizerService>(container.Resolve(typeof(ILocalizerService), ServiceNames.LocalizerService));
-            Assert.Same(container.Resolve(typeof(ActionManager)), container.Resolve(typeof(ActionManager)));
+        }
+
+        [Fact]
+        public void EachPageKeepsItsOwnUndoHistory()
+        {
+            var container = NewContainer(null);
+            // The history the container hands a view model's constructor, as Unity resolves its parameter.
+            ActionManager HistoryOf(Type viewModel) => (ActionManager)container.Resolve(typeof(ActionManager), viewModel.GetConstructors()
+                .SelectMany(c => c.GetParameters()).Single(p => p.ParameterType == typeof(ActionManager)).GetCustomAttribute<Unity.DependencyAttribute>()?.Name);
+            var storeServ = HistoryOf(typeof(StoreServViewModel));
+            var others = new[] { HistoryOf(typeof(MerlinViewModel)), HistoryOf(typeof(NimbleViewModel)), HistoryOf(typeof(ScenarioViewModel)) };
+            Assert.Same(others[2], HistoryOf(typeof(BackupSchemeEditorViewModel)));
+            var arrays = new List<string>();
+            storeServ.AddItem(arrays, "3PAR");
+            foreach (var page in others) page.Undo();
+            Assert.Single(arrays);
+            storeServ.Undo();
+            Assert.Empty(arrays);
         }
 
         [Fact]

@@ -43,7 +43,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             ProjectManager projMgr,
             BillOfMaterialsViewModel bomViewModel,
             PerformanceGaugesViewModel performanceViewModel,
-            ActionManager actionManager,
+            [Unity.Dependency(nameof(StoreServModule))] ActionManager actionManager,
             IGlobalSettingService settings,
             Prism.Services.Dialogs.IDialogService prismDialogService) : base(unityContainer, regionManager, eventAggregator, loggerFacade, dialogService, messageBoxService, prismDialogService)
         {

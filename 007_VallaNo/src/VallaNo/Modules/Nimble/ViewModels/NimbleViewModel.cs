@@ -2275,7 +2275,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             EventAggregator.GetEvent<ConfigurationChangedEvent>().Subscribe(OnCurrentConfigurationChanged);
             EventAggregator.GetEvent<BackStageStateEvent>().Subscribe(o => this.IsBackstageOpen = o);
         }
-        public NimbleViewModel(IContainerExtension containerExtension, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, VallaNo.Dialogs.IDialogService dialogService, IMessageBoxService messageBoxService, ActionManager actionManager, NimbleRepository repository, IGlobalSettingService settings, Prism.Services.Dialogs.IDialogService prismDialogService) 
+        public NimbleViewModel(IContainerExtension containerExtension, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade loggerFacade, VallaNo.Dialogs.IDialogService dialogService, IMessageBoxService messageBoxService, [Unity.Dependency(nameof(NimbleModule))] ActionManager actionManager, NimbleRepository repository, IGlobalSettingService settings, Prism.Services.Dialogs.IDialogService prismDialogService) 
             : base(containerExtension, regionManager, eventAggregator, loggerFacade, dialogService, messageBoxService, prismDialogService)
         {
             _tracker = Container.Resolve<IAnalytics>(ServiceNames.TrackerService);
