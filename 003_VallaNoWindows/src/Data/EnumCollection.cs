@@ -1,13 +1,15 @@
 using System;
 using System.Collections.ObjectModel;
+using System.Linq;
+using System.Reflection;
 using VallaNo.Data;
 using VallaNo.Text;
 
 namespace VallaNo.Windows.Data
 {
 	/// <summary>
-	/// Pick list with one item per enum name, in the order Enum.GetNames returns. Each label is
-	/// spaced by TextUtility.Spacify.
+	/// Pick list with one item per enum value, in the order Enum.GetValues returns. Each label is
+	/// the value's first declared name, spaced by TextUtility.Spacify.
 	/// </summary>
 	public class EnumCollection<T> : ObservableCollection<EnumItem<T>> where T : struct
 	{
@@ -15,15 +17,13 @@ namespace VallaNo.Windows.Data
 		{
 			Clear();
 
-			// Get a reference to all the data in the enum
-			string[] names = Enum.GetNames(typeof(T));
-			Array values = Enum.GetValues(typeof(T));
+			// Get a reference to all the data in the enum: each value once, under the first name
+			// declared for it (the names declared after it for the same value are aliases).
+			FieldInfo[] fields = typeof(T).GetFields(BindingFlags.Public | BindingFlags.Static);
 
-			for (int i = 0; i < names.Length; i++)
+			foreach (T value in Enum.GetValues(typeof(T)).Cast<T>().Distinct())
 			{
-				// Parsing by name means two names sharing a value give two items with equal
-				// Values, and those items compare equal.
-				Add(new EnumItem<T> { Value = (T)Enum.Parse(typeof(T), names[i]), Name = TextUtility.Spacify(names[i]) });
+				Add(new EnumItem<T> { Value = value, Name = TextUtility.Spacify(fields.First(f => value.Equals(f.GetValue(null))).Name) });
 			}
 		}
 	}

@@ -1,4 +1,6 @@
 using System.Linq;
+using VallaNo.StoreOnce.Data;
+using VallaNo.Text;
 using VallaNo.Windows.Controls;
 using VallaNo.Windows.Controls.Diagrams;
 using VallaNo.Windows.Data;
@@ -22,6 +24,16 @@ namespace VallaNo.Tests.Controls
             var doubles = new DoubleRange(0, 1, 0.5, 0);
             doubles.Decimals = 1;
             Assert.Equal(new[] { "0", "0.5", "1" }, doubles.Items.Select(i => i.Name));
+        }
+
+        [Fact]
+        public void EnumCollectionListsEachValueOnceUnderItsFirstName()
+        {
+            var types = new EnumCollection<BackupDataTypes>();
+            Assert.Equal(16, types.Count);
+            Assert.Equal("Oracle", types.Single(i => i.Value == BackupDataTypes.Oracle).Name);
+            var targets = new[] { "VTL", "NAS_CIFS", "NAS_NFS", "CatalystLowBand", "CatalystHighBand", "StoreOnceSystem", "B24ELRBucket", "B24Tape", "B10Bucket", "B10Tape", "B24Bucket" };
+            Assert.Equal(targets.Select(TextUtility.Spacify), new EnumCollection<TargetEmulation>().Select(i => i.Name));
         }
 
         [Fact]
