@@ -1,5 +1,6 @@
 using ClosedXML.Excel;
 using System.Data;
+using System.Linq;
 
 namespace VallaNo.Services.MyPRS
 {
@@ -17,10 +18,13 @@ namespace VallaNo.Services.MyPRS
 
         /// <summary>
         /// Variant used when header rows sit above the table; the range runs from the given address
-        /// to the last used cell of the sheet.
+        /// to the last used cell of the sheet. A sheet that holds a table already (the price template
+        /// the modules save) is read through that table.
         /// </summary>
         public static IXLTable GetTableRange(this IXLWorksheet ws, IXLAddress startAddress)
         {
+            if (ws.Tables.Any())
+                return ws.Tables.First();
             IXLAddress lastCell = ws.LastCellUsed().Address;
             return ws.Range(startAddress, lastCell).RangeUsed().AsTable();
         }

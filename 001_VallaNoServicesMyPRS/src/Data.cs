@@ -116,13 +116,14 @@ namespace VallaNo.Services.MyPRS
                 priceFile = new PriceFile(metadata);
 
                 var table = ws.GetTableRange(firstCell);
-                // Rows with an empty part number are skipped; a non-numeric price makes GetDouble
-                // throw and fails the whole import.
+                // Rows with an empty part number are skipped; an empty price cell is no price, as in
+                // the tab-separated file, and a non-numeric price makes GetDouble throw and fails the
+                // whole import.
                 priceFile.PriceList = table.DataRange.Rows().Where(r => !string.IsNullOrEmpty(r.FirstCell().GetString())).Select(x => new PriceSKU
                 {
                     PartNumber = x.Field(0).GetString(),
                     Description = x.Field(1).GetString(),
-                    Price = x.Field(2).GetDouble()
+                    Price = x.Field(2).IsEmpty() ? (double?)null : x.Field(2).GetDouble()
                 }).ToList();
             }
 

@@ -1,4 +1,5 @@
 using System;
+using System.Data;
 using System.IO;
 using ClosedXML.Excel;
 using VallaNo.Services.MyPRS;
@@ -42,6 +43,29 @@ namespace VallaNo.Tests.Core
             Assert.Equal(2, file.PriceList.Count);
             Assert.Equal(1234.5, file.PriceDict["R0Q81A"].Price);
             Assert.Equal("Shelf", file.PriceDict["R0Q82A"].Description);
+        }
+
+        [Fact]
+        public void FilledInTemplateIsReadWithItsEmptyPricesAsNoPrice()
+        {
+            // The template as the modules save it: an Excel table with an empty price column.
+            string path = Path.Combine(dir, "template.xlsx");
+            var table = new DataTable("SKUs");
+            table.Columns.Add("Part Number", typeof(string));
+            table.Columns.Add("Description", typeof(string));
+            table.Columns.Add("Price", typeof(double)).AllowDBNull = true;
+            table.Rows.Add("R0Q81A", "Array", null);
+            table.Rows.Add("R0Q82A", "Shelf", null);
+            table.ExportTableToExcel(path);
+            using (var wb = new XLWorkbook(path))
+            {
+                wb.Worksheet(1).Cell(2, 3).Value = 250;
+                wb.Save();
+            }
+
+            var file = Import(path);
+            Assert.Equal(250, file.PriceDict["R0Q81A"].Price);
+            Assert.Null(file.PriceDict["R0Q82A"].Price);
         }
 
         [Fact]
