@@ -66,6 +66,7 @@ namespace VallaNo.Tests.Shell
             var storeServ = HistoryOf(typeof(StoreServViewModel));
             var others = new[] { HistoryOf(typeof(MerlinViewModel)), HistoryOf(typeof(NimbleViewModel)), HistoryOf(typeof(ScenarioViewModel)) };
             Assert.Same(others[2], HistoryOf(typeof(BackupSchemeEditorViewModel)));
+            Assert.Equal(4, others.Append(storeServ).Distinct().Count());
             var arrays = new List<string>();
             storeServ.AddItem(arrays, "3PAR");
             foreach (var page in others) page.Undo();
