@@ -1188,9 +1188,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                             ReplicationNodes.Remove(model);
                         }
 
-                        // Links are matched by prefix on the node id. They are copied to a list
+                        // Links are matched on the node id up to its '.' separator. They are copied to a list
                         // before removal, since removing while enumerating the query would throw.
-                        var toDelete = Routings.Where(mapping => mapping.JobId.StartsWith(model.Id) || mapping.TargetHost.StartsWith(model.Id));
+                        var toDelete = Routings.Where(mapping => mapping.JobId.StartsWith(model.Id + ".") || mapping.TargetHost.StartsWith(model.Id + "."));
                         if (toDelete != null)
                         {
                             foreach (var routing in new System.Collections.Generic.List<ReplicationRouting>(toDelete))
