@@ -22,6 +22,9 @@ namespace VallaNo.Tests.Nimble
             Assert.Equal((read.Value.Cache.Count, read.Value.DRARORO_SKUs.Count, read.Value.PowerCords.Count, read.Value.SASCables.Count),
                 (Repo.Components.Cache.Count, Repo.Components.DRARORO_SKUs.Count, Repo.Components.PowerCords.Count, Repo.Components.SASCables.Count));
             Assert.Equal(read.Value.CacheRules.Count, Repo.Components.CacheRules.Count);
+            var dynamicSkus = ResourceModelReader.ReadDynSKU();
+            Assert.True(dynamicSkus.Succeeded, dynamicSkus.ErrorMessage);
+            Assert.Equal(dynamicSkus.Value.ValidDynamicSKUs.OrderBy(x => x), Repo.Components.ValidDynamicSKUs.OrderBy(x => x));
         }
 
         [Fact]

@@ -29,17 +29,18 @@ namespace VallaNo.Tests.NimbleModule
             public System.Threading.Tasks.Task TrackEvent(string category, string action, string label, long value) => System.Threading.Tasks.Task.CompletedTask;
         }
 
-        /// <summary>Opens the SKU dialog's own view model and confirms the SKU the user types.</summary>
+        /// <summary>Opens the SKU dialog's own view model and confirms the SKU picked from its list.</summary>
         class SkuDialog : IDialogService
         {
-            public string Typed;
+            public string[] Listed;
             public void Show(string name, IDialogParameters parameters, Action<IDialogResult> callback) => throw new NotSupportedException();
             public void ShowDialog(string name, IDialogParameters parameters, Action<IDialogResult> callback)
             {
                 var dialog = new InputDynamicSKUViewModel(NimbleRepository.Instance);
                 dialog.RequestClose += callback;
                 dialog.OnDialogOpened(parameters);
-                dialog.SelectedSKU = Typed;
+                Listed = dialog.SKUList.OrderBy(x => x).ToArray();
+                dialog.SelectedSKU = Listed.Single(x => x.StartsWith("CS4000"));
                 dialog.ConfirmCommand.Execute();
             }
         }
@@ -50,12 +51,12 @@ namespace VallaNo.Tests.NimbleModule
         }
 
         [Fact]
-        public void NewArrayIsBuiltFromTheSkuTheUserTypes()
+        public void NewArrayIsBuiltFromTheSkuPickedFromTheValidList()
         {
             var container = new UnityContainerExtension();
             container.RegisterInstance(typeof(IAnalytics), new NoAnalytics(), ServiceNames.TrackerService);
             container.RegisterInstance(typeof(ILocalizerService), new LocalizerService("en-US"), ServiceNames.LocalizerService);
-            var dialogs = new SkuDialog { Typed = "CS4000-4F-21T-480GB" };
+            var dialogs = new SkuDialog();
             var main = new NimbleViewModel(container, null, new EventAggregator(), null, null, null, new ActionManager(), NimbleRepository.Instance, new GlobalSettingService(), dialogs);
             // Selecting the new array sets the WPF wait cursor, which fails here after the array is added;
             // the dialog's async handler hands that failure to this context.
@@ -63,6 +64,8 @@ namespace VallaNo.Tests.NimbleModule
             SynchronizationContext.SetSynchronizationContext(new Inline());
             try { main.ShowDynamicSKUDialog.Execute(); }
             finally { SynchronizationContext.SetSynchronizationContext(previous); }
+            // The workbook's system SKUs, without its ES3 shelf code.
+            Assert.Equal(new[] { "AF40-2OBT-23T", "CS4000-4F-21T-480GB", "HF20-2OBT-21T-480GB", "HF40-2OBT-42T-960GB" }, dialogs.Listed);
             Assert.Equal("CS4000-4F-21T-480GB", main.StorageArrays.Single().NimbleSKU);
         }
 
