@@ -62,7 +62,7 @@ namespace Nimble.Data
         {
             return CultureInfo
                          .GetCultures(CultureTypes.SpecificCultures)
-                         .Select(ci => ci.LCID)
+                         .Select(ci => ci.Name)
                          .Distinct()
                          .Select(id => new RegionInfo(id))
                          .GroupBy(r => r.ISOCurrencySymbol)
@@ -301,12 +301,12 @@ namespace Nimble.Data
                 switch (ConfigSize)
                 {
                     case ConfigBaseSize.S:
-                        preferredSKU = driveGroup.First();
+                        preferredSKU = driveGroup.FirstOrDefault() ?? preferredSKU;
                         break;
 
                     case ConfigBaseSize.M:
                         int index = (int)Math.Ceiling((driveGroup.Count - 1) / 2.0);
-                        preferredSKU = driveGroup[index];
+                        if (driveGroup.Count > 0) preferredSKU = driveGroup[index];
                         break;
 
                     case ConfigBaseSize.L:
