@@ -118,6 +118,7 @@ namespace VallaNo.Windows.Animation
             // storyboard is null.
             if( this.obscureStory == null && this.revealStory == null )
             {
+                this.refCount = 1;
                 OnCompleted( this, EventArgs.Empty );
             }
         }
