@@ -68,6 +68,7 @@ namespace VallaNo.Windows.Behaviors
 			{
 				controls.Add(control);
 				control.Unloaded += OnControlUnloaded;
+				control.MouseDoubleClick -= OnControlDoubleClicked;
 				control.MouseDoubleClick += OnControlDoubleClicked;
 			}
 		}
