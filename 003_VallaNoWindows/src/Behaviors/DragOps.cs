@@ -52,7 +52,7 @@ namespace VallaNo.Windows.Behaviors
 
 
 		/// <summary>
-		/// One shared callback for every property here; only these three react, the rest are plain
+		/// One shared callback for every property here; only these four react, the rest are plain
 		/// storage read during a drag.
 		/// </summary>
 		private static void OnDependencyPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
@@ -60,10 +60,12 @@ namespace VallaNo.Windows.Behaviors
 			if (e.Property == DropSubjectProperty) OnDropSubjectChanged(obj, (string)e.OldValue, (string)e.NewValue);
 			else if (e.Property == DropSubjectTypeProperty) OnDropSubjectTypeChanged(obj, (Type)e.OldValue, (Type)e.NewValue);
 			else if (e.Property == IsDragSourceProperty) OnIsDragSourceChanged(obj, (bool)e.OldValue, (bool)e.NewValue);
+			else if (e.Property == DropIndexProperty) SortTargets();
 		}
 		private static void OnIsDragSourceChanged(DependencyObject obj, bool oldValue, bool newValue)
 		{
-			if (obj is FrameworkElement) RegisterSourceElement((FrameworkElement)obj);
+			if (obj is FrameworkElement && newValue) RegisterSourceElement((FrameworkElement)obj);
+			else if (obj is FrameworkElement) OnSourceElementUnloaded(obj, null);
 		}
 		private static bool   ExitHooked = false;
 		/// <summary>
@@ -118,8 +120,17 @@ namespace VallaNo.Windows.Behaviors
 				fe.PreviewMouseDown -= OnPreviewElementMouseDown;
 				fe.PreviewMouseMove -= OnPreviewElementMouseMove;
 				fe.Unloaded         -= OnSourceElementUnloaded;
+				fe.Loaded           -= OnSourceElementLoaded;
+				fe.Loaded           += OnSourceElementLoaded;
 				Console.WriteLine($"DragOps.sourceElements={sourceElements.Count}");
 			}
+		}
+		private static void   OnSourceElementLoaded(object sender, RoutedEventArgs e)
+		{
+			FrameworkElement fe = sender as FrameworkElement;
+			if (fe == null) return;
+			fe.Loaded -= OnSourceElementLoaded;
+			if (GetIsDragSource(fe)) RegisterSourceElement(fe);
 		}
 		private static void   RegisterDropTarget(FrameworkElement element)
 		{
@@ -140,10 +151,19 @@ namespace VallaNo.Windows.Behaviors
 			{
 				dropTargets.Remove(fe);
 				fe.Unloaded         -= OnDropTargetUnloaded;
+				fe.Loaded           -= OnDropTargetLoaded;
+				fe.Loaded           += OnDropTargetLoaded;
 
 				SortTargets();
 				Trace.WriteLine($"OnDropTargetUnloaded: dropTargets.Count:{dropTargets.Count}");
 			}
+		}
+		private static void   OnDropTargetLoaded(object sender, RoutedEventArgs e)
+		{
+			FrameworkElement fe = sender as FrameworkElement;
+			if (fe == null) return;
+			fe.Loaded -= OnDropTargetLoaded;
+			if (!string.IsNullOrEmpty(GetDropSubject(fe)) || GetDropSubjectType(fe) != null) RegisterDropTarget(fe);
 		}
 
 		private static HashSet<FrameworkElement> sourceElements = new HashSet<FrameworkElement>();
@@ -231,7 +251,7 @@ namespace VallaNo.Windows.Behaviors
 		}
 
 		public static bool   GetIsDragSource(DependencyObject obj)                      { return (bool)obj.GetValue(IsDragSourceProperty); }
-		public static void   SetIsDragSource(DependencyObject obj, string value)        { obj.SetValue(IsDragSourceProperty, value); }
+		public static void   SetIsDragSource(DependencyObject obj, string value)        { obj.SetValue(IsDragSourceProperty, Convert.ToBoolean(value)); }
 
 		public static string GetDragFormat(DependencyObject obj)                        { return (string)obj.GetValue(DragFormatProperty); }
 		public static void   SetDragFormat(DependencyObject obj, string value)          { obj.SetValue(DragFormatProperty, value); }
@@ -281,7 +301,7 @@ namespace VallaNo.Windows.Behaviors
 			if (string.IsNullOrEmpty(format))
 				format = GetDragFormat(element);
 			if (string.IsNullOrEmpty(format))
-				format = dataObject.GetType().Name;
+				format = dataObject?.GetType().Name ?? string.Empty;
 
 			// The nearest DragTrackingPanel ancestor draws the drag, so a source outside such a
 			// panel throws instead of dragging.
