@@ -17,7 +17,7 @@ namespace VallaNo.Windows.Behaviors
 
         /// <summary>
         /// Keyed by the Name value. Each entry holds the owning element and its latest bitmap until
-        /// another element takes the name.
+        /// another element takes the name or the owner unloads.
         /// </summary>
         private static Dictionary<string, RasterElement> elements = new Dictionary<string, RasterElement>();
 
@@ -95,11 +95,18 @@ namespace VallaNo.Windows.Behaviors
         {
             string name = GetName( element );
 
-            if( elements.ContainsKey( name ) )
+            if( name != null && elements.ContainsKey( name ) )
             {
                 element.Unloaded -= OnElementUnloaded;
                 element.LayoutUpdated -= OnElementLayoutUpdated;
                 element.SizeChanged -= OnElementSizeChanged;
+
+                if( elements[name].Element == element )
+                {
+                    elements.Remove( name );
+                    element.Loaded -= OnElementLoaded;
+                    element.Loaded += OnElementLoaded;
+                }
             }
         }
 
@@ -123,10 +130,21 @@ namespace VallaNo.Windows.Behaviors
             }
         }
 
+        static void OnElementLoaded( object sender, RoutedEventArgs e )
+        {
+            FrameworkElement element = sender as FrameworkElement;
+
+            if( element != null )
+            {
+                element.Loaded -= OnElementLoaded;
+                RegisterElement( element, GetName( element ) );
+            }
+        }
+
         static void UpdateElement( FrameworkElement element )
         {
             string name = Rasterizer.GetName( element );
-            if( elements.ContainsKey( name ) )
+            if( name != null && elements.ContainsKey( name ) )
             {
                 RasterElement re = elements[name];
                 // Skips an element that no longer owns the name and any zero-size element, so the
