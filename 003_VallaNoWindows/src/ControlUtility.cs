@@ -240,7 +240,7 @@ namespace VallaNo.Windows
                 int numChildren = VisualTreeHelper.GetChildrenCount((ItemsPresenter)viewer.Content);
                 for (int iChild = 0; iChild < numChildren; iChild++)
                 {
-                    DependencyObject dependency = VisualTreeHelper.GetChild(viewer, iChild);
+                    DependencyObject dependency = VisualTreeHelper.GetChild((ItemsPresenter)viewer.Content, iChild);
                     if (dependency is T)
                     {
                         child = (T)dependency;
