@@ -246,6 +246,13 @@ namespace VallaNo.Windows.Controls
             {
                 // Unknown units fall back to index 0, so the value is treated as KiB.
                 int i = Math.Max(SizeSuffixesBase2.IndexOf(SizeUnit), 0);
+                int d = SizeSuffixesBase10.IndexOf(SizeUnit);
+                if (d >= 0)
+                {
+                    // A decimal unit is converted into the binary unit at the same position.
+                    i = d;
+                    value = value * Math.Pow(1000, d + 1) / Math.Pow(1024, d + 1);
+                }
                 // Shifts the suffix list so index 0 is the input unit. Slots past the shifted tail
                 // still hold the original names.
                 Array.Copy(SizeSuffixesBase2.ToArray(), i, suffixSubset, 0, SizeSuffixesBase2.Count - i);
@@ -283,9 +290,9 @@ namespace VallaNo.Windows.Controls
             int i = 1;
             if (!string.IsNullOrEmpty(SizeUnit))
             {
-                // The position is looked up in the binary list, so a decimal name such as "GB" is
-                // not found and falls back to index 0.
-                i = Math.Max(SizeSuffixesBase2.IndexOf(SizeUnit), 0);
+                // The position is looked up in the decimal list first, then in the binary list;
+                // an unknown name falls back to index 0.
+                i = SizeSuffixesBase10.Contains(SizeUnit) ? SizeSuffixesBase10.IndexOf(SizeUnit) : Math.Max(SizeSuffixesBase2.IndexOf(SizeUnit), 0);
                 Array.Copy(SizeSuffixesBase10.ToArray(), i, suffixSubset, 0, SizeSuffixesBase10.Count - i);
                 // Index 0 is KiB, which is 1024 to the power 1, so the exponent is the position
                 // plus one.
@@ -293,7 +300,7 @@ namespace VallaNo.Windows.Controls
             }
 
             int mag = 0;
-            double dBinaryMultiplicator = Math.Pow(1024, i);
+            double dBinaryMultiplicator = Math.Pow(SizeSuffixesBase10.Contains(SizeUnit) ? 1000 : 1024, i);
             double dDecimalMultiplicator = Math.Pow(1000, i);
 
             // Converts the count of binary units into the same count of decimal units before
