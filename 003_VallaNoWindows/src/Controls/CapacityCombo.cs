@@ -169,7 +169,7 @@ namespace VallaNo.Windows.Controls
             PopulateUnits();
             CoerceValue(Value, newValue);
 
-            if (storedIndex >= 0 && storedIndex < unitCombo.Items.Count)
+            if (Value == 0 && storedIndex >= 0 && storedIndex < unitCombo.Items.Count)
             {
                 unitCombo.SelectedIndex = storedIndex;
             }
@@ -245,7 +245,7 @@ namespace VallaNo.Windows.Controls
             {
                 int index = unitCombo.SelectedIndex;
 
-                unitCombo.Items.Clear();
+                lockUpdates.LockOn(() => unitCombo.Items.Clear());
                 if (NumericBase == NumBase.Decimal)
                 {
                     unitCombo.Items.Add("MB");
@@ -273,7 +273,7 @@ namespace VallaNo.Windows.Controls
 
                 if (index >= 0 && index < unitCombo.Items.Count)
                 {
-                    unitCombo.SelectedIndex = index;
+                    lockUpdates.LockOn(() => unitCombo.SelectedIndex = index);
                 }
             }
         }
