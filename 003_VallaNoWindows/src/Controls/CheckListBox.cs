@@ -177,7 +177,7 @@ namespace VallaNo.Windows.Controls
             item.IsChecked = false;          
           }
         }
-        else if (VisualItems.Where(item => !item.IsExclusive && true == item.IsChecked).Count() == 0)
+        else if (VisualItems.Where(item => true == item.IsChecked).Count() == 0)
         {
           var exclusive = VisualItems.Where(item => item.IsExclusive).FirstOrDefault();
           if (exclusive != null)
