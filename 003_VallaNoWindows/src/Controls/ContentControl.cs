@@ -12,8 +12,8 @@ namespace VallaNo.Windows.Controls
     public static readonly DependencyProperty TextCasingProperty = RegisterProperty<TextCasing, ContentControl>("TextCasing", default(TextCasing));
 
     /// <summary>
-    /// Holds the first content assigned after the control had none. Normal casing restores this
-    /// value.
+    /// Holds the first content assigned after the control had none, or the latest content assigned
+    /// under Normal casing. Normal casing restores this value.
     /// </summary>
     private object initialContent;
 
@@ -113,10 +113,10 @@ namespace VallaNo.Windows.Controls
     {
       base.OnContentChanged(oldContent, newContent);
 
-      if (oldContent == null || oldContent == DependencyProperty.UnsetValue)
+      if (oldContent == null || oldContent == DependencyProperty.UnsetValue || TextCasing == TextCasing.Normal)
       {
-        // Only the first assignment is recorded. Later changes, including those caused by
-        // re-casing, leave it alone.
+        // The first assignment and any assignment under Normal casing are recorded. Other
+        // changes, including those caused by re-casing, leave it alone.
         initialContent = newContent;
       }
 
@@ -140,8 +140,8 @@ namespace VallaNo.Windows.Controls
           case TextCasing.Normal:
             if(initialContent != null)
             {
-              // Restores the first recorded content, not the latest text, so later content changes
-              // are lost on a switch to Normal.
+              // Restores the recorded content, not the latest text, so content changes made under
+              // Upper or Lower casing are lost on a switch to Normal.
               Content = initialContent;
             }
             break;
