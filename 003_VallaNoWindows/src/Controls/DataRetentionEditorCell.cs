@@ -310,7 +310,7 @@ namespace VallaNo.Windows.Controls
     protected override void OnKeyUp(KeyEventArgs e)
     {
       base.OnKeyUp(e);
-      if (e.Key == Key.Space)
+      if (e.Key == Key.Space && ParentEditor != null)
       {
         ToggleState();
       }
