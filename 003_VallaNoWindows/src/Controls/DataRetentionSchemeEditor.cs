@@ -549,9 +549,11 @@ namespace VallaNo.Windows.Controls
         {
             if (null != this.DurationCombo)
             {
-                // Clearing and refilling the items can raise SelectionChanged, which resizes the
+                // Setting the selected index below raises SelectionChanged, which resizes the
                 // scheme through OnDurationSelected.
+                this.DurationCombo.SelectionChanged -= this.OnDurationSelected;
                 this.DurationCombo.Items.Clear();
+                this.DurationCombo.SelectionChanged += this.OnDurationSelected;
                 // Only 1 to 4 weeks are offered. Combo index i therefore always means i + 1 weeks.
                 for (Int32 z = 1; z <= 4; z++)
                 {
@@ -1193,6 +1195,8 @@ namespace VallaNo.Windows.Controls
         {
             if (null != newScheme)
             {
+                UpdateDurationSelectionState();
+
                 // The grid is rebuilt from the new scheme's day count, not from
                 // ScheduleLengthDays. The scheme's length wins when the two differ.
                 InitializeViewport((UInt32)newScheme.Days.Count);
@@ -1207,8 +1211,11 @@ namespace VallaNo.Windows.Controls
                     this.MonthlyRetention.Value = newScheme.MonthlyRetention.Value;
                 if (null != this.YearlyRetention)
                     this.YearlyRetention.Value = newScheme.YearlyRetention.Value;
+                EnableRetention();
 
                 UpdateSummary();
+                UpdateWarnings();
+                UpdateLegend();
                 // The model combo is resynced last. If it ends up with no selection,
                 // SelectModelFromScheme writes a model back into the scheme.
                 SelectModelFromScheme();
