@@ -371,7 +371,7 @@ namespace VallaNo.Windows.Controls.Diagrams
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            return ToString().GetHashCode();
         }
     }
 }
