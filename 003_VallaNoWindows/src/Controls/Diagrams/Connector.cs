@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Diagnostics;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Input;
@@ -684,7 +685,7 @@ namespace VallaNo.Windows.Controls.Diagrams
             }
             else if (which == ConnectorDragStates.Target && AllowsConnectorEndDrag(ConnectorEnds.Target))
             {
-                Trace.WriteLine("End: {0}, Position: {1}", EndPoint, position);
+                Trace.WriteLine(string.Format("End: {0}, Position: {1}", EndPoint, position));
                 EndPoint = position;
                 CalculateRoute();
             }
