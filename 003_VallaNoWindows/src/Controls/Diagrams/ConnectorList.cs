@@ -368,7 +368,7 @@ namespace VallaNo.Windows.Controls.Diagrams
 
             // The anchor is the start point for Shift ranges. It is reset whenever the selection
             // is empty.
-            if (_SelectedItems.Count == 0 || _SelectionAnchorItem == null)
+            if (_SelectedItems.Count == 0 || _SelectionAnchorItem == null || this.VisualItems.IndexOf(_SelectionAnchorItem) < 0)
             {
                 _SelectionAnchorItem = item;
             }
@@ -376,7 +376,7 @@ namespace VallaNo.Windows.Controls.Diagrams
             this._SelectedItem = item;
             this.SelectedItem = item.DataContext;
 
-            if (this.SelectedItems == null)
+            if (this.SelectedItems == null || object.ReferenceEquals(this.SelectedItems, ConnectorList.SelectedItemsProperty.GetMetadata(this).DefaultValue))
             {
                 this.SelectedItems = new ObservableCollection<object>();
             }
