@@ -26,6 +26,7 @@ namespace VallaNo.Windows.Controls.Diagrams
         public ConnectorListItem()
         {
             this.DefaultStyleKey = typeof(ConnectorListItem);
+            this.Id = Guid.NewGuid().ToString();
         }
 
         #endregion
