@@ -1665,12 +1665,12 @@ namespace VallaNo.Windows.Controls.Diagrams
             {
                 // Only exact Source-to-Target pairs count as duplicates. A connector running the
                 // opposite way between the same points is a different pair.
-                Connector existing = (from found in this._Connectors where found.Source == connector.Source && found.Target == connector.Target select found).FirstOrDefault();
+                Connector existing = (from found in this._Connectors where found != connector && found.Source == connector.Source && found.Target == connector.Target select found).FirstOrDefault();
                 if (existing != null)
                 {
                     // The match found here may be the tracking connector itself, identified by its
                     // Tag. Counting it as a duplicate would reject every link drawn through it.
-                    if (existing.Tag != null && existing.Tag.ToString() != TRACKING_CONNECTOR)
+                    if (existing.Tag == null || existing.Tag.ToString() != TRACKING_CONNECTOR)
                     {
                         Trace.WriteLine("Connector invalid because another connector with the same source and target already exists.");
                         return false;
