@@ -83,7 +83,10 @@ namespace VallaNo.Windows.Controls.Diagrams
             // restores it only if one was saved.
             if (!newValue)
             {
-                expandedHeight = Height;
+                if (!Double.IsNaN(Height))
+                {
+                    expandedHeight = Height;
+                }
                 Height = Double.NaN;
             }
             else if (!Double.IsNaN(expandedHeight))
