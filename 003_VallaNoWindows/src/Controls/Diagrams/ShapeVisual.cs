@@ -320,6 +320,7 @@ namespace VallaNo.Windows.Controls.Diagrams
         protected void EnsureSingleOmni()
         {
             int oCount = 0;
+            _Omni = null;
             List<ConnectionPoint> forgetIge = new List<ConnectionPoint>();
 
             foreach (var point in ConnectionPoints)
