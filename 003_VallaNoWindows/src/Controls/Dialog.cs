@@ -9,7 +9,7 @@ namespace VallaNo.Windows.Controls
 {
    /// <summary>
    /// Modal window whose OK/Cancel buttons run view-model commands. A dialog opened through
-   /// Activate reports its outcome to ModalService; a submit can report it more than once.
+   /// Activate reports its outcome to ModalService once.
    /// </summary>
    public class Dialog : Window, IModalPresenter
    {
@@ -35,6 +35,7 @@ namespace VallaNo.Windows.Controls
       private Button SubmitButton;
       private Button CancelButton;
       private FrameworkElement ButtonContainer;
+      private bool completionReported;
 
       public Dialog()
       {
@@ -194,8 +195,9 @@ namespace VallaNo.Windows.Controls
       {
          if (ValidateState() && OnSubmit())
          {
-            // Setting DialogResult closes a window opened with ShowDialog. Activate then calls
-            // ModalService.Complete a second time with true.
+            // Setting DialogResult closes a window opened with ShowDialog. Activate then skips
+            // its own call to ModalService.Complete.
+            completionReported = true;
             DialogResult = true;
             ModalService.Complete(this, true);
          }
@@ -233,6 +235,7 @@ namespace VallaNo.Windows.Controls
          }
 
          // ModalService is told before DialogResult is set, which closes the window.
+         completionReported = true;
          ModalService.Complete(this, false);
 
          DialogResult = false;
@@ -272,13 +275,18 @@ namespace VallaNo.Windows.Controls
       {
          ModalContext = context;
 
+         completionReported = false;
+
          WireupCommands(context);
 
          if (ShowDialog() == true)
          {
-            ModalService.Complete(this, true);
+            if (!completionReported)
+            {
+               ModalService.Complete(this, true);
+            }
          }
-         else
+         else if (!completionReported)
          {
             ModalService.Complete(this, false);
          }
@@ -326,7 +334,7 @@ namespace VallaNo.Windows.Controls
                // the current command unchanged.
                foreach (PropertyInfo property in context.GetType().GetPropertiesWithAttribute<ModalContextCommandAttribute>())
                {
-                  if (property.PropertyType.GetInterface(nameof(ICommand)) != null)
+                  if (typeof(ICommand).IsAssignableFrom(property.PropertyType))
                   {
                      ModalContextCommandAttribute modalCommandAttribute = property.GetAttribute<ModalContextCommandAttribute>(false);
 
