@@ -241,7 +241,7 @@ namespace VallaNo.Windows.Controls
             {
                foreach (PropertyInfo property in context.GetType().GetPropertiesWithAttribute<ModalContextCommandAttribute>())
                {
-                  if (property.PropertyType.GetInterface(nameof(ICommand)) != null)
+                  if (typeof(ICommand).IsAssignableFrom(property.PropertyType))
                   {
                      ModalContextCommandAttribute modalCommandAttribute = property.GetAttribute<ModalContextCommandAttribute>(false);
 
