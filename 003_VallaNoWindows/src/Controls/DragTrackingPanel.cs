@@ -43,8 +43,11 @@ namespace VallaNo.Windows.Controls
 				ShowMomento();
 				// Measured with unbounded space so DesiredSize is valid before the centre offset
 				// is taken, e.g. a 100x40 momento gives offset (50,20).
-				momento.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
-				ptOffset = offset.HasValue ? offset.Value :
+				if (momento != null)
+				{
+					momento.Measure(new Size(Double.PositiveInfinity, Double.PositiveInfinity));
+				}
+				ptOffset = offset.HasValue ? offset.Value : (momento == null) ? new Point() :
 									new Point(momento.DesiredSize.Width / 2, momento.DesiredSize.Height / 2);
 								// Tracking only runs while mouse capture succeeded; a failed
 								// capture leaves dragging false and mouse moves are ignored.
