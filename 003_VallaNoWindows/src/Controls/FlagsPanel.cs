@@ -257,7 +257,12 @@ namespace VallaNo.Windows.Controls
 			// be effective. All other calls to this method after that should properly pass a null
 			// value for the oldValue parameter so we don't have to call this method to fake a value
 			// change
-			OnValueChanged(Value, Value);
+			if (Value == null && !string.IsNullOrEmpty(TypeName)) {
+				BindValues(Type.GetType(TypeName), null);
+			}
+			else {
+				OnValueChanged(Value, Value);
+			}
 		}
 
 		private void OnEnumItemClicked(object sender, RoutedEventArgs e) {
