@@ -49,6 +49,17 @@ namespace VallaNo.Windows.Controls{
 			SyncTemplates();
 		}
 
+		protected override void OnRenderSizeChanged(SizeChangedInfo sizeInfo) {
+			base.OnRenderSizeChanged(sizeInfo);
+			SyncTemplates();
+		}
+
+		protected override void OnPropertyChanged(DependencyPropertyChangedEventArgs e) {
+			base.OnPropertyChanged(e);
+			if (e.Property == ResizeDirectionProperty)
+				SyncTemplates();
+		}
+
 		/// <summary>
 		/// Only the template part for the current direction is shown: the vertical part for column
 		/// resizing and the horizontal part for row resizing.
