@@ -35,15 +35,19 @@ namespace VallaNo.Windows.Controls {
 			base.OnDependencyPropertyChanged(e);
 
 			if (e.Property == HeaderProperty) {
-				// Writes the value that was just set back to the same property. This repeats an
-				// assignment already made and does not start a new change.
-				Header = e.NewValue;
+				// Writes the value back only when the property does not already hold it, so a
+				// value that comes from a binding or a style stays in place.
+				if (!Equals(Header, e.NewValue)) {
+					Header = e.NewValue;
+				}
 				OnHeaderPropertyChanged(e.OldValue, e.NewValue);
 			}
 			else if (e.Property == HeaderTemplateProperty) {
 				// A value that is not a DataTemplate becomes null here, both in the property and
 				// in the event arguments.
-				HeaderTemplate = e.NewValue as DataTemplate;
+				if (!Equals(HeaderTemplate, e.NewValue)) {
+					HeaderTemplate = e.NewValue as DataTemplate;
+				}
 				OnHeaderTemplatePropertyChanged(e.OldValue as DataTemplate, e.NewValue as DataTemplate);
 			}
 		}
