@@ -45,14 +45,14 @@ namespace VallaNo.Windows.Controls
         public IEnumerable<string> PreviousDatagridItems { get; set; }
 
         /// <summary>
-        /// Snapshot of row keys taken after each load; it is a lazy query, so it is read again from
-        /// Items whenever it is enumerated.
+        /// Snapshot of row keys taken after each load; it is copied into a list, so later changes
+        /// to Items do not alter it.
         /// </summary>
         private void OnDataLoaded(object sender, System.EventArgs e)
         {
             if (HighlightNewItems)
             {
-                PreviousDatagridItems = Items.Cast<IHighlightable>().Select(x => x.ToString());
+                PreviousDatagridItems = Items.Cast<IHighlightable>().Select(x => x.ToString()).ToList();
             }
         }
 
