@@ -114,6 +114,9 @@ namespace VallaNo.Windows.Controls
                 // 4. Handle focusing events on the text elements.
                 element.GotFocus += OnElementGotFocus;
             }
+
+            // 5. Show the current Address in the new segment boxes.
+            OnAddressChanged(new DependencyPropertyChangedEventArgs(AddressProperty, null, Address));
         }
 
         /// <summary>
