@@ -230,7 +230,7 @@ namespace VallaNo.Windows.Controls
             base.OnApplyTemplate();
 
             // 1. Get the scroll viewer from the template.
-            scrollViewer = GetTemplateChild<ScrollViewer>("ScrollViewer", false);
+            scrollViewer = GetTemplateChild<ScrollViewer>("PART_Presenter", false);
 
             // 2. If we were able to fetch it...
             if (scrollViewer != null)
@@ -313,18 +313,17 @@ namespace VallaNo.Windows.Controls
                 int index = Items.IndexOf(item);
 
                 // 2. Assign return-value to the visual item if the index is valid.
-                if (index >= 0 && index < VisualItems.Count)
+                if (index >= 0 && ItemContainerGenerator.ContainerFromItem(item) is T)
                 {
-                    // Assumes visualItems is in item order, but containers are appended in
-                    // preparation order, so with virtualization or inserts the index may point at
-                    // another item's element.
-                    return VisualItems[index];
+                    // The generator maps the item to its own container, independent of
+                    // preparation order.
+                    return (T)ItemContainerGenerator.ContainerFromItem(item);
                 }
 
                 // 3. Set the return-value to null because none found :(
                 else
                 {
-                    // An index beyond visualItems means the item's container has not been
+                    // No container means the item's container has not been
                     // generated yet.
                     return null;
                 }
