@@ -20,8 +20,7 @@ namespace VallaNo.Windows.Controls
         /// </summary>
         public static readonly DependencyProperty OrientationProperty       = ContentControl.RegisterProperty<Orientation, LabelControl>("Orientation", Orientation.Vertical);
         /// <summary>
-        /// Null is the default, and OnMaxLabelWidthChanged turns null into a zero MaxWidth rather
-        /// than removing the limit.
+        /// Null is the default, and OnMaxLabelWidthChanged turns null into an unlimited MaxWidth.
         /// </summary>
         public static readonly DependencyProperty MaxLabelWidthProperty     = ContentControl.RegisterProperty<double?, LabelControl>("MaxLabelWidth", null);
 
@@ -58,8 +57,8 @@ namespace VallaNo.Windows.Controls
         /// </summary>
         public double? MaxLabelWidth
         {
-            // Setting a value before the template is applied has no effect, since the header is
-            // not cached yet and OnApplyTemplate does not reapply it.
+            // A value set before the template is applied is applied by OnApplyTemplate once the
+            // header is cached.
             get { return (double?)GetValue(MaxLabelWidthProperty); }
             // Negative widths are later clamped to zero by OnMaxLabelWidthChanged.
             set { SetValue(MaxLabelWidthProperty, value); }
@@ -100,14 +99,14 @@ namespace VallaNo.Windows.Controls
         /// <param name="newValue">The new width of the label.</param>
         protected virtual void OnMaxLabelWidthChanged(double? oldValue, double? newValue)
         {
-            // Before the template is applied the header is null and the change is dropped.
+            // Until the template is applied the header is null; OnApplyTemplate applies it then.
             if (header != null)
             {
-                // Null sets MaxWidth to 0, which hides the label rather than lifting the limit.
+                // Null lifts the limit on the label width.
                 if (!newValue.HasValue)
                 {
-                    // Zero here means no visible width at all.
-                    header.MaxWidth = 0;
+                    // Infinity here means no width limit at all.
+                    header.MaxWidth = double.PositiveInfinity;
                 }
                 else
                 {
@@ -144,6 +143,12 @@ namespace VallaNo.Windows.Controls
             // Both parts are required, so templates must name them "HeaderPresenter" and
             // "Presenter".
             content     = GetTemplateChild<ContentPresenter>("Presenter", true);
+
+            // 3. Apply a label width set before the template was applied.
+            if (MaxLabelWidth.HasValue)
+            {
+                OnMaxLabelWidthChanged(null, MaxLabelWidth);
+            }
         }
         #endregion
 
