@@ -141,7 +141,10 @@ namespace VallaNo.Windows.Controls
       // Setting Value here re-enters this handler with the formatted value; the nested call sees
       // no further difference, so the recursion stops after one level.
       if (formatValue != Value)
+      {
         Value = formatValue;
+        return;
+      }
       if (TextBox != null)
       {
         // Blocks the lost-focus parse while the text is rewritten from Value.
@@ -149,8 +152,7 @@ namespace VallaNo.Windows.Controls
         TextBox.Text = Value.ToString();
         lockUpdates = false;
       }
-      // Raised with newValue before formatting, so listeners may see an out-of-range number
-      // followed by a second event carrying the corrected one.
+      // Raised only once the value is formatted, so listeners receive the corrected number.
       ValueChanged?.Invoke(this, new EventArgs<double>(newValue));
     }
     /// <summary>
@@ -295,7 +297,7 @@ namespace VallaNo.Windows.Controls
     /// <returns>处理过的值</returns>
     private double FormatValue(double rawValue)
     {
-      if (DecimalDigits >= 0)
+      if (DecimalDigits >= 0 && Math.Abs(rawValue) < (double)decimal.MaxValue)
         rawValue = Convert.ToDouble(Math.Round(Convert.ToDecimal(rawValue), DecimalDigits));
       // Clamping runs after rounding, so the result always lies within Minimum..Maximum.
       return Math.Max(Minimum, Math.Min(Maximum, rawValue));
