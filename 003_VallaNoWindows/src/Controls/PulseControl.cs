@@ -121,7 +121,7 @@ namespace VallaNo.Windows.Controls
 
         /// <summary>
         /// Builds the opacity timeline. With the default DisplayDuration of 5 and two pulses, the
-        /// total is 5 + 1 + 0.5 = 6.5 seconds.
+        /// total is 5 + 1 + 0.75 = 6.75 seconds.
         /// </summary>
         private void CreateStoryboard()
         {
@@ -130,9 +130,9 @@ namespace VallaNo.Windows.Controls
             // Durations below one second are raised to one, so the hold phase never collapses to
             // zero.
             var activeDuration = Math.Max(this.DisplayDuration, 1);
-            // Each pulse takes 0.5 seconds, and a further 0.5 seconds covers the final fade in and
+            // Each pulse takes 0.5 seconds, and a further 0.75 seconds covers the final fade in and
             // fade out.
-            var duration = activeDuration + (0.5 * pulses) + 0.5;
+            var duration = activeDuration + (0.5 * pulses) + 0.75;
 
             // Create the story board
             this.story = new Storyboard();
@@ -161,7 +161,7 @@ namespace VallaNo.Windows.Controls
             animation.KeyFrames.Add(new LinearDoubleKeyFrame(0.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(offset))));
             animation.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(offset + 0.25))));
             // Holds full opacity for activeDuration seconds, then fades out over the last 0.5
-            // seconds. With the default of 5, the fade ends at 6.5 seconds, matching the
+            // seconds. With the default of 5, the fade ends at 6.75 seconds, matching the
             // storyboard duration.
             animation.KeyFrames.Add(new LinearDoubleKeyFrame(1.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(offset + 0.25 + activeDuration))));
             animation.KeyFrames.Add(new LinearDoubleKeyFrame(0.0, KeyTime.FromTimeSpan(TimeSpan.FromSeconds(offset + 0.75 + activeDuration))));
