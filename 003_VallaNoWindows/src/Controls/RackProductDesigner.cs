@@ -370,9 +370,8 @@ namespace VallaNo.Windows.Controls
                 var left = this.FrameDepthAlignment == AbsoluteHorizontalAlignment.Left ? this.FrameDepth : 0;
                 var right = this.FrameDepthAlignment == AbsoluteHorizontalAlignment.Right ? this.FrameDepth : 0;
 
-                // FrameDepthEnabled never enters this calculation, so turning it off does not
-                // remove the indent.
-                this.CorePanel.Margin = new Thickness(left, 0, right, 0);                
+                // Turning FrameDepthEnabled off removes the indent on both sides.
+                this.CorePanel.Margin = this.FrameDepthEnabled ? new Thickness(left, 0, right, 0) : new Thickness(0);                
             }
 
             // The path is rebuilt even when CorePanel is null, but ComputeDepthPath returns early
@@ -403,6 +402,7 @@ namespace VallaNo.Windows.Controls
             // one end bevelled over FrameDepth.
             if (this.DepthPath != null && this.CorePanel != null)
             {
+                this.DepthPath.Visibility = ControlUtility.BoolToVisibility(this.FrameDepthEnabled);
                 this.DepthPath.Fill = this.FrameDepthBackground;
                 this.DepthPath.Stroke = this.FrameDepthBorderBrush;
 
