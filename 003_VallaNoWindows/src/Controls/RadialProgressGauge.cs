@@ -17,12 +17,12 @@ namespace VallaNo.Windows.Controls
         /// <summary>
         /// Register the ShowValue property.
         /// </summary>
-        public static readonly DependencyProperty ShowValueProperty = RegisterProperty<Boolean, RadialProgressGauge>("ShowValue", true);
+        public static readonly DependencyProperty ShowValueProperty = DependencyProperty.Register("ShowValue", typeof(Boolean), typeof(RadialProgressGauge), new PropertyMetadata(true, (d, e) => ((RadialProgressGauge)d).OnShowValueChanged((Boolean)e.OldValue, (Boolean)e.NewValue)));
 
         /// <summary>
         /// Register the path size property.
         /// </summary>
-        public static readonly DependencyProperty ArcStrokeThicknessProperty = RegisterProperty<Double, RadialProgressGauge>("ArcStrokeThickness", 3.0);
+        public static readonly DependencyProperty ArcStrokeThicknessProperty = DependencyProperty.Register("ArcStrokeThickness", typeof(Double), typeof(RadialProgressGauge), new PropertyMetadata(3.0, (d, e) => ((RadialProgressGauge)d).SetVisuals()));
 
         /// <summary>
         /// The path
@@ -40,6 +40,7 @@ namespace VallaNo.Windows.Controls
         public RadialProgressGauge()
         {
             this.DefaultStyleKey = typeof(RadialProgressGauge);
+            this.SizeChanged += (s, e) => this.SetVisuals();
         }
 
         /// <summary>
