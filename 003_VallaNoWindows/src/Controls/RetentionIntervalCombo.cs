@@ -26,6 +26,7 @@ namespace VallaNo.Windows.Controls {
 
         public RetentionIntervalCombo() {
             DefaultStyleKey = typeof(RetentionIntervalCombo);
+            Interval = new RetentionInterval(RetentionUnits.Days, 0);
         }
 
         protected override void OnDependencyPropertyChanged(DependencyPropertyChangedEventArgs e) {
@@ -104,8 +105,7 @@ namespace VallaNo.Windows.Controls {
             PopulateUnits();
             OnIntervalChanged(Interval, Interval);
 
-            // Range is set only once here; changing the unit later does not change the up-down's
-            // limits.
+            // Range is set here and again whenever the unit changes.
             SetRangeByUnit();
         }
 
@@ -125,6 +125,8 @@ namespace VallaNo.Windows.Controls {
 
                 if (eitem != null) {
                     Interval.Unit = eitem.Value;
+                    SetRangeByUnit();
+                    FireOnIntervalChanged();
                 }
             }
         }
@@ -166,6 +168,7 @@ namespace VallaNo.Windows.Controls {
                 // A cleared up-down gives null, which is stored as 0; fractions are truncated, so
                 // 2.7 becomes 2.
                 Interval.Value = e.NewValue.HasValue ? (int)e.NewValue.Value : 0;
+                FireOnIntervalChanged();
             }
         }
 
