@@ -246,7 +246,7 @@ namespace VallaNo.Windows.Controls {
                             bandItem.EventType = fillType;
                         }
 
-                        // Only the cells are repainted here; ScheduleChanged is not raised.
+                        // Only the cells are repainted here; ScheduleChanged is raised afterwards.
                         for (int i = 0; i < grid.Children.Count; i++) {
                             ScheduleCell sc = grid.Children[i] as ScheduleCell;
 
@@ -256,6 +256,8 @@ namespace VallaNo.Windows.Controls {
                             }
                         }
                     }
+
+                    FireOnScheduleChanged();
                 }
             }
         }
@@ -281,6 +283,7 @@ namespace VallaNo.Windows.Controls {
                         int index = ModulateByWeek ? i % ((int)DayOfWeek.Saturday + 1) : i;
                         // Fails if Items is null.
                         ScheduleBandItem sbi = Items.Where(item => item.Day == index).FirstOrDefault();
+                        sc.ScheduleItem = sbi;
 
                         if (sbi != null) {
                             sc.IsChecked = sbi.EventType != DataRetentionEventTypes.Empty;
