@@ -15,7 +15,7 @@ namespace VallaNo.Windows.Controls
         /// DayPath property
         /// </summary>
         public static readonly DependencyProperty DayPathProperty =
-            ItemsControl<ScheduleComboItem>.RegisterProperty<string, ScheduleCombo>("Day", "Day");
+            ItemsControl<ScheduleComboItem>.RegisterProperty<string, ScheduleCombo>("DayPath", "Day");
 
         /// <summary>
         /// IsDropDownOpen property
