@@ -154,7 +154,7 @@ namespace VallaNo.Windows.Controls
             if (SelectionModel == SelectionModels.None)
                 return;
 
-            // A deselect, with state false, changes neither the list nor selectedVisual.
+            // A deselect, with state false, removes the item from the list but leaves selectedVisual.
             if (state)
             {
                 // In any model other than Multiple the list is emptied, so it holds at most this
@@ -162,10 +162,11 @@ namespace VallaNo.Windows.Controls
                 ClearSelection();
                 if (item != null)
                 {
-                    // The previous visual is set unselected through IsSelected, which notifies
-                    // this control again with state false. That call has no effect because false
-                    // is ignored above.
-                    SetSelectionState(selectedVisual, false);
+                    // Outside Multiple mode a different previous visual is set unselected through
+                    // IsSelected, which notifies this control again with state false. That call
+                    // only removes it from the list, which is already emptied above.
+                    if (SelectionModel != SelectionModels.Multiple && selectedVisual != item)
+                        SetSelectionState(selectedVisual, false);
 
                     // The Contains check keeps an item from being listed twice when it is selected
                     // again in Multiple mode.
@@ -180,6 +181,10 @@ namespace VallaNo.Windows.Controls
                     // change, so this does not loop back into SelectItem.
                     SetSelectionState(selectedVisual, true);
                 }
+            }
+            else if (item != null)
+            {
+                selectedVisuals.Remove(item);
             }
         }
 
