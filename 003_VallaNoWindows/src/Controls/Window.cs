@@ -38,6 +38,7 @@ namespace VallaNo.Windows.Controls
 
         private SizingFrame sizingFrame;
         private DateTime? lastMouseDown;
+        private Point? maximizedPressPoint;
 
         private TextBlock _FrameTitle;
 
@@ -343,7 +344,10 @@ namespace VallaNo.Windows.Controls
             // All template parts are optional: a template that omits any of them simply loses that
             // feature.
             if (_Frame != null)
+            {
                 _Frame.MouseLeftButtonDown += OnFrameMouseDown;
+                _Frame.MouseMove += OnFrameMouseMove;
+            }
 
             _MinButton = GetTemplateChild("MinButton") as Button;
             if (_MinButton != null)
@@ -439,24 +443,42 @@ namespace VallaNo.Windows.Controls
                 return;
             if (this.WindowState == WindowState.Maximized)
             {
-                // Dragging a maximized window first restores it and sizes it to the monitor's work
-                // area; the value 2 asks MonitorFromWindow for the nearest monitor.
-                this.WindowState = WindowState.Normal;
-                IntPtr monitorContainingWindow = WindowsApi.MonitorFromWindow(new WindowInteropHelper(this).Handle, 2);
-                if (monitorContainingWindow != IntPtr.Zero)
-                {
-                    MONITORINFO lpmi = new MONITORINFO();
-                    if (WindowsApi.GetMonitorInfo(monitorContainingWindow, lpmi))
-                    {
-                        this.Left = (double)lpmi.rcWork.left;
-                        this.Top = (double)lpmi.rcWork.top;
-                        this.Width = (double)lpmi.rcWork.Width;
-                        this.Height = (double)lpmi.rcWork.Height;
-                    }
-                }
+                // A maximized window is only restored once the pointer actually drags; see
+                // OnFrameMouseMove.
+                this.maximizedPressPoint = position;
+                return;
             }
             // DragMove blocks until the button is released and throws if the left button is not
             // pressed.
+            this.DragMove();
+        }
+
+        private void OnFrameMouseMove(object sender, MouseEventArgs e)
+        {
+            if (!this.maximizedPressPoint.HasValue)
+                return;
+            Point start = this.maximizedPressPoint.Value;
+            if (e.LeftButton != MouseButtonState.Pressed || this.WindowState != WindowState.Maximized)
+            {
+                this.maximizedPressPoint = null;
+                return;
+            }
+            Point position = e.GetPosition(this);
+            if (Math.Abs(position.X - start.X) < SystemParameters.MinimumHorizontalDragDistance &&
+                Math.Abs(position.Y - start.Y) < SystemParameters.MinimumVerticalDragDistance)
+                return;
+            this.maximizedPressPoint = null;
+            // Dragging a maximized window restores it to its previous size and places it so the
+            // pointer keeps the same relative spot across the frame.
+            Point screen = this.PointToScreen(position);
+            PresentationSource source = PresentationSource.FromVisual(this);
+            if (source != null && source.CompositionTarget != null)
+                screen = source.CompositionTarget.TransformFromDevice.Transform(screen);
+            double ratio = this.ActualWidth > 0 ? position.X / this.ActualWidth : 0.5;
+            double restoreWidth = this.RestoreBounds.IsEmpty ? 0D : this.RestoreBounds.Width;
+            this.WindowState = WindowState.Normal;
+            this.Left = screen.X - restoreWidth * ratio;
+            this.Top = screen.Y - position.Y;
             this.DragMove();
         }
 
