@@ -75,7 +75,7 @@ namespace VallaNo.Windows.Data
 
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			return Value.GetHashCode();
 		}
 
 		public override string ToString()
