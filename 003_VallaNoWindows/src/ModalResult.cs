@@ -116,6 +116,7 @@ namespace VallaNo.Windows
                 {
                     thenAction(this);
                 }
+                OnInvokeSuccessOrFail(completed);
             }
             catch(System.Exception ex)
             {
