@@ -422,7 +422,12 @@ namespace VallaNo.Windows
         public static void OnVisualProgressContextChanged(IProgressVisual visual, string oldValue, string newValue)
         {
             bool active = visual.IsActive;
-            DisconnectVisual(visual);
+            string oldContext = (!string.IsNullOrEmpty(oldValue)) ? oldValue : ALL_CONTEXTS;
+            HashSet<IProgressVisual> oldVisuals;
+            if (visualMap.TryGetValue(oldContext, out oldVisuals) && oldVisuals.Remove(visual) && visual is System.Windows.FrameworkElement)
+            {
+                ((System.Windows.FrameworkElement)visual).Unloaded -= OnElementUnloaded;
+            }
             visual.IsActive = false;
             ConnectVisual(visual);
             visual.IsActive = active;
