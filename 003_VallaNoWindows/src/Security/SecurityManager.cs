@@ -264,9 +264,17 @@ namespace VallaNo.Windows.Security
                   Task.Run(
                       () =>
                       {
-                          State = SecurityStates.InProgress;
-                          Session session = this.Adapter.AccessSession(sessionId);
-                          this.OnDispatchAuthenticationChanged(session);
+                          try
+                          {
+                              State = SecurityStates.InProgress;
+                              Session session = this.Adapter.AccessSession(sessionId);
+                              this.OnDispatchAuthenticationChanged(session);
+                          }
+                          catch (Exception taskException)
+                          {
+                              State = this.IsAuthenticated ? SecurityStates.Authenticated : SecurityStates.Unauthenticated;
+                              this.OnException(taskException);
+                          }
                       });
             }
          }
@@ -338,10 +346,12 @@ namespace VallaNo.Windows.Security
     /// </summary>
     public void BeginEchoSession()
     {
-      // Exceptions thrown inside this task are not caught here, unlike the other Begin methods.
+      // Exceptions thrown inside this task are reported through OnException, like the other Begin methods.
       Task.Run(
           () =>
           {
+              try
+              {
                   this.EnsureAdapter();
 
                   var session = Adapter.EchoSession();
@@ -353,6 +363,11 @@ namespace VallaNo.Windows.Security
                     if (this.EchoSessionCompleted != null)
                         this.EchoSessionCompleted(this, new SessionEventArgs(session));
                   });
+              }
+              catch (Exception ex)
+              {
+                  this.OnException(ex);
+              }
           });
 
       
@@ -366,7 +381,8 @@ namespace VallaNo.Windows.Security
     /// <param name="session"></param>
     private void OnDispatchAuthenticationChanged(Session session)
     {
-        // A session with the same ID replaces the stored object but raises no state change. The
+        // A session with the same ID replaces the stored object and only brings the state back in
+        // line with it. The
         // session argument must not be null, because its SessionId is read when a current session
         // exists.
         bool changed = (this.Session == null) || (this.Session.SessionId != session.SessionId);
@@ -386,6 +402,10 @@ namespace VallaNo.Windows.Security
             {
                 State = SecurityStates.Unauthenticated;
             }
+        }
+        else
+        {
+            State = session.IsAuthenticated ? SecurityStates.Authenticated : SecurityStates.Unauthenticated;
         }
     }
     
@@ -472,10 +492,13 @@ namespace VallaNo.Windows.Security
 
                     this.OnDispatchAuthenticationChanged(session);
 
-                    // Unlike the other completion events, this one is raised on the worker thread,
-                    // not through UIDispatcher.
-                    if (this.AccessSessionCompleted != null)
-                        this.AccessSessionCompleted(this, new SessionEventArgs(session));
+                    // Like the other completion events, this one is raised through UIDispatcher.
+                    UIDispatcher.Invoke(
+                        () =>
+                        {
+                            if (this.AccessSessionCompleted != null)
+                                this.AccessSessionCompleted(this, new SessionEventArgs(session));
+                        });
                 }
                 catch (Exception ex)
                 {
