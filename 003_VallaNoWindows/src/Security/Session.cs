@@ -159,12 +159,12 @@ namespace VallaNo.Windows.Security
     #region Public Methods
 
     /// <summary>
-    /// Equals compares by value, but the hash is the reference hash. Equal sessions can therefore
-    /// have different hash codes in hashed collections.
+    /// Equals compares by value, and the hash is taken from the session ID, so equal sessions
+    /// have the same hash code in hashed collections.
     /// </summary>
     public override int GetHashCode()
     {
-        return base.GetHashCode ();
+        return this.SessionId == null ? 0 : StringComparer.CurrentCulture.GetHashCode(this.SessionId);
     }
 
     public override string ToString()
