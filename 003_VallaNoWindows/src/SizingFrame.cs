@@ -178,7 +178,8 @@ namespace VallaNo.Windows
                     e.GetPosition(this.Element));
                 const int offset = 0;
                 
-                Point ptChange = new Point(ptCurrentMouse.X - this.ptMouseDown.X, ptCurrentMouse.Y - this.ptMouseDown.Y);
+                Point ptChange = (Point)PresentationSource.FromVisual(this.Element).CompositionTarget.TransformFromDevice.Transform(
+                    new Vector(ptCurrentMouse.X - this.ptMouseDown.X, ptCurrentMouse.Y - this.ptMouseDown.Y));
                 
                 double left = this.initialBounds.X;
                 double top = this.initialBounds.Y;
