@@ -107,7 +107,7 @@ namespace VallaNo.Configuration
         {
             get { return this._Properties; }
             // Replacing the list triggers a save, but adding to it or editing its items does not,
-            // so SetProperty(name, value) never persists on its own.
+            // so SetProperty(name, value) saves explicitly.
             set { this.SetProperty<List<PropertyItem>>(ref this._Properties, value, this.OnSettingsChanged); }
         }
         #endregion
@@ -132,10 +132,12 @@ namespace VallaNo.Configuration
             }
             else
             {
-                // This mutates the existing item rather than replacing the list, so no save is
-                // triggered here.
+                // This mutates the existing item rather than replacing the list, so the save is
+                // triggered explicitly below.
                 item.Value = value;
             }
+
+            this.OnSettingsChanged();
         }
 
         /// <summary>
