@@ -59,9 +59,9 @@ namespace RackViewer
 
             int added = 0;
             // Fills slots one after another from the start slot and stops at the end of the
-            // collection. Slots already in use on the way are overwritten, and the return value
+            // collection or at the first slot already in use, and the return value
             // may be below driveCount. Description and driveSKU are not stored.
-            for (int i = 0; i < driveCount && nextAvailableSlot < this.Count; i++)
+            for (int i = 0; i < driveCount && nextAvailableSlot < this.Count && string.IsNullOrEmpty(this.Items[nextAvailableSlot].Name); i++)
             {
                 this.Items[nextAvailableSlot].Name = driveModel;
                 // ConvertFromString throws on a colour string it cannot read, after earlier slots
