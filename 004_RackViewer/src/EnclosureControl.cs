@@ -440,9 +440,8 @@ namespace RackViewer
             new PropertyMetadata(new List<Drive>()));
 
         /// <summary>
-        /// The default List in this metadata is created once, in the static registration, and is
-        /// shared by every EnclosureControl that never sets SlotsA. Adding to it through one
-        /// control shows up in all of them. The same holds for SlotsB to SlotsE.
+        /// Each EnclosureControl is given its own List in the constructor, so adding to it
+        /// through one control does not show up in the others. The same holds for SlotsB to SlotsE.
         /// </summary>
         public List<Drive> SlotsA
         {
@@ -595,6 +594,15 @@ namespace RackViewer
                 return null;
             }
         }
+        public EnclosureControl()
+        {
+            this.SetValue(SlotsAProperty, new List<Drive>());
+            this.SetValue(SlotsBProperty, new List<Drive>());
+            this.SetValue(SlotsCProperty, new List<Drive>());
+            this.SetValue(SlotsDProperty, new List<Drive>());
+            this.SetValue(SlotsEProperty, new List<Drive>());
+        }
+
         #region Public Methods
 
         /// <summary>
