@@ -213,8 +213,8 @@ namespace RackViewer
         }
 
         /// <summary>
-        /// No try/catch here, unlike SaveAs, so a capture failure goes up to the caller while the
-        /// width is still 1024.
+        /// Like SaveAs, a capture failure is shown in a message box, and the width is put back
+        /// either way.
         /// </summary>
         private void Copy_Click(object sender, RoutedEventArgs e)
         {
@@ -222,10 +222,19 @@ namespace RackViewer
             this.Width = 1024;
             this.UpdateLayout();
 
-            ImageCapturer.CopyToClipboard(this._LayoutRoot);
-
-            this.Width = width;
-            this.UpdateLayout();
+            try
+            {
+                ImageCapturer.CopyToClipboard(this._LayoutRoot);
+            }
+            catch (Exception ex)
+            {
+                MessageBox.Show(ex.Message);
+            }
+            finally
+            {
+                this.Width = width;
+                this.UpdateLayout();
+            }
 
         }
         /// <summary>
