@@ -100,7 +100,7 @@ namespace RackViewer
  
             // Draws labels from the top down, numbering from 1. The label after the loop adds one
             // more at the bottom edge, which can repeat a position the loop already used.
-            for (double i = emptyRackSpaceOffset; i <= ActualHeight; i += ULineOffset)
+            for (double i = emptyRackSpaceOffset; ULineOffset > 0 && i <= ActualHeight; i += ULineOffset)
             {
                 DrawText(drawingContext, startU.ToString(), new Point(ActualWidth / 2, i));
                 startU++;
