@@ -15,7 +15,7 @@ namespace RackViewer
         {
             // True only when every character of the text is a digit, so "-1" or "1.5" fall through
             // to the other checks and end up Visible.
-            return s.ToString().All(char.IsDigit);
+            return s.ToString().Length > 0 && s.ToString().All(char.IsDigit);
         }
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
         {
