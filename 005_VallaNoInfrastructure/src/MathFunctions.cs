@@ -47,7 +47,7 @@ namespace VallaNo.Infrastructure
             // The quotient is cast to int, so it must fit in Int32.
             if ((value % significance) != 0)
             {
-                return (int)(value / significance) * (significance) + significance;
+                return (int)Math.Floor(value / significance) * (significance) + significance;
             }
             else
             {
@@ -72,7 +72,7 @@ namespace VallaNo.Infrastructure
             // quotient must fit in Int32.
             if ((value % significance) != 0)
             {
-                return (int)(value / significance) * (significance);
+                return (int)Math.Floor(value / significance) * (significance);
             }
             else
             {
@@ -95,7 +95,7 @@ namespace VallaNo.Infrastructure
             // significance throws DivideByZeroException.
             if ((value % significance) != 0)
             {
-                return (value / significance * significance) + significance;
+                return ((value / significance - ((value < 0) != (significance < 0) ? 1 : 0)) * significance) + significance;
             }
             return value;
         }
@@ -115,7 +115,7 @@ namespace VallaNo.Infrastructure
             // DivideByZeroException.
             if ((value % significance) != 0)
             {
-                return (value / significance * significance);
+                return ((value / significance - ((value < 0) != (significance < 0) ? 1 : 0)) * significance);
             }
             return value;
         }
