@@ -53,7 +53,13 @@ namespace VallaNo.Infrastructure
             CollectionView = collectionView;
         }
 
-        public CollectionViewSource CollectionView { get; set; }
+        private CollectionViewSource collectionViewSource;
+
+        public CollectionViewSource CollectionView
+        {
+            get { return collectionViewSource; }
+            set { SetProperty(ref collectionViewSource, value); }
+        }
 
         public override string ToString()
         {
