@@ -15,7 +15,7 @@ namespace VallaNo.Infrastructure
         /// </summary>
         /// <typeparam name="T"></typeparam>
         /// <param name="container"></param>
-        public static void RegisterTypeForNavigation<T, TViewModel>(this IContainerRegistry container)
+        public static void RegisterTypeForNavigation<T, TViewModel>(this IContainerRegistry container) where TViewModel : class
         {
             // The view and TViewModel are registered together, so navigating to the view also sets
             // up TViewModel as its view model.
