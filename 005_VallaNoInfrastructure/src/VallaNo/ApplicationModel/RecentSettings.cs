@@ -31,6 +31,8 @@ namespace VallaNo.ApplicationModel
         /// </summary>
         private static bool _initialized = false;
 
+        private static bool _readFailed = false;
+
         private static object syncRoot = new object();
         /// <summary>
         /// This map holds the whole settings store as strings keyed by
@@ -93,6 +95,11 @@ namespace VallaNo.ApplicationModel
             {
                 lock (syncRoot)
                 {
+                    if (_readFailed)
+                    {
+                        return;
+                    }
+
                     string fileName = GetSettingsPath();
 
                     // The pairs are copied out under the lock so that serialization sees a stable
@@ -147,6 +154,7 @@ namespace VallaNo.ApplicationModel
             }
             catch (Exception ex)
             {
+                _readFailed = ex is IOException;
                 Error.PublishQuietly(ex);
             }
         }
