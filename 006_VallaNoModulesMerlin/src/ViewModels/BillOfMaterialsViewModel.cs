@@ -388,7 +388,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             get
             {
                 return _togglePricingCommand ??
-                    (_togglePricingCommand = new DelegateCommand(OnBOMCopyCommandExecute));
+                    (_togglePricingCommand = new DelegateCommand(() => ShowPricing = !showPricing));
             }
         }
 
@@ -406,6 +406,10 @@ namespace VallaNo.Modules.Merlin.ViewModels
         /// </summary>
         private void OnBOMCopyCommandExecute()
         {
+            if (BillOfMaterials == null)
+            {
+                return;
+            }
             // This is a global ServiceStack setting, so it also affects any later ToCsv call in
             // the process. Tabs let the copied text paste into separate spreadsheet columns.
             CsvConfig.ItemSeperatorString = "\t";
@@ -681,9 +685,9 @@ namespace VallaNo.Modules.Merlin.ViewModels
             }
             catch (Exception e)
             {
-                // Any failure, including one from the dialog or the serializer, is rethrown with
+                // Any failure, including one from the dialog or the serializer, is reported with
                 // its message prefixed.
-                throw new ApplicationException("OCA Export Manifest creation failed: " + e.Message);
+                MessageBoxService?.Show(null, "OCA Export Manifest creation failed: " + e.Message, MessageBoxButtons.OK, MessageBoxImage.Error);
             }
         }
 
