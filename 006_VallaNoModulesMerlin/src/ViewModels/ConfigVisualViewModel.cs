@@ -106,6 +106,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
                 // A palette colour counts as open only if no disk group already uses it, so groups
                 // keep colours they were given earlier and new groups avoid duplicates.
                 var OpenColors = ColorPalettes.Default.Select(f => f.ToString()).ToArray().Where(c => (from ds in StoreServ.DiskGroups where ds.Color != null && (ds.Color.Equals(c)) select ds).Count() == 0).ToArray();
+                if (OpenColors.Length == 0)
+                    OpenColors = ColorPalettes.Default.Select(f => f.ToString()).ToArray();
 
                 int i = 0;
                 int j = 0;
@@ -114,8 +116,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
                     if (string.IsNullOrEmpty(dg.Color))
                     {
                         // Once the open colours run out, every further uncoloured group reuses the
-                        // last open colour. If every palette colour is taken, the array is empty
-                        // and indexing throws.
+                        // last open colour. If every palette colour is taken, the whole palette
+                        // is used as the open colours.
                         i = Math.Min(j, OpenColors.Length - 1);
                         dg.Color = OpenColors[i];
                         j++;
