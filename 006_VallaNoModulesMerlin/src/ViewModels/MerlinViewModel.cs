@@ -26,6 +26,7 @@ using System.ComponentModel;
 using System.Diagnostics;
 using System.IO;
 using System.Linq;
+using System.Globalization;
 using System.Media;
 using System.Windows;
 using System.Windows.Input;
@@ -1242,6 +1243,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
             {
                 if (obj is MenuItem item)
                     SelectedArray.ChassisType = item.Tag.ToString();
+                else if (obj is string partNumber)
+                    SelectedArray.ChassisType = partNumber;
             }
         }
 
@@ -1529,7 +1532,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
                     // ratio exceeds 1; a ratio of exactly 1.0 changes nothing.
                     if (apps.Any() && ratio > 1)
                     {
-                        SelectedArray.ReductionRatio = ratio;
+                        if (SelectedArray != null)
+                            SelectedArray.ReductionRatio = ratio;
                         _manager.Project.DataReductionRatio = ratio;
                         _manager.Project.ApplicationDatasets = apps;
                     }
@@ -1586,9 +1590,9 @@ namespace VallaNo.Modules.Merlin.ViewModels
         {
             if (SelectedArray != null && !string.IsNullOrEmpty(percent))
             {
-                // The occupancy parameter is parsed with the current culture. Text that fails to
+                // The occupancy parameter is parsed with the invariant culture. Text that fails to
                 // parse leaves the occupancy unchanged.
-                if (double.TryParse(percent, out double result))
+                if (double.TryParse(percent, NumberStyles.Float, CultureInfo.InvariantCulture, out double result))
                     SelectedArray.EnclosureOccupancyPercent = result;
             }
         }
@@ -1783,7 +1787,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
         {
             if (HasSelectedArray)
             {
-                var bestFitDrive = SelectedArray.Specifications?.Drives?.OrderByDescending(x => x.CapacityGB).Take(3).OrderBy(x => x.CapacityGB).FirstOrDefault();
+                var bestFitDrive = SelectedArray.Specifications?.Drives?.FirstOrDefault(x => !string.IsNullOrEmpty(driveModel) && x.Model == driveModel) ?? SelectedArray.Specifications?.Drives?.OrderByDescending(x => x.CapacityGB).Take(3).OrderBy(x => x.CapacityGB).FirstOrDefault();
                 if (bestFitDrive != null)
                 {
                     // The group name is based on the current count, so the first added group on an
