@@ -214,9 +214,11 @@ namespace VallaNo.Modules.Nimble.Controls
             string[] order = SizeSuffixesBase2.ToArray();
             if (!string.IsNullOrEmpty(SizeUnit))
             {
-                // In is looked up in the binary list. Default "TB" is not found there, so IndexOf
-                // returns -1 and the offset is clamped to 0, which makes the source KiB.
-                int offset = Math.Max(SizeSuffixesBase2.IndexOf(SizeUnit), 0);
+                // In is looked up in the binary list, then in the index-aligned decimal list, so
+                // default "TB" gives the TiB rank. An unknown unit clamps to 0, which makes the source KiB.
+                int offset = SizeSuffixesBase2.IndexOf(SizeUnit);
+                if (offset < 0) offset = SizeSuffixesBase10.IndexOf(SizeUnit);
+                offset = Math.Max(offset, 0);
                 Array.Copy(SizeSuffixesBase2.ToArray(), offset, order, 0, SizeSuffixesBase2.Count - offset);
             }
 
@@ -250,9 +252,11 @@ namespace VallaNo.Modules.Nimble.Controls
 
             if (!string.IsNullOrEmpty(SizeUnit))
             {
-                // The offset comes from the binary list, so In must be a binary suffix. Default
-                // "TB" again gives offset 0, which is treated as KiB.
-                int offset = Math.Max(SizeSuffixesBase2.IndexOf(SizeUnit), 0);
+                // The offset comes from the binary list, then from the index-aligned decimal list,
+                // so default "TB" gives the TB rank. An unknown unit clamps to 0, treated as KiB.
+                int offset = SizeSuffixesBase2.IndexOf(SizeUnit);
+                if (offset < 0) offset = SizeSuffixesBase10.IndexOf(SizeUnit);
+                offset = Math.Max(offset, 0);
                 Array.Copy(SizeSuffixesBase10.ToArray(), offset, order, 0, SizeSuffixesBase10.Count - offset);
                 // Rank of the source unit: KiB is 1, MiB is 2, GiB is 3.
                 papowerOffset = offset + 1;
