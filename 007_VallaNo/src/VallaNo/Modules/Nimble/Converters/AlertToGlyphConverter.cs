@@ -54,8 +54,7 @@ namespace VallaNo.Modules.Nimble.Converters
                         glyph = infoGlyph;
                         break;
                     case AlertMode.Text:
-                        glyph = string.Empty;
-                        break;
+                        return string.Empty;
                     case AlertMode.Locked:
                         glyph = lockedGlyph;
                         break;
