@@ -99,7 +99,7 @@ namespace VallaNo.Modules.Nimble.Export
             catch (IOException ex)
             {
                 // A low word of 32 in the HRESULT is the Win32 sharing violation, meaning the file
-                // is open in another program. Other IOExceptions are silently dropped.
+                // is open in another program. Other IOExceptions are shown to the user.
                 if ((Marshal.GetHRForException(ex) & 0xFFFF) == 32)
                 {
                     string title = string.Empty;
@@ -111,6 +111,10 @@ namespace VallaNo.Modules.Nimble.Export
                         // answering Yes while the file stays locked.
                         SaveAs(document, outputFilePath);
                     }
+                }
+                else
+                {
+                    MessageBox.Show(Application.Current.MainWindow, ex.Message, "VallaNo", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             catch (Exception)
