@@ -263,8 +263,7 @@ namespace VallaNo.Modules.Nimble.Managers
             var chassisCount = 0;
 
             // The loop is bounded by the chassis limit. If neither category branch selects a pack,
-            // chassisCount does not advance, so the loop only ends through RemainingTB or
-            // ChassisMax changing.
+            // the loop stops and no further shelves are added.
             while (RemainingTB > 0 && chassisCount < SystemChassisExpansion.ChassisMax)
             {
                 DrivePack drivePack = null;
@@ -321,6 +320,10 @@ namespace VallaNo.Modules.Nimble.Managers
                     // The need may still be unmet after ChassisMax shelves. No error is raised,
                     // and the array is returned undersized.
                     RemainingTB = CapacityNeedsTB - storageArray.MaxRecommendedEffectiveUsableTB;
+                }
+                else
+                {
+                    break;
                 }
             }
         }
