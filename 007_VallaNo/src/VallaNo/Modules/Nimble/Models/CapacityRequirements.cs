@@ -221,6 +221,7 @@ namespace VallaNo.Modules.Nimble.Models
 		/// </summary>
 		private void OnPropertyChanged()
 		{
+			OnCurrentArrayCapacityChanged();
 			RaisePropertyChanged(string.Empty);
 		}
 
