@@ -107,6 +107,7 @@ namespace VallaNo.Modules.Nimble.Models
         {
             this.Set(message, mode);
             this.RemediationAction = remediation;
+            this.FixCommand.RaiseCanExecuteChanged();
         }
 
 
