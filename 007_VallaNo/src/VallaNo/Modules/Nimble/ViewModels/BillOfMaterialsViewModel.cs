@@ -175,8 +175,8 @@ namespace VallaNo.Modules.Nimble.ViewModels
         {
             if (storageArray != null)
             {
-                // Null-conditional applies only to Controller; a null PowerConnector throws here.
-                C19Required = storageArray.Controller?.PowerConnector.Equals("C19") ?? false;
+                // A missing controller or power connector means C19 is not required.
+                C19Required = storageArray.Controller?.PowerConnector?.Equals("C19") ?? false;
                 if (storageArray.BillOfMaterials == null)
                 {
                     storageArray.BillOfMaterials = await GenerateBOMAsync(storageArray);
@@ -413,6 +413,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                         PartNumber = x.Key,
                         Description = x.First().Description,
                         Quantity = x.Sum(q => q.Quantity),
+                        Highlight = x.Any(i => i.Highlight == true),
                         Price = x.Any(i => i.Price.HasValue) ? x.Sum(q => q.Price) : null
                     });
 
