@@ -248,7 +248,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
 				MaxPossibleCacheSize = Math.Min(MaxPossibleCacheSize, storageArray.Controller.MaxCacheTB);
 
 				// Cache Size beyond MaxPossibleCacheSize will not display correctly. 
-				CacheMaxedOut = storageArray.CacheTB > storageArray.Controller.MaxCacheTB;
+				CacheMaxedOut = storageArray.CacheTB > MaxPossibleCacheSize;
                 // Clipping keeps the gauge value inside its scale. For example, 12 TB of cache
                 // against an 8 TB maximum shows 8.
                 CacheSize = Math.Min(storageArray.CacheTB, MaxPossibleCacheSize);
