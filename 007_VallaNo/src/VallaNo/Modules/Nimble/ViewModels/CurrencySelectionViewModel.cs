@@ -112,11 +112,11 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
         public void OnDialogOpened(IDialogParameters parameters)
         {
-            // Reads the backing field, not the Currencies property, so the list must already have
-            // been loaded by a binding before the dialog opens. An unknown or missing ISO symbol
+            // Reads the Currencies property, so the list is loaded here if no binding has read it
+            // before the dialog opens. An unknown or missing ISO symbol
             // leaves the selection null.
             var currentCurrency = parameters.GetValue<string>("CurrentCurrency");
-            SelectedCurrency = _currencies.FirstOrDefault(x => x.IsoSymbol == currentCurrency);
+            SelectedCurrency = Currencies.FirstOrDefault(x => x.IsoSymbol == currentCurrency);
         }
 
         #endregion Dialog specific overrides
