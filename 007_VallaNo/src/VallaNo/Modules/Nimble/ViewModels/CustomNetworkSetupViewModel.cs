@@ -119,7 +119,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             if (StorageArray is object)
             {
                 Note    = string.Format(UIStrings.NetworkOption_Note1, 2);
-                Note2   = string.Format(UIStrings.NetworkOption_Note2, StorageArray.Controller.PCISlots);
+                Note2   = string.Format(UIStrings.NetworkOption_Note2, StorageArray.Controller?.PCISlots ?? 0);
 
                 var networkOptions = _repository?.GetNetworkCardsGen5().ToList();
                 if (networkOptions is object && networkOptions.Any())
