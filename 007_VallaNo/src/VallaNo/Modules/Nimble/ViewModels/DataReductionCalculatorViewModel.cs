@@ -36,9 +36,8 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
         public DataReductionCalculatorViewModel(NimbleRepository repository)
         {
-            // Assigns the field and bypasses the setter, so list changes are not observed until
-            // OnDialogOpened replaces the list.
-            applicationDatasets = new BindingList<ApplicationDataset>();
+            // Goes through the property setter so the ListChanged handler is attached.
+            ApplicationDatasets = new BindingList<ApplicationDataset>();
             // Ratios of zero or less are left out. The list is null when Components is null.
             ReductionRatios = repository.Components?.ApplicationCompressionRatios.Where(x => x.EstimatedRatio > 0).ToList();
             InitializeCommands();
