@@ -453,6 +453,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             {
                 SelectedWorkload.IsDirty = false;
                 SelectedView = WORKLOAD_EDITOR;
+                used = true;
             }
         }
 
@@ -624,7 +625,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
             int i = 0;
             foreach (var wl in InfosightInputs.Data.MyApps)
             {
-                wl.Color = _palette.GlobalEntries[i++].Fill;
+                wl.Color = _palette.GlobalEntries[i++ % _palette.GlobalEntries.Count].Fill;
             }
         }
 
