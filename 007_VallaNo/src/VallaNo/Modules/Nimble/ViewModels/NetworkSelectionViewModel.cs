@@ -25,12 +25,12 @@ namespace VallaNo.Modules.Nimble.ViewModels
         private readonly NimbleRepository _Repository;
         private readonly ActionManager _actionManager;
 
-        [InjectionConstructor]
         public NetworkSelectionViewModel()
         {
 
         }
 
+        [InjectionConstructor]
         public NetworkSelectionViewModel(NimbleViewModel viewmodel, ActionManager actionManager, NimbleRepository repository, IEventAggregator eventAggregator, ILoggerFacade logger) : base(eventAggregator, logger)
         {
             _Repository = repository;
@@ -269,7 +269,8 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 SelectedPortsA = obj as string;
                 // The secondary lookup filters on the primary port label, so it has to be
                 // refreshed whenever that label changes.
-                RefreshSecondaryNetWork(); ;
+                RefreshSecondaryNetWork();
+                RefreshSecondaryNetWorkPorts();
                 TryResolve();
 
             }
