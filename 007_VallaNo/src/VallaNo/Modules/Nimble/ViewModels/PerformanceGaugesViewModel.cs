@@ -191,13 +191,18 @@ namespace VallaNo.Modules.Nimble.ViewModels
                     SequentialWrite = declaredPerfMetrics.Max(x => x.SequentialWrite) * mult,
                 };
 
-                // If the repository has no data for the model, this block is skipped.
-                // ArrayPerformance, MaximumPerformance and DedupeStatus then keep the values from
-                // the previous array.
+                // If the repository has no data for the model, this block is skipped and the
+                // values from the previous array are cleared below.
                 ArrayPerformance = _repository.GetArrayPerformance(storageArray.Controller.Name, (int)storageArray.PerformanceMode);
                 DedupeStatus = GetDeduplicationStatus(storageArray.PerformanceMode);
 
                 _logger.Debug($"RefreshPerformanceData took {sw.Elapsed}");
+            }
+            else
+            {
+                ArrayPerformance = null;
+                MaximumPerformance = null;
+                DedupeStatus = null;
             }
         }
         private void CheckCurrentConfigurations(StorageArray storageArray)
