@@ -307,9 +307,9 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
         private void RefreshSummary()
         {
-            // The legacy path passes no NIC, so for older hardware the summary shows only the
-            // onboard row.
-            NetworkSummary = _selectedArray?.Controller?.IsGen5 == true ? GetNetworkSummary() : GetNetworkSummaryLegacy(null);
+            // The legacy path looks up the NIC stored on the array by its SKU, so for older
+            // hardware the summary shows the onboard row and the selected cards.
+            NetworkSummary = _selectedArray?.Controller?.IsGen5 == true ? GetNetworkSummary() : GetNetworkSummaryLegacy(_selectedArray?.Controller == null ? null : _Repository.GetNICs(_selectedArray.Controller.Name).FirstOrDefault(x => x.SKU == _selectedArray.Network.NetworkSKU));
         }
 
         private void RefreshPrimaryNetWork()
