@@ -73,6 +73,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         void OnItemSelected()
         {
             CommitCommand.RaiseCanExecuteChanged();
+            RemoveScheduleCommand.RaiseCanExecuteChanged();
         }
 
         public DataRetentionModelFlags AllowedModels
