@@ -38,6 +38,8 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             // The step is reset before taking the new scenario so a reused dialog always starts at
             // the first step.
             Scenario = (Notification as CreateBasicScenarioNotification).Scenario;
+            _Schemes = null;
+            RaisePropertyChanged(nameof(Schemes));
             base.OnNotificationChanged();
         }
 
