@@ -3,6 +3,8 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using VallaNo.Data;
 using VallaNo.Dialogs;
 using VallaNo.IO;
@@ -46,6 +48,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         string _SearchText;
         string _SearchResultText = String.Empty;
         DelegateCommand _SearchCommand;
+        int _QueryGeneration;
 
         public ConfigurationViewModel()
         {
@@ -524,9 +527,13 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             // arrive.
             Configurations.Clear();
 
+            var generation = ++_QueryGeneration;
+            var scheduler = SynchronizationContext.Current != null ? TaskScheduler.FromCurrentSynchronizationContext() : TaskScheduler.Current;
             var sw = Stopwatch.StartNew();
             AutoConfiguration.QueryAsync(query).ContinueWith(task =>
             {
+                if (generation != _QueryGeneration)
+                    return;
                 ListResult<SizingConfiguration> result = task.Result;
                 if (result.Succeeded)
                 {
@@ -558,7 +565,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 // The list is filtered on success and on failure alike, so after a failed query
                 // the visible list is empty.
                 FilterConfigurations();
-            });
+            }, scheduler);
         }
 
         public string MinimumCapacity
