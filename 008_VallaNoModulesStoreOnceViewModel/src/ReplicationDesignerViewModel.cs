@@ -1226,17 +1226,24 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 AnalysisItems.Add(new AnalysisEventItem(EventKind.Warning, "Replication", UIStrings.ReplicationWarning_SystemsWithoutJobs, emptyCount));
             }
 
-            // This guard keeps the mean from dividing by zero when the scenario has no jobs.
-            if (Scenario.Jobs.Count > 0)
+            // This guard skips the check when the scenario has no jobs or there are no systems.
+            var systemCount = ReplicationNodes.Count(node => node.UnitId != "System_CloudBank");
+            if (Scenario.Jobs.Count > 0 && systemCount > 0)
             {
-                // Load balance uses the mean job size across all jobs in the scenario. For
-                // example, if jobs total 1000 across 10 jobs, the mean is 100, so any node whose
-                // own (non-replica) jobs add up to less than 80 or more than 120 is flagged.
-                var expected = Scenario.Jobs.Sum(x => x.Size) / Scenario.Jobs.Count;
+                // Load balance spreads the total job size evenly across the systems. For
+                // example, if jobs total 1000 across 4 systems, the expected load is 250, so any
+                // system whose own (non-replica) jobs add up to less than 200 or more than 300 is
+                // flagged.
+                var expected = Scenario.Jobs.Sum(x => x.Size) / systemCount;
                 var lowWatermark = expected - (expected * 0.2);
                 var highWatermark = expected + (expected * 0.2);
                 foreach (var item in ReplicationNodes)
                 {
+                    if (item.UnitId == "System_CloudBank")
+                    {
+                        continue;
+                    }
+
                     // Only jobs the node originally holds count toward its load. Replicas have
                     // IsReplicated set, so they are skipped. Nodes with no jobs total 0, which is
                     // below the low mark whenever the mean is above 0.
