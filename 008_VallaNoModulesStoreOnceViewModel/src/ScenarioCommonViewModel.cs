@@ -856,12 +856,13 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         {
           SelectedJob.DedupeRatio = CapacityCalculations.CalculateDedupeRatio( SelectedJob ).Ratio;
           
-          // A new job is added as a clone, so later edits to the selected instance do not change
-          // the stored copy. A job that is already in the list is updated in place.
+          // A new job is added as a clone, and the clone becomes the selection so it is the stored
+          // copy from then on. A job that is already in the list is updated in place.
           if (!Scenario.Jobs.Contains(SelectedJob))
           {
             var clone = (BackupJob)SelectedJob.Clone();
             Scenario.Jobs.Add(clone);
+            SelectedJob = clone;
           }
 
           SelectedJobView = JOB_LIST;

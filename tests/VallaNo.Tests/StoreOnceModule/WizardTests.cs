@@ -39,7 +39,7 @@ namespace VallaNo.Tests.StoreOnceModule
             var job = Assert.Single(scenario.Jobs);
             Assert.Equal(0, wizard.SelectedJobView);
             Assert.Equal(BackupDataTypes.Exchange, job.DataType);
-            Assert.NotSame(wizard.SelectedJob, job);
+            Assert.Same(wizard.SelectedJob, job);
             Assert.True(wizard.NextCommand.CanExecute());
         }
 
