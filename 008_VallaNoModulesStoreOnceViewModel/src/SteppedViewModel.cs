@@ -74,8 +74,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         }
         /// <summary>
         /// Only this overload passes the services to the base constructor. It does not chain to
-        /// this(), so it creates NextCommand and BackCommand nowhere, and they stay null. The null
-        /// checks in OnStepIndexChanged allow for that.
+        /// this(), so it creates NextCommand and BackCommand itself.
         /// </summary>
         protected SteppedViewModel(IContainerExtension unityContainer, IRegionManager regionManager, IEventAggregator eventAggregator, ILoggerFacade logger, IDialogService dialogService, IMessageBoxService messageboxService)
            : base(unityContainer, regionManager, eventAggregator, logger, dialogService, messageboxService)
@@ -86,6 +85,8 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             this.Logger = logger;
             this.DialogService = dialogService;
             this.MessageBoxService = messageboxService;
+            this.NextCommand = new DelegateCommand(this.OnExecuteNext, this.CanMoveNext);
+            this.BackCommand = new DelegateCommand(this.OnExecuteBack, this.CanMoveBack);
         }
         #endregion
 
