@@ -228,21 +228,26 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 CardOrderIsProper = true;
 
                 List<FlexIOCard> cards = new List<FlexIOCard>();
+                List<int> positions = new List<int>();
                 if (TargetModel.Slot1Card != null && !string.IsNullOrEmpty(TargetModel.Slot1Card.SKU))
                 {
                     cards.Add(TargetModel.Slot1Card);
+                    positions.Add(1);
                 }
                 if (TargetModel.Slot2Card != null && !string.IsNullOrEmpty(TargetModel.Slot2Card.SKU))
                 {
                     cards.Add(TargetModel.Slot2Card);
+                    positions.Add(2);
                 }
                 if (TargetModel.Slot4Card != null && !string.IsNullOrEmpty(TargetModel.Slot4Card.SKU))
                 {
                     cards.Add(TargetModel.Slot4Card);
+                    positions.Add(3);
                 }
                 if (TargetModel.Slot5Card != null && !string.IsNullOrEmpty(TargetModel.Slot5Card.SKU))
                 {
                     cards.Add(TargetModel.Slot5Card);
+                    positions.Add(4);
                 }
                 List<FlexIOCard> LeftAligned = 
                     cards
@@ -250,12 +255,12 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                     .ToList<FlexIOCard>();
                 if (LeftAligned != null && LeftAligned.Count > 0)
                 {
-                    for (int i = 0; i < LeftAligned.Count; i++)
+                    for (int i = 0; i < cards.Count; i++)
                     {
-                        FlexIOCard card = LeftAligned[i];
+                        FlexIOCard card = cards[i];
                         // With 2 left-aligned cards, each must sit at position 1 or 2. A card at
                         // position 3 fails the check.
-                        if (GetIndexOfCard(card) > LeftAligned.Count) { 
+                        if (card.SlotOrdering == FlexIOSlotOrdering.LeftAligned && positions[i] > LeftAligned.Count) { 
                             CardOrderIsProper = false;
                         }
                     }
@@ -267,12 +272,12 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                     .ToList<FlexIOCard>();
                 if (RightAligned != null && RightAligned.Count > 0)
                 {
-                    for (int i = 0; i < RightAligned.Count; i++)
+                    for (int i = 0; i < cards.Count; i++)
                     {
-                        FlexIOCard card = RightAligned[i];
+                        FlexIOCard card = cards[i];
                         // With 1 right-aligned card, it must sit at position 4. Any position of 3
                         // or lower fails the check.
-                        if (GetIndexOfCard(card) <= 4 - RightAligned.Count)
+                        if (card.SlotOrdering == FlexIOSlotOrdering.RightAligned && positions[i] <= 4 - RightAligned.Count)
                         {
                             CardOrderIsProper = false;
                         }
