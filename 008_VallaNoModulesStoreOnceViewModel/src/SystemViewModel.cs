@@ -212,9 +212,13 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
          // it by the explicit call below.
          TargetModel = new ProductModel( SelectedModel );
 
-         if ( MaxCapacityKits - MinCapacityKits > 0 )
+         if ( MaxCapacityKits >= MinCapacityKits )
          {
             CapacityKitCount = MinCapacityKits;
+         }
+         else
+         {
+            CapacityKitCount = MaxCapacityKits;
          }
 
          // Called directly because the kit count may not change, and SetProperty then raises no
@@ -325,7 +329,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                   uint kitCount = kit.MaxInstances;
                   if ( lastDrawer )
                   {
-                     var trimCount = CapacityKitCount % KITS_PER_DRAWER;
+                     var trimCount = ( CapacityKitCount - 1 ) % KITS_PER_DRAWER + 1;
                      // The drawer itself stands in for one kit, so one fewer kit product is needed
                      // in it.
                      if ( drawer.TreatDrawersAsFirstKit )
