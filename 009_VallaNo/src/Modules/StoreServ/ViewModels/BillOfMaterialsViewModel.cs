@@ -367,6 +367,8 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             CsvConfig.ItemSeperatorString = "\t";
             // Prices are included only when ShowPricing is true; the cast to object lets the two
             // anonymous result types share one variable.
+            if (BillOfMaterials == null)
+                return;
             var content = ShowPricing ? (object)BillOfMaterials.Select(x => new { x.PartNumber, x.Description, x.Quantity, x.Price }) : BillOfMaterials.Select(x => new { x.PartNumber, x.Description, x.Quantity });
             var clip = content.ToCsv();
             Clipboard.SetData(DataFormats.Text, clip);
@@ -418,7 +420,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 // Template rows are one per distinct part number; the first description found for
                 // a part number is kept.
                 var skus = QuickSpecs.Data?.SKUs.Select(x => new { x.PartNumber, x.Description }).DistinctBy(x => x.PartNumber);
-                if(skus.Any())
+                if(skus != null && skus.Any())
                 {
                     var dataTable = new DataTable("SKUs");
                     dataTable.Columns.Add("Part Number",typeof(String));
