@@ -245,9 +245,9 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             {
                 foreach (var hba in hbas)
                 {
-                    // portIndex starts at 0, so this branch never fires for the first adapter;
+                    // The built-in host ports bundle is added once, for the first matching adapter;
                     // once set, later bundles are offset by the built-in host ports.
-                    if (hba.PEM_PortType == SelectedArray.Specifications.HostPortType.ConvertPortType() && portIndex > 0)
+                    if (hba.PEM_PortType == SelectedArray.Specifications.HostPortType.ConvertPortType() && portIndex == 0)
                     {
                         portIndex = SelectedArray.Specifications.HostPorts;
                         ret.Add(new HostPortsBundle { TotalPorts = portIndex });
