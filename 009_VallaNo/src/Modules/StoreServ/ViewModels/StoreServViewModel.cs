@@ -28,6 +28,7 @@ using System.Collections.Generic;
 using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Windows;
@@ -1143,7 +1144,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     // Only integration names that exist in IntegrationOptions and belong to the
                     // selected model are offered. Unknown names are dropped, so the later
                     // Enum.Parse cannot fail on them.
-                    return Enum.IsDefined(typeof(IntegrationOptions), x.Integration) && x.Model == SelectedArray?.Model;
+                    return x.Integration != null && Enum.IsDefined(typeof(IntegrationOptions), x.Integration) && x.Model == SelectedArray?.Model;
                 }
             );
             // Several specification rows can share one integration, so Distinct keeps one menu
@@ -1673,7 +1674,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         {
             if (SelectedArray != null && !string.IsNullOrEmpty(percent))
             {
-                SelectedArray.EnclosureOccupancyPercent = double.Parse(percent);
+                SelectedArray.EnclosureOccupancyPercent = double.Parse(percent, CultureInfo.InvariantCulture);
             }
         }
 
@@ -1830,7 +1831,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             }
             // An array with no disk groups is discarded, so a cancelled wizard or a model with no
             // drives adds nothing.
-            if (!newArray.DiskGroups.Any())
+            if (newArray == null || !newArray.DiskGroups.Any())
             {
                 return null;
             }
