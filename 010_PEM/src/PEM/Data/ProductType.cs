@@ -59,7 +59,7 @@ namespace PEM.Data
         /// </summary>
         [Display(Name = "StoreServ 20800R2")]
         PRODUCT_20800R2,
-        [Display(Name = "StoreServ 20450R2")]
+        [Display(Name = "StoreServ 20840R2")]
         PRODUCT_20840R2,
         [Display(Name = "StoreServ 20850R2")]
         PRODUCT_20850R2,
