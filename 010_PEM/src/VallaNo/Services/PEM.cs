@@ -328,7 +328,7 @@ namespace VallaNo.Services
         public static DataPEM GetInterpolatedMetrics(Config pem_Config, Workload pem_Workload, bool PortThrottle = true, double? ResponseTimeLimit = null)
         {
             string id = $"{pem_Workload.accessMode} {pem_Workload.blockSize / 1024}K {pem_Workload.readPct}%, {pem_Config.volType}";
-            DataPEM result = new DataPEM { BlockSize = pem_Workload.blockSize, Name = id };
+            DataPEM result = new DataPEM { BlockSize = pem_Workload.blockSize, Name = id, IsInterpolated = true };
             try
             {
                 // The port count is zeroed here as well as in GetMetrics, and PortThrottle is
@@ -341,12 +341,14 @@ namespace VallaNo.Services
                 int originalReadPercentage = pem_Workload.readPct;
                 //temporarily set readpercent to 100
                 pem_Workload.readPct = 100;
-                // Errors from the nested runs are not checked; a failed run keeps IOPS 0 and still
-                // feeds the blend.
+                // A failed nested run stops the blend and its error is reported through the
+                // result.
                 DataPEM Read = GetMetrics(pem_Config, pem_Workload, PortThrottle, ResponseTimeLimit);
                 //temporarily set readpercent to 0
                 pem_Workload.readPct = 0;
                 DataPEM Write = GetMetrics(pem_Config, pem_Workload, PortThrottle, ResponseTimeLimit);
+                if (!Read.Success) { throw new ApplicationException(Read.ErrorMessage); }
+                if (!Write.Success) { throw new ApplicationException(Write.ErrorMessage); }
 
                 // Keys are read percentages, so the line runs between x = 0 (write) and x = 100
                 // (read).
