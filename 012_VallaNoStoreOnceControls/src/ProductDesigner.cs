@@ -387,10 +387,10 @@ namespace VallaNo.StoreOnce.Controls
 			StackPanel panel = BottomPanel;
 			if( DispersalStyle == RackDispersalStyles.VerticalAlternation)
 			{
-				// Only BottomPanel's count is checked. The product item sits at index 0, so the
-				// first item goes to BottomPanel (count 1 is odd, count becomes 2). While the
-				// count stays even, later items go to TopPanel.
-				if( BottomPanel.Children.Count % 2 == 0)
+				// The count of all items is checked. The product item is the first item, so the
+				// first added item goes to BottomPanel (count 1 is odd), the next to TopPanel
+				// (count 2 is even), and so on alternately.
+				if( Items.Count % 2 == 0)
 				{
 					panel = TopPanel;
 				}
