@@ -103,9 +103,8 @@ namespace VallaNo.StoreOnce.Configuration
                         partLists.Remove(configuration);
                     }
 
-                    // Unlike the checks above, this one has no greater-than-zero guard, so a yield
-                    // of zero stops after the first pass.
-                    if (query.MaxConfigurationYield != null && result.Items.Count >= query.MaxConfigurationYield.Value)
+                    // As in the checks above, a yield of zero means no limit.
+                    if (query.MaxConfigurationYield != null && query.MaxConfigurationYield.Value > 0 && result.Items.Count >= query.MaxConfigurationYield.Value)
                     {
                         break;
                     }
@@ -196,19 +195,20 @@ namespace VallaNo.StoreOnce.Configuration
             if (viables?.Count > 0)
             {
                 ProductModel result = viables[viables.Count - 1];
+                SizingConfiguration original = config.Clone();
                 AddAndScale(config, result, query);
 
                 if (IncludeAllPermutations)
                 {
                     for (int index = 0; index < viables.Count - 1; ++index)
                     {
-                        SizingConfiguration permutation = config.Clone();
+                        SizingConfiguration permutation = original.Clone();
 
                         AddAndScale(permutation, viables[index], query);
 
                         // With a null yield this comparison is false and nothing breaks; the set
                         // may end up one item over the limit.
-                        if(permutations.Count > query.MaxConfigurationYield)
+                        if(query.MaxConfigurationYield > 0 && permutations.Count > query.MaxConfigurationYield)
                         {
                             break;
                         }
