@@ -42,7 +42,8 @@ namespace VallaNo.StoreOnce.Data
         /// </summary>
         public AnalysisEventItem(EventKind kind, string context, string format, params object[] args)
         {
-            Kind = kind;
+            _Kind = kind;
+            OnKindChanged(kind);
             Context = context;
             this.Text = string.Format(format, args);
         }
