@@ -80,6 +80,8 @@ namespace VallaNo.StoreOnce.Data
             WeeklyChangeRate = source.WeeklyChangeRate;
             MonthlyChangeRate = source.MonthlyChangeRate;
             AnnualChangeRate = source.AnnualChangeRate;
+            IncrementalPercentage = source.IncrementalPercentage;
+            UnitId = source.UnitId;
             DedupeRatio = source.DedupeRatio;
             Application = source.Application;
             BackupType = source.BackupType;
@@ -454,6 +456,7 @@ namespace VallaNo.StoreOnce.Data
                     // CompressionRatio depends on the explicit value, so its bindings are told to
                     // refresh as well.
                     RaisePropertyChanged("CompressionRatio");
+                    OnVolatileChanged();
                 }
             }
         }
