@@ -63,8 +63,9 @@ namespace VallaNo.StoreOnce.Data
       for (int dayIndex = 0; dayIndex < scheme.Days.Count; dayIndex++)
       {
         var day = scheme.Days[dayIndex];
-        // Every daily event is sized with the steady-state compression ratio.
-        metrics.CompressionRatio = compressionRatio;
+        // The first backup is sized with the initial compression ratio; every later daily event
+        // uses the steady-state compression ratio.
+        metrics.CompressionRatio = dayIndex == 0 ? initialCompression : compressionRatio;
 
         if (day.EventType == DataRetentionEventTypes.Full)
         {
@@ -178,12 +179,13 @@ namespace VallaNo.StoreOnce.Data
       StandardCapacityMetric metrics = new StandardCapacityMetric(DEFAULT_ISV_OVERHEAD, DEFAULT_DEDUPE_INEFFICIENCY,
                                                                   DEFAULT_COMPRESSION, DEFAULT_CONTAINER_CHUNK_RATIO,
                                                                   DEFAULT_PORTION_MANIFEST_RATIO);
-      // One compression ratio is used for every event here, including the first full.
-      metrics.CompressionRatio = compressionRatio;
+      metrics.CompressionRatio = initialCompression;
 
       for (int dayIndex = 0; dayIndex < scheme.Days.Count; dayIndex++)
       {
         var day = scheme.Days[dayIndex];
+        // As in CalculateCapacity, the first backup uses the initial compression ratio.
+        metrics.CompressionRatio = dayIndex == 0 ? initialCompression : compressionRatio;
 
         if (day.EventType == DataRetentionEventTypes.Full)
         {
