@@ -134,7 +134,7 @@ namespace VallaNo.StoreOnce.Data
         double incrementalSize = job.Size * Math.Max(job.DailyChangeRate, job.IncrementalPercentage);
         // The job is passed along so that its per-event metrics are rebuilt.
         double jobCapacity = CalculateRequiredCapacityCore(fullSize, incrementalSize, scheme, includeIncrementals, 
-                                                           job.CompressionRatio, job.CompressionRatio, job.DailyChangeRate, job.WeeklyChangeRate, 
+                                                           job.InitialCompressionRatio, job.CompressionRatio, job.DailyChangeRate, job.WeeklyChangeRate, 
                                                            job.MonthlyChangeRate, job.AnnualChangeRate, job);
         capacity += jobCapacity;
       }
