@@ -20,7 +20,7 @@ namespace VallaNo.StoreOnce.Data
 		public DriveType(String displayName, String imageName, MemorySize size)
 		{
 			this.DisplayName = displayName;
-			this.ImageUri = new Uri("/VallaNo.Modules.StoreOnce;component/Resources/DriveTypes/" + imageName);
+			this.ImageUri = new Uri("/VallaNo.Modules.StoreOnce;component/Resources/DriveTypes/" + imageName, UriKind.Relative);
 			this.Size = size;
 		}
 
