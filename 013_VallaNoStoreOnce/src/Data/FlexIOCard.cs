@@ -30,9 +30,10 @@ namespace VallaNo.StoreOnce.Data
 				SKU = source.SKU;
 				Name = source.Name;
 				ShortName = source.ShortName;
-				// SlotOrdering is not copied, so a copy of a None card comes back with Forward
+				// SlotOrdering is copied too, so a copy of a None card keeps None
 				// ordering.
 				MaxThroughput = source.MaxThroughput;
+				SlotOrdering = source.SlotOrdering;
 			}
 		}
 
