@@ -78,7 +78,9 @@ namespace VallaNo.StoreOnce.Data
 		public ReplicationNode(ReplicationNode model) : this()
 		{
 			this.Model = model.Model;
-			// Schedule and ReplicationWindow are not copied, so the copy gets the defaults.
+			// Schedule and window are cloned so that editing the copy does not change the original.
+			this.Schedule = model.Schedule.Clone();
+			this.ReplicationWindow = model.ReplicationWindow.Clone();
 			this.Id = model.UnitId;
 			this.UnitId = model.UnitId;
 			this.FamilyName = model.FamilyName;
