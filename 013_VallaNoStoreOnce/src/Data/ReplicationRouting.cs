@@ -124,8 +124,8 @@ namespace VallaNo.StoreOnce.Data
 		/// </summary>
 		public override int GetHashCode()
 		{
-			// Equality is by value, but the hash is by reference.
-			return base.GetHashCode();
+			// Equality is by job and target, and so is the hash.
+			return unchecked(((JobId == null ? 0 : JobId.GetHashCode()) * 397) ^ (TargetHost == null ? 0 : TargetHost.GetHashCode()));
 		}
 
 		/// <summary>
