@@ -489,9 +489,8 @@ namespace VallaNo.StoreOnce.Data {
 
     private Double ComputeFullSize(BackupJob job) {
       Double remainingSize = 0;
-      // Each job uses the scenario-wide RawDataSize, not its own size, so every Advanced job
-      // counts every job's data.
-      Double sizePerDailyCheckpoint = RawDataSize;
+      // Each job uses its own raw size, so every Advanced job counts only its own data.
+      Double sizePerDailyCheckpoint = job.Size;
       DataRetentionScheme retentionScheme = job.BackupSchedule;
 
       // The first daily full is excluded, and the count never drops below zero. For example, 3
