@@ -18,9 +18,9 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
             {
                 incrementalSize = Math.Max(1, fullSize);
             }
-            // The starting full is counted once here before the retention tiers add their own
-            // entries.
-            var total = fullSize;
+            // The starting full is counted here only when no daily tier adds its own first full
+            // entry.
+            var total = scheme.DailyRetention.Value > 0 ? 0 : fullSize;
             SimpliVityCapacityMetric metric = new SimpliVityCapacityMetric(DEFAULT_ISV_OVERHEAD, DEFAULT_DEDUPE_INEFFICIENCY, DEFAULT_COMPRESSION, DEFAULT_CONTAINER_CHUNK_RATIO, DEFAULT_PORTION_MANIFEST_RATIO);
             metric.CompressionRatio = initialCompression;
 
@@ -39,7 +39,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
             {
                 // The first daily entry dedupes the whole full; later ones store only the daily
                 // change, e.g. 1000 GB at 0.05 gives 50 GB of new data.
-                metric.CompressionRatio = compressionRatio;
+                metric.CompressionRatio = i == 0 ? initialCompression : compressionRatio;
                 metric.Name = i == 0 ? "First Full" : "Full";
                 double dedupe = i == 0 ? fullSize : fullSize * dailyChangeRate;
                 double raw = fullSize;
