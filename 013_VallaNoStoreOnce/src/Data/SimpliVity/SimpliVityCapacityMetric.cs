@@ -45,7 +45,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
             if (RequiredCapacity > 0 && numberOfFulls > 0)
             {
                 CompactionRatio = (rawSize / RequiredCapacity);
-                AllFullsSize = numberOfFulls * RequiredCapacity;
+                AllFullsSize = numberOfFulls * rawSize;
                 DedupeRatio = RequiredCapacity > 0 ? AllFullsSize / RequiredCapacity : 1;
             }
             else
