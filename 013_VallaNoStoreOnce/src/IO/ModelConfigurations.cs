@@ -25,10 +25,11 @@ namespace VallaNo.StoreOnce.IO
         private static Dictionary<DriveSizePreferences, List<ProductModel>> baseConfigurationMap = new Dictionary<DriveSizePreferences, List<ProductModel>>();
         /// <summary>
         /// Default configurations keyed by system SKU, filled through AppendModel.
-        /// EmitBaseConfigurations fills it only while it is empty, so whichever drive-size
-        /// preference runs first decides its content for every later call.
+        /// EmitBaseConfigurations rebuilds it when it is empty or when the drive-size
+        /// preference differs from the one it was last built for.
         /// </summary>
         private static Dictionary<string, List<ProductModel>> baseConfigurations = new Dictionary<string, List<ProductModel>>();
+        private static DriveSizePreferences? baseConfigurationsDriveSize;
         private static Dictionary<string, List<ProductModel>> fullConfigurations = new Dictionary<string, List<ProductModel>>();
         private static Dictionary<string, List<ProductModel>> halfConfigurations = new Dictionary<string, List<ProductModel>>();
 
@@ -516,14 +517,15 @@ namespace VallaNo.StoreOnce.IO
                     /* First get all the configurations we already have and work with each one */
                     foreach (var yieldTemplate in yieldConfigs)
                     {
-                        /* Clone the yield template */
-                        var cloneTemplate = yieldTemplate.Clone();
                         // The kits already placed in earlier drawers decide how many of kitCount
                         // are still left for this drawer.
-                        var usedKits = (uint)cloneTemplate.Drawers.Sum(d => d.Kits.Sum(k => k.Quantity));
+                        var usedKits = (uint)yieldTemplate.Drawers.Sum(d => d.Kits.Sum(k => k.Quantity));
 
                         foreach (var capKit in kits)
                         {
+                            /* Clone the yield template */
+                            var cloneTemplate = yieldTemplate.Clone();
+
                             /* Clone our template drawer instance so its filled with the appropriate amount 
                              * of capacity kits for its generation 
                              * 
@@ -532,9 +534,8 @@ namespace VallaNo.StoreOnce.IO
                              * KITS, OTHERWISE IT WILL FALL INTO A 1:1 RATIO!
                              */
                             var drawer = templateDrawer.Clone();
-                            // The same cloneTemplate gets a drawer added for every eligible kit,
-                            // so with several kits one template collects several drawers and is
-                            // added to tempConfigs more than once.
+                            // Each eligible kit gets its own clone of the template, so every
+                            // result gains exactly one drawer here.
                             cloneTemplate.Drawers.Add(drawer);
                             
                             // When the kits left fit in this drawer, it takes exactly that many.
@@ -586,8 +587,8 @@ namespace VallaNo.StoreOnce.IO
                 foreach(var key in configs.Keys)
                     output.AddRange(configs[key]);
 
-                // Built from EmitBaseConfigurations, which may already hold the results of a
-                // different drive-size preference; see baseConfigurations.
+                // Built from EmitBaseConfigurations for this drive-size preference; see
+                // baseConfigurations.
                 baseConfigurationMap.Add(driveSize, output);
             }
 
@@ -601,10 +602,12 @@ namespace VallaNo.StoreOnce.IO
         {
             double driveSizeFilter;
 
-            // The catalog is queried only on the first call, or after baseConfigurations has been
-            // emptied somewhere else.
-            if (baseConfigurations.Count == 0)
+            // The catalog is queried on the first call, when baseConfigurations is empty, or when
+            // the drive-size preference differs from the last one used.
+            if (baseConfigurations.Count == 0 || baseConfigurationsDriveSize != driveSize)
             {
+                baseConfigurations = new Dictionary<string, List<ProductModel>>();
+                baseConfigurationsDriveSize = driveSize;
                 /* Get the product catalog */
                 var catalogResult = DataRepository.Instance.QueryProducts(
                     CatalogProductKinds.System, driveSize);
