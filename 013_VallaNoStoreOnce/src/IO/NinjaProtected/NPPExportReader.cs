@@ -1,6 +1,7 @@
 using VallaNo.ServiceModel;
 using System;
 using System.Diagnostics;
+using System.Globalization;
 using System.IO;
 using System.Text;
 
@@ -290,8 +291,8 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
         }
 
         /// <summary>
-        /// Values are matched to properties by their exact names; number fields use the current
-        /// culture and throw on bad input, failing the whole read.
+        /// Values are matched to properties by their exact names; the byte total uses the invariant
+        /// culture, other number fields the current culture, and all throw on bad input, failing the whole read.
         /// </summary>
         private void ParseItem(NPPPolicyItem item, string data)
         {
@@ -300,7 +301,7 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
             {
                 for (int i = 0; i < tokens.Length; i++)
                 {
-                    string token = tokens[i];
+                    string token = tokens[i].Trim();
                     if (string.IsNullOrEmpty(token))
                         continue;
 
@@ -324,7 +325,7 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                         }
                         if (name == nameof(item.TotalRawBytes))
                         {
-                            item.TotalRawBytes = double.Parse(value);
+                            item.TotalRawBytes = double.Parse(value, CultureInfo.InvariantCulture);
                             continue;
                         }
                         if (name == nameof(item.NativeDataType))
