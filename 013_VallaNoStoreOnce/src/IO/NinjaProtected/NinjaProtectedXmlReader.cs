@@ -70,14 +70,14 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
 
                 var source = XDocument.Load(sourceFile);
 
-                var results = source.Root.Elements("rows");
+                var results = source.Root.Elements("rows").Elements("rownum");
 
                 foreach (var r in results)
                 {
-                    var element = r.Elements("rownum").FirstOrDefault();
+                    var element = r;
                     if (element == null)
                     {
-                        // A "rows" element without a "rownum" child is skipped, and only the first
+                        // A "rows" element without a "rownum" child yields no job, and every
                         // "rownum" of each is read.
                         continue;
                     }
