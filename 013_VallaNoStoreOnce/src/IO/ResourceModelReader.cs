@@ -47,14 +47,16 @@ namespace VallaNo.StoreOnce.IO
                     // XLWorkbook then throws, and the outer catch turns that into a failed result.
                     using ( var stream = Assembly.GetExecutingAssembly().GetManifestResourceStream( EXCEL_RESOURCE_FILE ) )
                     {
-                        // The ReadWorkbook result is dropped on this path. Success here depends
-                        // only on DataModel.Current being non-null, not on whether the sheets were
-                        // read.
-                        ReadWorkbook( stream );
+                        // The ReadWorkbook result is kept on this path. Success here also
+                        // requires DataModel.Current to be non-null.
+                        result = ReadWorkbook( stream );
                     }
 
-                    result.Value = DataModel.Current;
-                    result.Succeeded = ( result.Value != null );
+                    if ( result.Succeeded )
+                    {
+                        result.Value = DataModel.Current;
+                        result.Succeeded = ( result.Value != null );
+                    }
                 }
 
                 Trace.WriteLine( string.Format( "StoreOnce Database Seeding took {0}ms...", localStopWatch.ElapsedMilliseconds ) );
