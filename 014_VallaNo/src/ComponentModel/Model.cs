@@ -24,11 +24,35 @@ namespace VallaNo.ComponentModel {
             // The field starts false, so this raises PropertyChanged only when the network is up,
             // and before any handler can be attached.
             IsNetworkAvailable = System.Net.NetworkInformation.NetworkInterface.GetIsNetworkAvailable();
-            // These static events hold a reference to this instance. They may arrive on a
-            // background thread, which is why IsNetworkAvailable notifies through
+            // These static events reach this instance only through a weak reference. They may
+            // arrive on a background thread, which is why IsNetworkAvailable notifies through
             // RaisePropertyChanged.
-            System.Net.NetworkInformation.NetworkChange.NetworkAvailabilityChanged += new System.Net.NetworkInformation.NetworkAvailabilityChangedEventHandler(OnNetworkAvailabilityChanged);
-            System.Net.NetworkInformation.NetworkChange.NetworkAddressChanged += new System.Net.NetworkInformation.NetworkAddressChangedEventHandler(OnNetworkAddressChanged);
+            SubscribeNetworkEvents(this);
+        }
+
+        private static void SubscribeNetworkEvents(Model model)
+        {
+            var weakModel = new WeakReference(model);
+            NetworkAvailabilityChangedEventHandler availabilityHandler = null;
+            NetworkAddressChangedEventHandler addressHandler = null;
+            availabilityHandler = (sender, e) =>
+            {
+                var target = weakModel.Target as Model;
+                if (target != null)
+                    target.OnNetworkAvailabilityChanged(sender, e);
+                else
+                    NetworkChange.NetworkAvailabilityChanged -= availabilityHandler;
+            };
+            addressHandler = (sender, e) =>
+            {
+                var target = weakModel.Target as Model;
+                if (target != null)
+                    target.OnNetworkAddressChanged(sender, e);
+                else
+                    NetworkChange.NetworkAddressChanged -= addressHandler;
+            };
+            NetworkChange.NetworkAvailabilityChanged += availabilityHandler;
+            NetworkChange.NetworkAddressChanged += addressHandler;
         }
 
         private bool _NetworkAvailable;
