@@ -118,7 +118,7 @@ namespace VallaNo.Data
         /// <returns>Returns the hash code for this object.</returns>
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked { return (Day * 397) ^ EventType.GetHashCode(); }
         }
 
         /// <summary>
