@@ -486,13 +486,13 @@ namespace VallaNo.Data
 				// Add any days needed to fulfill the scope of the collection
 				while (Days.Count < days)
 				{
-					// New days are numbered one above the current count.
-					int nextIndex = Days.Count + 1;
+					// New days are numbered by the current count.
+					int nextIndex = Days.Count;
 					var ch = new DataRetentionDay(nextIndex, DataRetentionEventTypes.None);
 					Days.Add(ch);
 
 					// If this canidate day exists in the weekly cycle, mimic it
-					int weeklyIndex = (nextIndex - 1) % 7;
+					int weeklyIndex = nextIndex % 7;
 					if (weeklyIndex >= 0 && weeklyIndex != Days.Count)
 					{
 						ch.EventType = Days[weeklyIndex].EventType;
@@ -774,6 +774,7 @@ namespace VallaNo.Data
 				Id = Id,
 				IntervalFlags = IntervalFlags,
 				Model = Model,
+				DailyRetention = new RetentionInterval(DailyRetention),
 				MonthlyRetention = new RetentionInterval(MonthlyRetention),
 				WeeklyRetention = new RetentionInterval(WeeklyRetention),
 				YearlyRetention = new RetentionInterval(YearlyRetention)
