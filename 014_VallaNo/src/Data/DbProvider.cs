@@ -464,6 +464,7 @@ namespace VallaNo.Data
          }
          catch (Exception ex)
          {
+            if (connectionIsClosed) command.Connection.Close();
             throw (ex.GetType() == ExceptionType ? ConvertException(ex) : ex);
          }
          finally
@@ -534,6 +535,7 @@ namespace VallaNo.Data
          }
          catch (Exception ex)
          {
+            if (connectionIsClosed) command.Connection.Close();
             throw (ex.GetType() == ExceptionType ? ConvertException(ex) : ex);
          }
          finally
