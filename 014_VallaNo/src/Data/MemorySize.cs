@@ -123,7 +123,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Gigabytes"/>.
         /// </summary>
         public double GB {
-            get { return this.GetScaledValue(2, MemoryUnits.Gigabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Gigabytes, true), 2); }
             // The setter reads the number as SI: 2 becomes 2 × 1000³ = 2,000,000,000 bytes.
             set { this.Value = FromGigabytes(value, base10: true).Value; }
         }
@@ -132,7 +132,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Gigabytes"/>.
         /// </summary>
         public double GiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Gigabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Gigabytes, false), 2); }
             // The setter reads the number as IEC: 2 becomes 2 × 1024³ = 2,147,483,648 bytes.
             set { this.Value = FromGigabytes(value, base10: false).Value; }
         }
@@ -143,7 +143,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Terabytes"/>.
         /// </summary>
         public double TB {
-            get { return GetScaledValue(2, MemoryUnits.Terabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Terabytes, true), 2); }
             // The setter reads the number as SI: 1 becomes 1000⁴ = 1,000,000,000,000 bytes.
             set { this.Value = FromTerabytes(value, base10: true).Value; }
         }
@@ -152,7 +152,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Terabytes"/>.
         /// </summary>
         public double TiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Terabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Terabytes, false), 2); }
             set { this.Value = FromTerabytes(value, base10: false).Value; }
         }
         #endregion TB: Base10 and IEC (Base2) Prefixed
@@ -162,7 +162,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Petabytes"/>.
         /// </summary>
         public double PB {
-            get { return this.GetScaledValue(2, MemoryUnits.Petabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Petabytes, true), 2); }
             set { this.Value = FromPetabytes(value, base10: true).Value; }
         }
 
@@ -170,7 +170,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Petabytes"/>.
         /// </summary>
         public double PiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Petabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Petabytes, false), 2); }
             set { this.Value = FromPetabytes(value, base10: false).Value; }
         }
         #endregion PB: Base10 and IEC (Base2) Prefixed
@@ -180,7 +180,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Exabytes"/>.
         /// </summary>
         public double EB {
-            get { return this.GetScaledValue(2, MemoryUnits.Exabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Exabytes, true), 2); }
             set { this.Value = FromExabytes(value, base10: true).Value; }
         }
 
@@ -188,7 +188,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Exabytes"/>.
         /// </summary>
         public double EiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Exabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Exabytes, false), 2); }
             set { this.Value = FromExabytes(value, base10: false).Value; }
         }
         #endregion EB: Base10 and IEC (Base2) Prefixed
@@ -198,7 +198,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Zettabytes"/>.
         /// </summary>
         public double ZB {
-            get { return this.GetScaledValue(2, MemoryUnits.Zettabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Zettabytes, true), 2); }
             set { this.Value = FromZettabytes(value, base10: true).Value; }
         }
 
@@ -206,7 +206,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Zettabytes"/>.
         /// </summary>
         public double ZiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Zettabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Zettabytes, false), 2); }
             set { this.Value = FromZettabytes(value, base10: false).Value; }
         }
         #endregion ZB: Base10 and IEC (Base2) Prefixed
@@ -216,7 +216,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Yottabytes"/>.
         /// </summary>
         public double YB {
-            get { return this.GetScaledValue(2, MemoryUnits.Yottabytes, true); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Yottabytes, true), 2); }
             set { this.Value = FromYottabytes(value, base10: true).Value; }
         }
 
@@ -224,7 +224,7 @@ namespace VallaNo.Data {
         /// Gets or sets the memory size representation that takes the current <see cref="Value"/>, assumes it is specified in <see cref="MemoryUnits.Bytes"/> and converts it into a value in <see cref="MemoryUnits.Yottabytes"/>.
         /// </summary>
         public double YiB {
-            get { return this.GetScaledValue(2, MemoryUnits.Yottabytes, false); }
+            get { return Math.Round(BytesTo(this._Value, MemoryUnits.Yottabytes, false), 2); }
             set { this.Value = FromYottabytes(value, base10: false).Value; }
         }
         #endregion YB: Base10 and IEC (Base2) Prefixed
@@ -746,7 +746,7 @@ namespace VallaNo.Data {
             double sizeInBytes = 0;
             // Text that is not a number yields Empty. A negative number clamps to zero in the
             // constructor.
-            if (double.TryParse(value.Trim(), out sizeInBytes)) {
+            if (double.TryParse(value.Trim(), NumberStyles.Float | NumberStyles.AllowThousands, culture, out sizeInBytes)) {
                 // The multiplier is raised to the unit's position: "2 KiB" gives 2 × 1024 = 2,048
                 // bytes.
                 return new MemorySize(sizeInBytes * Math.Pow(multiplier, (ushort)unit));
