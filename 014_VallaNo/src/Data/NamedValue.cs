@@ -62,7 +62,7 @@ namespace VallaNo.Data {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            return this.Value == null ? 0 : this.Value.GetHashCode();
         }
 
         public override string ToString() {
