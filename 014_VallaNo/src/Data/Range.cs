@@ -127,7 +127,13 @@ namespace VallaNo.Data
 
         public override int GetHashCode()
         {
-            return base.GetHashCode();
+            unchecked
+            {
+                int hash = 17;
+                hash = hash * 31 + (this.Minimum == null ? 0 : this.Minimum.GetHashCode());
+                hash = hash * 31 + (this.Maximum == null ? 0 : this.Maximum.GetHashCode());
+                return hash;
+            }
         }
 
         public override string ToString()
