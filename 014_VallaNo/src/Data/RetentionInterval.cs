@@ -63,7 +63,9 @@ namespace VallaNo.Data {
         }
 
         public override int GetHashCode() {
-            return base.GetHashCode();
+            unchecked {
+                return (this.Unit.GetHashCode() * 397) ^ this.Value;
+            }
         }
 
         public override string ToString() {
