@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text;
+using System.Globalization;
 
 using VallaNo.Data;
 
@@ -66,7 +67,7 @@ namespace VallaNo.Data
         /// 1-based
         /// </summary>
         private int
-            _CurrentPage;
+            _CurrentPage = 1;
 
         /// <summary>
         /// How many records to retrieve per page
@@ -239,7 +240,7 @@ namespace VallaNo.Data
 				sqlJoins = string.Empty;
 
 			var columns =
-				(!includeRowNumber && PageSize > 0 && OuterSelectColumns.Count > 0) ?
+				(!includeRowNumber && !includeConditions && PageSize > 0 && OuterSelectColumns.Count > 0) ?
 				OuterSelectColumns : ResultColumns;
 
 			if (columns.Count > 0)
@@ -268,7 +269,7 @@ namespace VallaNo.Data
                 returns += FormatConditions();
 
             // Row number range of the current page
-            if (!includeRowNumber && PageSize > 0)
+            if (!includeRowNumber && !includeConditions && PageSize > 0)
             {
                 int
 					low = ((CurrentPage - 1) * PageSize) + 1,
@@ -383,7 +384,7 @@ namespace VallaNo.Data
 					foreach (var column in columns)
 						obits.Add(string.Format("{0} {1} '%{2}%'", column, oper, token.Word.Replace("'", "''")));
 
-					var ors = string.Join(token.BooleanOperator == SearchBooleans.And ? " OR " : " AND ", obits);
+					var ors = string.Join(token.BooleanOperator == SearchBooleans.Not ? " AND " : " OR ", obits);
 
 					if (token.BooleanOperator == SearchBooleans.And)
 					{
@@ -471,7 +472,7 @@ namespace VallaNo.Data
         public SqlSelect FilterAfter(string column, DateTime date, bool inclusive)
         {
             if (!String.IsNullOrEmpty(column))
-                Conditions.Add("{0} {1} '{2}'", column, inclusive ? ">=" : ">", date);
+                Conditions.Add("{0} {1} '{2}'", column, inclusive ? ">=" : ">", date.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
 
             return this;
         }
@@ -520,7 +521,7 @@ namespace VallaNo.Data
         public SqlSelect FilterBefore(string column, DateTime date, bool inclusive)
         {
             if (!String.IsNullOrEmpty(column))
-                Conditions.Add("{0} {1} '{2}'", column, inclusive ? "<=" : "<", date);
+                Conditions.Add("{0} {1} '{2}'", column, inclusive ? "<=" : "<", date.ToString("yyyy-MM-dd'T'HH:mm:ss.fff", CultureInfo.InvariantCulture));
 
             return this;
         }
