@@ -28,7 +28,7 @@ namespace VallaNo.Diagnostics
 
         private static readonly string DASHES = new string('-', 80);
         private const string EVENT_LOG = "VallaNo";
-        private const string EVENT_LOG_SOURCE = "System";
+        private const string EVENT_LOG_SOURCE = "VallaNo";
         /// <summary>
         /// This is the floor for the log size in kilobytes: 8192 KB is 8 MB.
         /// </summary>
@@ -358,6 +358,12 @@ namespace VallaNo.Diagnostics
                 StringWriter builder = new StringWriter();
 
                 builder.WriteLine(message);
+
+                if (!string.IsNullOrEmpty(userMessage))
+                {
+                    WriteTitle(builder, "User Message");
+                    builder.WriteLine(userMessage);
+                }
 
                 if (writeSecurityContext)
                 {
