@@ -278,7 +278,7 @@ namespace VallaNo
         // internal publish quitely impl
         private static void InternalPublishQuietly(EventLogEntryType kind, string message, bool writeSecurityContext, bool writeWebContext)
         {
-            InternalPublish(kind, null, message, writeSecurityContext, writeWebContext);
+            InternalPublishQuietly(kind, new Exception(message), null, writeSecurityContext, writeWebContext);
         }
 
         // internal publish impl
