@@ -35,10 +35,10 @@ namespace VallaNo.IO {
             if (includeNames) {
                 // walk the type members to build property names
                 List<string> names = new List<string>();
-				// Header names come from T itself, not from the element type when T is a list.
+				// Header names come from the element type when T is a list, otherwise from T itself.
 				// String properties are left out because string is not a value type.
 				foreach (PropertyInfo p in 
-                            typeof(T).GetProperties(
+                            GetItemType(typeof(T)).GetProperties(
                                     BindingFlags.Instance | BindingFlags.Public | BindingFlags.GetProperty)) {
                                         
 					// only include value types (no array or complex support)
@@ -49,7 +49,7 @@ namespace VallaNo.IO {
                 return Serialize<T>(instance, names.ToArray());
             }
             // With null, the next overload writes no header but still picks the value-type
-            // properties of T for the rows.
+            // properties of T (or its element type) for the rows.
             return Serialize<T>(instance, null);
         } // method : Serialize<T>(instance, includeNames)
 
@@ -103,7 +103,7 @@ namespace VallaNo.IO {
                 builder.EndLine();
             } else {
                 // no property names supplied, use the property names of the type
-                propertyNames = GetPropertyNames(typeof(T));
+                propertyNames = GetPropertyNames(GetItemType(typeof(T)));
             }
 
             // Is the specified instance a collection?
@@ -174,6 +174,15 @@ namespace VallaNo.IO {
             }
             return names.ToArray();
         } // method: GetPropertyNames()
+
+        /// <summary>
+        /// Returns the element type when the type is a generic list or array, otherwise the type.
+        /// </summary>
+        private static Type GetItemType(Type type) {
+            Type list = new[] { type }.Concat(type.GetInterfaces()).FirstOrDefault(
+                t => t.IsGenericType && t.GetGenericTypeDefinition() == typeof(IList<>));
+            return list != null ? list.GetGenericArguments()[0] : type;
+        } // method: GetItemType()
 
 	} // class
 } // ns
