@@ -25,13 +25,13 @@ namespace VallaNo.Net {
 
         public IPAddress NetworkAddress {
             get {
-                return new IPAddress((_ip & _mask));
+                return ToIPV4Address(_ip & _mask);
             }
         }
 
         public IPAddress BroadcastAddress {
             get {
-                return new IPAddress((_ip & _mask)+(~_mask));
+                return ToIPV4Address((_ip & _mask)+(~_mask));
             }
         }
 
@@ -42,7 +42,7 @@ namespace VallaNo.Net {
             // Yields only addresses strictly between network and broadcast, so a /24 gives 254 and
             // a /31 or /32 gives none.
             while(host < broadcastAddr) {
-                yield return new IPAddress(host);
+                yield return ToIPV4Address(host);
                 host++;
             }
         }
