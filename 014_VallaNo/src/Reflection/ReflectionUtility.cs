@@ -36,7 +36,7 @@ namespace VallaNo.Reflection
                 Type parameterType = parameters[i].ParameterType;
                 if (args[i] == null)
                 {
-                    if (parameterType.IsValueType)
+                    if (parameterType.IsValueType && Nullable.GetUnderlyingType(parameterType) == null)
                     {
                         throw new ArgumentException(string.Format("Cannot set parameter of type {0} to null.", parameterType));
                     }
@@ -652,6 +652,7 @@ namespace VallaNo.Reflection
                     DisposeUtility.DisposeQuietly(iterator1);
                     DisposeUtility.DisposeQuietly(iterator2);
                 }
+                return true;
             }
 
             // fields
