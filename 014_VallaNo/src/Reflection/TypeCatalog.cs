@@ -224,7 +224,14 @@ namespace VallaNo.Reflection {
 
                 if (Types.Count == 0) {
                     foreach (var asm in KnownAssemblies) {
-                        foreach (var type in asm.GetTypes()) {
+                        Type[] asmTypes;
+                        try {
+                            asmTypes = asm.GetTypes();
+                        }
+                        catch (ReflectionTypeLoadException ex) {
+                            asmTypes = ex.Types;
+                        }
+                        foreach (var type in asmTypes) {
                             if (type != null) {
                                 Types.Add(type);
                             }
