@@ -119,7 +119,7 @@ namespace VallaNo.ServiceModel {
                 // string.
                 if (this.PageCount > 0 && this.PageSize > 0 && this.CurrentPage > 0) {
                     int cur = ((this.CurrentPage - 1) * this.PageSize) + 1;
-                    int max = cur + this.PageSize - 1;
+                    int max = Math.Min(cur + this.PageSize - 1, this.TotalItems);
                     return string.Format(LanguageResources.PAGED_RESULT_COUNT_FORMAT, cur, max, this.TotalItems, this.PageCount);
                 }
                 else if (this.TotalItems > 0) {
