@@ -16,7 +16,7 @@ namespace VallaNo.ServiceModel {
         }
 
         public ServiceResult(Exception ex) {
-            Succeeded = true;
+            Succeeded = false;
             Identity = -1;
             ErrorMessage = ex.Message;
             Exception = ex.ToString();
