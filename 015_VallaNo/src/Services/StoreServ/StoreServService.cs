@@ -132,7 +132,7 @@ namespace VallaNo.Services.StoreServ
         /// </summary>
         public IEnumerable<StorageEnclosureSpecifications> GetSupportedEnclosures(string ArrayModel, string integration = "Factory")
         {
-            var enclosures = QuickSpecs.Data?.Enclosures?.Where(x => x.Systems.Contains(ArrayModel) && (x.Integration.Equals(integration) || string.IsNullOrEmpty(x.Integration)));
+            var enclosures = QuickSpecs.Data?.Enclosures?.Where(x => x.Systems.Contains(ArrayModel) && (string.Equals(x.Integration, integration) || string.IsNullOrEmpty(x.Integration)));
             // The result is still returned when empty, so callers get an empty sequence after the
             // trace line.
             if (!enclosures.Any())
