@@ -45,7 +45,12 @@ namespace VallaNo.StoreServ.Data
 		}
 		public override int GetHashCode()
 		{
-			return base.GetHashCode();
+			int hash = 17;
+			foreach (HostAdapterItem e in this.Adapters)
+			{
+				hash = unchecked(hash * 31 + e.Label.GetHashCode());
+			}
+			return hash;
 		}
 		public List<HostAdapterItem> Adapters { get; set; } = new List<HostAdapterItem>();
 	}
