@@ -309,7 +309,7 @@ namespace VallaNo.StoreServ.Data
             // looked up by model in the array's specification list.
             if (storageArray.ServiceProcessorSpecifications != null && !string.IsNullOrEmpty(storageArray.ServiceProcessorSpecifications.PartNumber))
             {
-                var sps = storageArray.Specifications.ServiceProcessors.Where(x => x.Model == storageArray.ServiceProcessorModel).FirstOrDefault();
+                var sps = storageArray.Specifications?.ServiceProcessors.Where(x => x.Model == storageArray.ServiceProcessorModel).FirstOrDefault();
                 if (sps != null)
                 {
                     retVal = new Material
@@ -485,7 +485,7 @@ namespace VallaNo.StoreServ.Data
                 var requiredHBAs = (int)storageArray.EnclosuresChainDepth * storageArray.Nodes;
                 // Adapters are added only when the model lets the chain depth be chosen and at
                 // least one is required.
-                if (storageArray.Specifications.IsSelectableChainDepth && requiredHBAs > 0)
+                if (storageArray.Specifications?.IsSelectableChainDepth == true && requiredHBAs > 0)
                 {
                     var hbaSpec = storageArray.Specifications.HostBusAdapters.Where(x => x.PortTypeA == "12Gb SAS").FirstOrDefault();
                     if (hbaSpec != null)
