@@ -47,6 +47,9 @@ namespace VallaNo.StoreServ
             _enforcePortLimits = source.EnforcePortLimits;
             _portTypePEM = source.PortTypePEM;
             _portCountPEM = source.PortCountPEM;
+            _portType = source.PType;
+            _portCount = source.PortCount;
+            _selectedPortsBundle = source.SelectedPortsBundle;
         }
         
         private string _portType;
