@@ -198,7 +198,7 @@ namespace VallaNo.StoreServ
         {
             // Enclosures with no Integration value match any requested integration.
             var enclosureSpecs = Data?.Enclosures?.Where(x => x.Systems.Contains(ArrayModel) &&
-                                          (x.Integration.Equals(integration) || string.IsNullOrEmpty(x.Integration)));
+                                          (string.IsNullOrEmpty(x.Integration) || x.Integration.Equals(integration)));
 
             if (!enclosureSpecs.Any())
                 Trace.WriteLine($"ERROR: Cannot find drive enclosure specifications for {ArrayModel}");
