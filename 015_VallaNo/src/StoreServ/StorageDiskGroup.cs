@@ -508,6 +508,7 @@ namespace VallaNo.StoreServ
 
       //Once changed the list of  needs to be updated.
       _supportedRaidTypes = null;
+      Invalidate();
     }
     private int ValidateDriveCount(int proposed)
     {
@@ -662,9 +663,16 @@ namespace VallaNo.StoreServ
     }
     public StorageDiskGroup Clone(StorageArray parentArray = null)
     {
-      // The shallow copy shares the Alert, Parent and cached lists with the source; only the
-      // workloads are deep-copied.
+      // The shallow copy shares the Parent (unless a new array is given) and cached lists with the
+      // source; the Alert is copied and the workloads are deep-copied.
       var clone = MemberwiseClone() as StorageDiskGroup;
+      clone._alert = new AlertItem { Title = _alert.Title, Description = _alert.Description, Solution = _alert.Solution, AlertLevel = _alert.AlertLevel };
+      if (parentArray != null)
+      {
+        clone._parent = parentArray;
+        clone._specifications = null;
+        clone._supportedRaidTypes = null;
+      }
       clone.Workloads = new BindingList<DriveWorkload>();
 
       foreach (var w in Workloads)
