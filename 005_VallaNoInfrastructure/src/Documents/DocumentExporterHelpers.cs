@@ -62,7 +62,7 @@ namespace VallaNo.Infrastructure.Documents
 
     /// <summary>
     /// After writing, asks whether to open the file. A locked file prompts for a retry, and each
-    /// "Yes" recurses. Other IO errors are swallowed.
+    /// "Yes" recurses. Other IO errors are shown in a message box.
     /// </summary>
     public static void SaveAs(RadFlowDocument document, string outputFilePath)
     {
@@ -88,6 +88,10 @@ namespace VallaNo.Infrastructure.Documents
           {
             SaveAs(document, outputFilePath);
           }
+        }
+        else
+        {
+          MessageBox.Show(Application.Current.MainWindow, exception.Message, "VallaNo", MessageBoxButton.OK, MessageBoxImage.Hand);
         }
       }
       catch (Exception)
