@@ -708,7 +708,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             // Only integration names defined in IntegrationOptions are offered, each once.
             // IsDefined matches case-sensitively, while the parse below ignores case.
             var supported = from x in QuickSpecs.Data?.StorageArrays
-                            where Enum.IsDefined(typeof(IntegrationOptions), x.Integration) &&
+                            where x.Integration != null && Enum.IsDefined(typeof(IntegrationOptions), x.Integration) &&
                             x.Model == SelectedArray?.Model
                             select x.Integration;
 
