@@ -276,10 +276,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         #region Commands
 
         private DelegateCommand _togglePricingCommand;
-        /// <summary>
-        /// Toggling pricing runs the same handler as Copy.
-        /// </summary>
-        public DelegateCommand TogglePricingCommand => _togglePricingCommand ?? (_togglePricingCommand = new DelegateCommand(OnBOMCopyCommandExecute));
+        public DelegateCommand TogglePricingCommand => _togglePricingCommand ?? (_togglePricingCommand = new DelegateCommand(() => ShowPricing = !showPricing));
 
         private DelegateCommand _copyCommand;
         public DelegateCommand CopyCommand => _copyCommand ?? (_copyCommand = new DelegateCommand(OnBOMCopyCommandExecute));
@@ -578,9 +575,9 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             }
             catch (Exception e)
             {
-                // Any failure is thrown again as an ApplicationException whose message starts with
-                // the manifest context.
-                throw new ApplicationException("OCA Export Manifest creation failed: " + e.Message);
+                // Any failure is shown to the user with a message that starts with the manifest
+                // context.
+                MessageBoxService.Show(message: "OCA Export Manifest creation failed: " + e.Message);
             }
         }
 
