@@ -137,14 +137,16 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 // get a colour here don't clash with ones that already have a colour.
                 var colors = ColorPalettes.Default.Select(f => f.ToString()).ToArray()
                     .Where(c => !StoreServ.DiskGroups.Any(c2 => (c2.Color != null) && c2.Color.Equals(c))).ToArray();
+                if (colors.Length == 0)
+                    colors = ColorPalettes.Default.Select(f => f.ToString()).ToArray();
                 var i = 0; var j = 0;
                 foreach (var dg in StoreServ.DiskGroups)
                 {
                     if (string.IsNullOrEmpty(dg.Color))
                     {
                         // Once the free colours run out, every further group gets the last free
-                        // colour, so colours repeat. If every palette colour is taken, colors is
-                        // empty, colors.Length - 1 is -1, and the indexing throws.
+                        // colour, so colours repeat. If every palette colour is taken, the whole
+                        // palette is used as the free colours.
                         i = Math.Min(j, colors.Length - 1);
                         dg.Color = colors[i];
                         j++;
