@@ -325,11 +325,13 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         {
             if (HasSelectedArray)
             {
-                // The chassis part number is read from the menu item's Tag. A parameter that is
-                // not a MenuItem is ignored.
+                // The chassis part number is read from the menu item's Tag, or is the parameter
+                // itself when that is a string.
                 MenuItem dataContext = obj as MenuItem;
                 if (dataContext != null)
                     SelectedArray.ChassisType = dataContext.Tag.ToString();
+                else if (obj is string partNumber)
+                    SelectedArray.ChassisType = partNumber;
             }
         }
 
@@ -1242,7 +1244,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             if (specs != null)
             {
                 // Chassis are matched to the array by part number. Tag repeats the part number
-                // because OnSetChassisSizeCommandExecute reads Tag, not CommandParameter.
+                // because OnSetChassisSizeCommandExecute reads Tag from a MenuItem argument.
                 result = new MenuItemsCollection(specs.Chassis.Select(x =>
                             new MenuItem
                             {
@@ -1593,7 +1595,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 // The default drive is the smallest of the three largest drives offered. For
                 // capacities 960, 1920, 3840 and 7680 GB it picks 1920. With fewer than three
                 // drives, it picks the smallest one.
-                DriveSpecifications spec = SelectedArray.Specifications?.Drives?.OrderByDescending(x => x.CapacityGB)?.Take(3).OrderBy(x => x.CapacityGB).FirstOrDefault();
+                DriveSpecifications spec = SelectedArray.Specifications?.Drives?.FirstOrDefault(x => !string.IsNullOrEmpty(driveModel) && x.Model == driveModel) ?? SelectedArray.Specifications?.Drives?.OrderByDescending(x => x.CapacityGB)?.Take(3).OrderBy(x => x.CapacityGB).FirstOrDefault();
                 if (spec != null)
                 {
                     // Names are numbered from the current count plus one, so after removals a name
@@ -1918,7 +1920,8 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     // datasets unchanged.
                     if (datasets.Any() && drr > 1)
                     {
-                        SelectedArray.ReductionRatio = drr;
+                        if (SelectedArray != null)
+                            SelectedArray.ReductionRatio = drr;
                         _manager.Project.DataReductionRatio = drr;
                         _manager.Project.ApplicationDatasets = datasets;
                     }
