@@ -126,7 +126,7 @@ namespace VallaNo.StoreOnce.Data
       if (RequiredCapacity > 0 && numberOfFulls > 0)
       {
         CompactionRatio = (rawSize) / (RequiredCapacity);
-        AllFullsSize = numberOfFulls * RequiredCapacity;
+        AllFullsSize = numberOfFulls * rawSize;
         this.DedupeRatio = RequiredCapacity > 0 ? (AllFullsSize) / RequiredCapacity : 1.0;
       }
       else
@@ -189,7 +189,7 @@ namespace VallaNo.StoreOnce.Data
       if (RequiredCapacity > 0 && numberOfFulls > 0)
       {
         CompactionRatio = (rawSize) / (RequiredCapacity);
-        AllFullsSize = numberOfFulls * RequiredCapacity;
+        AllFullsSize = numberOfFulls * rawSize;
         this.DedupeRatio = RequiredCapacity > 0 ? (AllFullsSize) / RequiredCapacity : 1.0;
       }
       else
