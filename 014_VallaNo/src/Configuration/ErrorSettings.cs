@@ -20,7 +20,7 @@ namespace VallaNo.Configuration
 			Default = new ErrorSettings
 			{
 				LogName = "VallaNo",
-				LogSource = "System",
+				LogSource = "VallaNo",
 				LogSizeKilobytes = 8 * 1024,
 				Enabled = false,
 				Verbosity = EventLoggingVerbosity.Error
@@ -59,7 +59,7 @@ namespace VallaNo.Configuration
 			// Set in the constructor so XmlSerializer keeps these values for attributes the XML
 			// leaves out.
 			LogName = "VallaNo";
-			LogSource = "System";
+			LogSource = "VallaNo";
 			// 8 * 1024 kilobytes is 8 MB.
 			LogSizeKilobytes = (8 * 1024);
 			Enabled = false;

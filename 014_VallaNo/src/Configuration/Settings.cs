@@ -42,7 +42,7 @@ namespace VallaNo.Configuration
 		{
 			get
 			{
-				// The Error log source here is Shell, while ErrorSettings.Default uses System.
+				// The Error log source here is Shell, while ErrorSettings.Default uses VallaNo.
 				return new Settings
 				{
 					Application = new ApplicationSettings
