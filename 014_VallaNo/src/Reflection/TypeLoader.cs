@@ -27,8 +27,15 @@ namespace VallaNo.Reflection {
             // FullName must match exactly and case-sensitively. The first assembly in order that
             // holds the type wins.
             foreach(var assembly in assemblies) {
-                var values = from type in assembly.GetTypes()
-                             where String.Compare(type.FullName, typeName) == 0
+                Type[] types;
+                try {
+                    types = assembly.GetTypes();
+                }
+                catch(ReflectionTypeLoadException ex) {
+                    types = ex.Types;
+                }
+                var values = from type in types
+                             where type != null && String.Compare(type.FullName, typeName) == 0
                              select type;
 
                 var value = values.FirstOrDefault();
