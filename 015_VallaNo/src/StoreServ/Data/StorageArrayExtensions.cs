@@ -455,7 +455,7 @@ namespace VallaNo.StoreServ.Data
                     if (licenseSpec == null)
                     {
                         // Look for generic system match
-                        licenseSpec = QuickSpecs.Data.Licenses.Where(x => x.Family.Equals(storageArray.Specifications.Family)).FirstOrDefault();
+                        licenseSpec = QuickSpecs.Data.Licenses.Where(x => x.Family.Equals(storageArray.Specifications?.Family)).FirstOrDefault();
                     }
 
                     // When no licence matches, an "ERROR" line is added instead of nothing, so an
