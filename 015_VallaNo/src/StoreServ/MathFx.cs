@@ -50,14 +50,10 @@ namespace VallaNo.StoreServ
             return retlist;
         }
 
-        /// <summary>
-        /// The int cast truncates toward zero, so negative values round away from zero; e.g. (-5,
-        /// 2) gives -2.
-        /// </summary>
         public static double Ceiling(double value, double significance)
         {
             if (value % significance != 0)
-                return (((int)(value / significance)) * significance) + significance;
+                return (((int)Math.Floor(value / significance)) * significance) + significance;
             else
                 return Convert.ToDouble(value);
         }
@@ -65,18 +61,15 @@ namespace VallaNo.StoreServ
         public static double Floor(double value, double significance)
         {
             if (value % significance != 0)
-                return (((int)(value / significance))) * significance;
+                return (((int)Math.Floor(value / significance))) * significance;
             else
                 return Convert.ToDouble(value);
         }
 
-        /// <summary>
-        /// Uses the same truncation, so (-5, 2) gives -2.
-        /// </summary>
         public static int Ceiling(int value, int significance)
         {
             if (value % significance != 0)
-                return (value / significance) * significance + significance;
+                return (value / significance - ((value < 0) != (significance < 0) ? 1 : 0)) * significance + significance;
             else
                 return value;
         }
@@ -84,7 +77,7 @@ namespace VallaNo.StoreServ
         public static int Floor(int value, int significance)
         {
             if (value % significance != 0)
-                return (value / significance) * significance;
+                return (value / significance - ((value < 0) != (significance < 0) ? 1 : 0)) * significance;
             else
                 return value;
         }
