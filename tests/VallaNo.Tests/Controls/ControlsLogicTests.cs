@@ -50,6 +50,13 @@ namespace VallaNo.Tests.Controls
         }
 
         [Fact]
+        public void EnumItemsWithTheSameValueMatchInHashedSets()
+        {
+            var selected = new System.Collections.Generic.HashSet<EnumItem<Sample>> { new EnumItem<Sample>(Sample.Second, "Other") };
+            Assert.True(selected.Contains(new EnumCollection<Sample>()[1]));
+        }
+
+        [Fact]
         public void TextModesValidateAndFilter()
         {
             Assert.True(TextAdapter.IsValidText(TextModes.Integral, "-12"));
@@ -72,6 +79,13 @@ namespace VallaNo.Tests.Controls
             Assert.Equal("node1.O", key.ToString());
             Assert.Equal(new ConnectionPointKey("node1.O"), key);
             Assert.False(new ConnectionPointKey("node1").IsValid);
+        }
+
+        [Fact]
+        public void EqualConnectionPointKeysFindEachOtherInAHashSet()
+        {
+            var keys = new System.Collections.Generic.HashSet<ConnectionPointKey> { new ConnectionPointKey("node1.O") };
+            Assert.True(keys.Contains(new ConnectionPointKey("node1.O")));
         }
     }
 }
