@@ -21,5 +21,13 @@ namespace VallaNo.Tests.Core
             Assert.Equal("Server=b", settings.Database.GetConnectionString());
             Assert.Equal(30, settings.Database.CommandTimeout);
         }
+
+        [Fact]
+        public void NamedPropertySurvivesARestart()
+        {
+            var value = System.Guid.NewGuid().ToString();
+            new AmbientSettings().SetProperty("ConfigurationTests.Restart", value);
+            Assert.Equal(value, AmbientSettings.Read().GetProperty("ConfigurationTests.Restart")?.Value as string);
+        }
     }
 }
