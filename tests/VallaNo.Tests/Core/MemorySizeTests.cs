@@ -34,6 +34,12 @@ namespace VallaNo.Tests.Core
             Assert.Equal(MemoryUnits.Bytes, MemorySize.CalculateDisplayUnit(1023, false));
         }
 
+        [Fact]
+        public void UnitPropertiesGiveFractionsBelowOneUnit()
+        {
+            Assert.Equal(0.5, new MemorySize(500000000d).GB);
+        }
+
         [Theory]
         [InlineData(1536d, "", "1.5 KiB")]
         [InlineData(1536d, "10", "1.536 KB")]

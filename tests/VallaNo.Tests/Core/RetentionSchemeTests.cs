@@ -80,6 +80,22 @@ namespace VallaNo.Tests.Core
         }
 
         [Fact]
+        public void ResizeNumbersNewDaysByPosition()
+        {
+            var scheme = DataRetentionScheme.AsIncremental(7, false, false, false, 0, 0, 0);
+            scheme.ResizeTo(9);
+            Assert.Equal(new[] { 7, 8 }, scheme.Days.Skip(7).Select(d => d.Day));
+        }
+
+        [Fact]
+        public void CloneKeepsTheDailyRetention()
+        {
+            var scheme = DataRetentionScheme.AsIncremental(7, false, false, false, 0, 0, 0);
+            scheme.DailyRetention = new RetentionInterval(RetentionUnits.Day, 5);
+            Assert.Equal(5, scheme.Clone().DailyRetention.Value);
+        }
+
+        [Fact]
         public void CloneEqualsTheSourceUntilADayDiffers()
         {
             var scheme = DataRetentionScheme.AsIncremental(14, true, false, true, 2, 0, 3);
