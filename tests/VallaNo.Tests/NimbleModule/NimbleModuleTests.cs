@@ -167,6 +167,21 @@ namespace VallaNo.Tests.NimbleModule
         }
 
         [Fact]
+        public void CurrencyDialogSelectsTheCurrentCurrencyWhenOpened()
+        {
+            var dialog = new CurrencySelectionViewModel(Repo);
+            dialog.OnDialogOpened(new DialogParameters { { "CurrentCurrency", "EUR" } });
+            Assert.Equal("EUR", dialog.SelectedCurrency.IsoSymbol);
+        }
+
+        [Fact]
+        public void CapacityRequirementsKeepTheChartAxisAboveTheCurrentCapacity()
+        {
+            var requirements = new CapacityRequirements { RequestedCapacity = 100, CurrentArrayCapacity = 200 };
+            Assert.Equal(220, requirements.VerticalAxisMaximum, 6);
+        }
+
+        [Fact]
         public void CapacityRequirementsProjectGrowthAndSnapshots()
         {
             var requirements = new CapacityRequirements { RequestedCapacity = 100, AnnualGrowthRate = 0.1, Years = 3, DailyChangeRate = 0.01, SnapshotRetentionDays = 10, CurrentArrayCapacity = 150 };
