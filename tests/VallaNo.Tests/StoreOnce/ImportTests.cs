@@ -39,6 +39,15 @@ namespace VallaNo.Tests.StoreOnce
         }
 
         [Fact]
+        public void FormattedExportKeepsEveryField()
+        {
+            var result = NinjaProtectedImporter.ImportScenario(Write(Export.Replace(",\"", ", \""), ".json"));
+
+            Assert.True(result.Succeeded);
+            Assert.Equal(2, result.Value.ImportJobs.Count);
+        }
+
+        [Fact]
         public void MalformedExportIsRejected()
         {
             Assert.False(NinjaProtectedImporter.ImportScenario(Write("not an export", ".json")).Succeeded);
@@ -54,6 +63,16 @@ namespace VallaNo.Tests.StoreOnce
             Assert.Equal(BackupDataTypes.VirtualMachineImages, spec.DataType);
             Assert.Equal(500e9, spec.FullBackupSize);
             Assert.Equal(NPPBackupRetentionPeriods.Long, spec.RetentionPeriod);
+        }
+
+        [Fact]
+        public void XmlExportReadsEveryRecordOfARows()
+        {
+            const string row = "<rownum><backupapplication>Veeam</backupapplication><policy>VMs</policy>" +
+                "<policytype>VM image</policytype><dataretained>2000</dataretained><fullbackup>500</fullbackup><backuptime>4</backuptime>" +
+                "<retentionperiod>Long</retentionperiod><peakmbps>300</peakmbps><backupcategory>FULL</backupcategory></rownum>";
+            var xml = NinjaProtectedXmlReader.Read(Write("<root><rows>" + row + row.Replace("VMs", "Files") + "</rows></root>", ".xml"));
+            Assert.Equal(new[] { "VMs", "Files" }, xml.Items.Select(i => i.Policy));
         }
 
         [Fact]

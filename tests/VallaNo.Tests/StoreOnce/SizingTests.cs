@@ -45,6 +45,26 @@ namespace VallaNo.Tests.StoreOnce
         }
 
         [Fact]
+        public void FirstFullIsSizedWithTheInitialCompression()
+        {
+            var scheme = DataModel.Current.RetentionSchemes.Single(s => s.Id == "Daily Full");
+            var calculation = new CapacityCalculation();
+            Assert.True(calculation.CalculateCapacity(1e12, 5e10, scheme, true, 2.0, 1.5) < calculation.CalculateCapacity(1e12, 5e10, scheme, true, 1.5, 1.5));
+        }
+
+        [Fact]
+        public void FullsTotalCountsEachJobsOwnSize()
+        {
+            var scenario = new Scenario { InputModel = InputModels.Advanced };
+            var scheme = DataModel.Current.RetentionSchemes.Single(s => s.Id == "Daily Full");
+            scenario.Jobs.Add(new BackupJob("A", BackupApplications.Veeam, scheme, TargetEmulation.CatalystHighBand, BackupTypes.Fulls, 1.5, 1, BackupDataTypes.Mixed, 1e12));
+            double single = scenario.TotalSizeFulls;
+            scenario.Jobs.Add(new BackupJob("B", BackupApplications.Veeam, scheme, TargetEmulation.CatalystHighBand, BackupTypes.Fulls, 1.5, 1, BackupDataTypes.Mixed, 1e12));
+            Assert.True(single > 0);
+            Assert.Equal(2 * single, scenario.TotalSizeFulls, 6);
+        }
+
+        [Fact]
         public void AutoConfigurationYieldsCheapestSetsMeetingTheMinimums()
         {
             // The hyper-converged wizard's default target.
