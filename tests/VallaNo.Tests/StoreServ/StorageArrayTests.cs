@@ -95,6 +95,16 @@ namespace VallaNo.Tests.StoreServ
         }
 
         [Fact]
+        public void TurningFlashCacheOffChoosesARaidLevelAgain()
+        {
+            var dg = NewArray("8200").DiskGroups.Add("SSD", 16, Drive("1.92TB SSD"));
+            dg.IsAdaptiveFlashCache = true;
+            dg.IsAdaptiveFlashCache = false;
+            Assert.NotNull(dg.Raid);
+            Assert.True(double.IsFinite(dg.TotalCapacityUseableTiB));
+        }
+
+        [Fact]
         public void ValidationRaisesAlertsForABadConfiguration()
         {
             var array = NewArray("8200");
@@ -119,6 +129,7 @@ namespace VallaNo.Tests.StoreServ
             var clone = (StorageArray)array.Clone();
             Assert.Equal((16, true), (clone.DiskGroups.Single().DriveCount, clone.IsEncrypted));
             Assert.Same(clone, clone.DiskGroups.Single().Parent);
+            Assert.Equal(array.NetworkConfig.PType, clone.NetworkConfig.PType);
 
             clone.DiskGroups.Clear();
             Assert.Single(array.DiskGroups);

@@ -43,6 +43,13 @@ namespace VallaNo.Tests.StoreServModule
         }
 
         [Fact]
+        public void NetworkPortBundlesCountTheBuiltInHostPorts()
+        {
+            var network = new NetworkSelectionViewModel { SelectedArray = NewArray("A"), PCISlots = 1, SelectedNetworkType = "16Gb FC" };
+            Assert.Equal(new[] { 4, 12 }, network.Ports.Select(x => x.TotalPorts));
+        }
+
+        [Fact]
         public void ProjectIsSavedToAndReopenedFromANsFile()
         {
             var manager = new ProjectManager();
