@@ -35,19 +35,9 @@ namespace VallaNo.Windows.Controls {
 			base.OnDependencyPropertyChanged(e);
 
 			if (e.Property == HeaderProperty) {
-				// Writes the value back only when the property does not already hold it, so a
-				// value that comes from a binding or a style stays in place.
-				if (!Equals(Header, e.NewValue)) {
-					Header = e.NewValue;
-				}
 				OnHeaderPropertyChanged(e.OldValue, e.NewValue);
 			}
 			else if (e.Property == HeaderTemplateProperty) {
-				// A value that is not a DataTemplate becomes null here, both in the property and
-				// in the event arguments.
-				if (!Equals(HeaderTemplate, e.NewValue)) {
-					HeaderTemplate = e.NewValue as DataTemplate;
-				}
 				OnHeaderTemplatePropertyChanged(e.OldValue as DataTemplate, e.NewValue as DataTemplate);
 			}
 		}
