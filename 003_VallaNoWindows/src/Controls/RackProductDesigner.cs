@@ -254,7 +254,7 @@ namespace VallaNo.Windows.Controls
         /// <value>The header.</value>
         public Object Header
         {
-            get { return (Object)this.GetValue(HeaderProperty); }
+            get { return this.GetValue(HeaderProperty); }
             set { this.SetValue(HeaderProperty, value); }
         }
 
@@ -274,7 +274,7 @@ namespace VallaNo.Windows.Controls
         /// <value>The add content.</value>
         public Object AddContent
         {
-            get { return (Object)this.GetValue(AddContentProperty); }
+            get { return this.GetValue(AddContentProperty); }
             set { this.SetValue(AddContentProperty, value); }
         }
 

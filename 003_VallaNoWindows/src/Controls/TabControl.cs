@@ -309,7 +309,7 @@ namespace VallaNo.Windows.Controls
         /// <value>The Error.</value>
         public object ErrorContent
         {
-            get { return (object)GetValue(ErrorContentProperty); }
+            get { return GetValue(ErrorContentProperty); }
             set { SetValue(ErrorContentProperty, value); }
         }
 
