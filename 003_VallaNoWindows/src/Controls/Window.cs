@@ -120,17 +120,17 @@ namespace VallaNo.Windows.Controls
                     throw new FrameworkException(FrameworkResources.ERROR_TEMPLATE_ELEMENT_NOT_FOUND_FMT,
                         new object[2]
                     {
-            (object) name,
-            (object) this.GetType().Name
+            name,
+            this.GetType().Name
                     });
                 templateChild = node as T;
                 if (templateChild == null)
                     throw new FrameworkException(FrameworkResources.ERROR_TEMPLATE_ELEMENT_NOT_OF_TYPE_FMT,
                         new object[3]
                     {
-            (object) name,
-            (object) this.GetType().Name,
-            (object) typeof (T).Name
+            name,
+            this.GetType().Name,
+            typeof (T).Name
                     });
             }
             else
@@ -148,7 +148,7 @@ namespace VallaNo.Windows.Controls
             try
             {
                 instance = this.GetTemplateChild<T>(name, true);
-                tryGetTemplateChild = (T)instance != null;
+                tryGetTemplateChild = instance != null;
             }
             catch (Exception)
             {
@@ -671,7 +671,7 @@ namespace VallaNo.Windows.Controls
                 // handlers always run there, but after this method has already returned.
                 this.Dispatcher.BeginInvoke(new PropertyChangedDelegate(this.RaisePropertyChanged), new object[]
                 {
-          (object) name
+          name
                 });
             }
             else
