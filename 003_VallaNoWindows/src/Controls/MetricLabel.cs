@@ -46,14 +46,14 @@ namespace VallaNo.Windows.Controls
             set { SetValue(SubHeaderStyleProperty, value); }
         }
 
-        public static readonly DependencyProperty SeparatorBackgroundProperty = RegisterProperty<Brush, MetricLabel>(nameof(SeparatorBackground), (Brush)new SolidColorBrush(Color.FromArgb(255, 168, 168, 168)));
+        public static readonly DependencyProperty SeparatorBackgroundProperty = RegisterProperty<Brush, MetricLabel>(nameof(SeparatorBackground), new SolidColorBrush(Color.FromArgb(255, 168, 168, 168)));
         public Brush SeparatorBackground
         {
             get { return (Brush)GetValue(SeparatorBackgroundProperty); }
             set { SetValue(SeparatorBackgroundProperty, value); }
         }
 
-        public static readonly DependencyProperty AlertBrushProperty = RegisterProperty<Brush, MetricLabel>(nameof(AlertBrush), (Brush)new SolidColorBrush(Colors.Red));
+        public static readonly DependencyProperty AlertBrushProperty = RegisterProperty<Brush, MetricLabel>(nameof(AlertBrush), new SolidColorBrush(Colors.Red));
         public Brush AlertBrush
         {
             get { return (Brush)GetValue(AlertBrushProperty); }

@@ -26,7 +26,7 @@ namespace VallaNo.Windows.Controls
         /// SelectedItems property
         /// </summary>
         public static readonly DependencyProperty SelectedItemsProperty =
-            ItemsControl<T>.RegisterProperty<IEnumerable<object>, SelectionItemsControl<T>>("SelectedItems", (IEnumerable<object>)null);
+            ItemsControl<T>.RegisterProperty<IEnumerable<object>, SelectionItemsControl<T>>("SelectedItems", null);
 
         /// <summary>
         /// The selected visual

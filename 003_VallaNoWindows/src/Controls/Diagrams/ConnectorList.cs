@@ -36,14 +36,14 @@ namespace VallaNo.Windows.Controls.Diagrams
         public static readonly DependencyProperty IdProperty = ItemsControl<ConnectorListItem>.RegisterProperty<string, ConnectorList>("Id", Guid.NewGuid().ToString());
         public static readonly DependencyProperty IdPathProperty = ItemsControl<ConnectorListItem>.RegisterProperty<string, ConnectorList>("IdPath", string.Empty);
 
-        public static readonly DependencyProperty SelectedItemProperty = ItemsControl<ConnectorListItem>.RegisterProperty<object, ConnectorList>("SelectedItem", (object)null);
+        public static readonly DependencyProperty SelectedItemProperty = ItemsControl<ConnectorListItem>.RegisterProperty<object, ConnectorList>("SelectedItem", null);
         /// <summary>
         /// This default list instance is likewise created once and shared by all lists that have
         /// not assigned SelectedItems.
         /// </summary>
-        public static readonly DependencyProperty SelectedItemsProperty = ItemsControl<ConnectorListItem>.RegisterProperty<IList<object>, ConnectorList>("SelectedItems", (IList<object>)(new List<object>()));
+        public static readonly DependencyProperty SelectedItemsProperty = ItemsControl<ConnectorListItem>.RegisterProperty<IList<object>, ConnectorList>("SelectedItems", new List<object>());
         
-        public static readonly DependencyProperty DeleteCommandProperty = ItemsControl<ConnectorListItem>.RegisterProperty<ICommand, ConnectorList>("DeleteCommand", (ICommand)null);
+        public static readonly DependencyProperty DeleteCommandProperty = ItemsControl<ConnectorListItem>.RegisterProperty<ICommand, ConnectorList>("DeleteCommand", null);
 
         #endregion
         #region Template support
