@@ -80,7 +80,7 @@ namespace VallaNo.Windows.Controls
 				Point ptLocation = new Point(ptMouse.X - ptOffset.X, ptMouse.Y - ptOffset.Y);
 				if (momento != null)
 				{
-					ControlUtility.SetVisualLocation((FrameworkElement)momento, ptLocation);
+					ControlUtility.SetVisualLocation(momento, ptLocation);
 					Behaviors.DragResult dragResult = Behaviors.DragOps.QueryDrop();
 					momento.CanDrop = dragResult.CanDrop;
 				}

@@ -713,7 +713,7 @@ namespace VallaNo.Windows.Controls.Diagrams
             Panel.SetZIndex(trackingConnector, CONNECTOR_Z);
             // Passing the same source as both old and new values unhooks and rehooks the handler,
             // so it is never subscribed twice, then rebuilds the visuals on the new surface.
-            this.OnItemsSourceChanged(this.ItemsSource, this.ItemsSource as IEnumerable);
+            this.OnItemsSourceChanged(this.ItemsSource, this.ItemsSource);
             // setup built-in invocations
             this.OnAutoLayoutInvocationChanged(null, this.AutoLayoutInvocation);
             this.OnFitToContentInvocationChanged(null, this.FitToContentInvocation);
@@ -994,9 +994,9 @@ namespace VallaNo.Windows.Controls.Diagrams
                     return;
                 }
                 this.OnBeforeVisualRemoved(item);
-                if (item is ShapeVisual && this.Shapes.Contains((ShapeVisual)item))
+                if (item is ShapeVisual && this.Shapes.Contains(item))
                 {
-                    this.Shapes.Remove((ShapeVisual)item);
+                    this.Shapes.Remove(item);
                 }
                 if (this.Shapes.Contains(item))
                 {
