@@ -762,7 +762,7 @@ namespace VallaNo.Windows.Controls.Diagrams
                 if (item is DiagramVisual)
                 {
                     visual = item as DiagramVisual;
-                    if (visual != null && visual != null)
+                    if (visual != null)
                     {
                         visual.ParentView = this;
                     }
@@ -785,7 +785,7 @@ namespace VallaNo.Windows.Controls.Diagrams
                 if (item is DiagramVisual)
                 {
                     visual = item as DiagramVisual;
-                    if (visual != null && visual != null)
+                    if (visual != null)
                     {
                         visual.ParentView = this;
                     }
@@ -815,7 +815,7 @@ namespace VallaNo.Windows.Controls.Diagrams
             {
                 SetDataItem(visual, item);
             }
-            if (visual != null && visual != null)
+            if (visual != null)
             {
                 visual.ParentView = this;
             }
@@ -1233,7 +1233,7 @@ namespace VallaNo.Windows.Controls.Diagrams
                 if (item is Connector)
                 {
                     visual = item as Connector;
-                    if (visual != null && visual != null)
+                    if (visual != null)
                     {
                         visual.ParentView = this;
                     }
