@@ -321,7 +321,7 @@ namespace VallaNo.Windows.Controls.Diagrams
         {
             int oCount = 0;
             _Omni = null;
-            List<ConnectionPoint> forgetIge = new List<ConnectionPoint>();
+            List<ConnectionPoint> extraOmnis = new List<ConnectionPoint>();
 
             foreach (var point in ConnectionPoints)
             {
@@ -330,7 +330,7 @@ namespace VallaNo.Windows.Controls.Diagrams
                     oCount++;
                     if (oCount > 1)
                     {
-                        forgetIge.Add(point);
+                        extraOmnis.Add(point);
                     }
                     else
                     {
@@ -339,7 +339,7 @@ namespace VallaNo.Windows.Controls.Diagrams
                 }
             }
 
-            foreach (var deleteMe in forgetIge)
+            foreach (var deleteMe in extraOmnis)
             {
                 ConnectionPoints.Remove(deleteMe);
             }
