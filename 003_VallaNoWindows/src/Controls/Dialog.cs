@@ -52,25 +52,25 @@ namespace VallaNo.Windows.Controls
       /// </summary>
       private static void OnDependencyPropertyChanged(DependencyObject obj, DependencyPropertyChangedEventArgs e)
       {
-         if (obj is Dialog Dialog)
+         if (obj is Dialog dialog)
          {
-            if (Dialog != null)
+            if (dialog != null)
             {
                if (e.Property == Dialog.SubmitContentProperty)
                {
-                  Dialog.OnSubmitContentChanged(e.OldValue, e.NewValue);
+                  dialog.OnSubmitContentChanged(e.OldValue, e.NewValue);
                }
                else if (e.Property == Dialog.CancelContentProperty)
                {
-                  Dialog.OnCancelContentChanged(e.OldValue, e.NewValue);
+                  dialog.OnCancelContentChanged(e.OldValue, e.NewValue);
                }
                else if (e.Property == Dialog.ButtonVisibilityProperty)
                {
-                  Dialog.OnButtonVisibilityChanged((Visibility)e.OldValue, (Visibility)e.NewValue);
+                  dialog.OnButtonVisibilityChanged((Visibility)e.OldValue, (Visibility)e.NewValue);
                }
                else if (e.Property == Dialog.CanCancelProperty)
                {
-                  Dialog.OnCanCancelChanged((bool)e.OldValue, (bool)e.NewValue);
+                  dialog.OnCanCancelChanged((bool)e.OldValue, (bool)e.NewValue);
                }
             }
          }
