@@ -429,9 +429,9 @@ namespace VallaNo.Windows.Controls
                 DateTime now = DateTime.Now;
                 // Two presses within 0.25 s count as a double click and toggle maximize, but only
                 // for windows that can be resized.
-                bool flag = this.lastMouseDown.HasValue && now - this.lastMouseDown.Value <= TimeSpan.FromSeconds(0.25);
+                bool isDoubleClick = this.lastMouseDown.HasValue && now - this.lastMouseDown.Value <= TimeSpan.FromSeconds(0.25);
                 this.lastMouseDown = new DateTime?(DateTime.Now);
-                if (flag)
+                if (isDoubleClick)
                 {
                     this.WindowState = this.WindowState != WindowState.Maximized ? WindowState.Maximized : WindowState.Normal;
                     return;
