@@ -144,16 +144,16 @@ namespace VallaNo.Windows.Controls
         /// </summary>
         public bool TryGetTemplateChild<T>(string name, ref T instance) where T : DependencyObject
         {
-            bool tryGetTemplateChild = false;
+            bool success = false;
             try
             {
                 instance = this.GetTemplateChild<T>(name, true);
-                tryGetTemplateChild = instance != null;
+                success = instance != null;
             }
             catch (Exception)
             {
             }
-            return tryGetTemplateChild;
+            return success;
         }
 
         protected static DependencyProperty RegisterProperty<T, OwnerType>(
