@@ -583,8 +583,8 @@ namespace VallaNo.Windows.Controls
             MINMAXINFO structure = (MINMAXINFO)Marshal.PtrToStructure(lParam, typeof(MINMAXINFO));
             // 2 is the nearest-monitor flag, so a window that overlaps several screens still gets
             // one monitor.
-            int num = 2;
-            IntPtr monitorContainingWindow = WindowsApi.MonitorFromWindow(hwnd, num);
+            int defaultToNearest = 2;
+            IntPtr monitorContainingWindow = WindowsApi.MonitorFromWindow(hwnd, defaultToNearest);
             if (monitorContainingWindow != IntPtr.Zero)
             {
                 MONITORINFO lpmi = new MONITORINFO();
