@@ -458,16 +458,16 @@ namespace VallaNo.Windows.Controls
             // ParentDesigner is what lets an item reach EditCommand and RemoveCommand.
             if (element is RackProductDesignerItem)
             {
-                var item2 = (RackProductDesignerItem)element;
+                var container = (RackProductDesignerItem)element;
                 
-                item2.ParentDesigner = this;
-                item2.AddButtonStyle = this.AddButtonStyle;
-                item2.EditButtonStyle = this.EditButtonStyle;
-                item2.RemoveButtonStyle = this.RemoveButtonStyle;
-                item2.VisibleCommands = this.VisibleCommands;
+                container.ParentDesigner = this;
+                container.AddButtonStyle = this.AddButtonStyle;
+                container.EditButtonStyle = this.EditButtonStyle;
+                container.RemoveButtonStyle = this.RemoveButtonStyle;
+                container.VisibleCommands = this.VisibleCommands;
                 // The designer's ItemTemplate is copied onto the container, so each item renders
                 // its data with that template.
-                item2.ContentTemplate = this.ItemTemplate;
+                container.ContentTemplate = this.ItemTemplate;
             }
         }
 
