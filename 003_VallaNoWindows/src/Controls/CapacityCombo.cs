@@ -197,7 +197,7 @@ namespace VallaNo.Windows.Controls
             lockUpdates.LockOn(() =>
             {
                 bool isDecimal = numericBase == NumBase.Decimal;
-                var size0 = new MemorySize(value, MemoryUnits.Bytes, isDecimal);
+                var size = new MemorySize(value, MemoryUnits.Bytes, isDecimal);
                 var displayUnit = MemorySize.CalculateDisplayUnit(value, isDecimal);
                 // The combo cannot show units smaller than MB, so small byte counts appear as a
                 // fraction of a MB.
@@ -206,7 +206,7 @@ namespace VallaNo.Windows.Controls
                     displayUnit = MemoryUnits.MB;
                 }
 
-                var displayValue = size0.GetScaledValue((int)Decimals, displayUnit, isDecimal);
+                var displayValue = size.GetScaledValue((int)Decimals, displayUnit, isDecimal);
 
                 if (valueBox != null)
                 {
