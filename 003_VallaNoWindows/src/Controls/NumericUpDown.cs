@@ -243,9 +243,9 @@ namespace VallaNo.Windows.Controls
     {
       if (TextBox != null)
       {
-        double temp = 0;
-        if (Double.TryParse(TextBox.Text, out temp))
-          SetValue(ValueProperty, FormatValue(temp));
+        double parsed = 0;
+        if (Double.TryParse(TextBox.Text, out parsed))
+          SetValue(ValueProperty, FormatValue(parsed));
         else
           TextBox.Text = string.Format("{0}", FormatValue(Value));
       }
