@@ -1507,15 +1507,15 @@ namespace VallaNo.Windows.Controls.Diagrams
         {
             try
             {
-                List<Connector> temp = new List<Connector>();
+                List<Connector> matches = new List<Connector>();
                 foreach (Connector connector in this.Connectors)
                 {
                     if (connector.Source == point || connector.Target == point)
                     {
-                        temp.Add(connector);
+                        matches.Add(connector);
                     }
                 }
-                foreach (Connector item in temp)
+                foreach (Connector item in matches)
                 {
                     this.RemoveVisual(item);
                 }
