@@ -29,20 +29,20 @@ namespace VallaNo.Windows.Controls {
             T child;
             child = null;
 
-            DependencyObject child2 = GetTemplateChild(name);
+            DependencyObject element = GetTemplateChild(name);
 
             if (required) {
-                if (child2 == null) {
+                if (element == null) {
                     throw new FrameworkException(FrameworkResources.ERROR_TEMPLATE_ELEMENT_NOT_FOUND_FMT, name, GetType().Name);
                 }
 
-                child = (child2 as T);
+                child = (element as T);
 
                 if (child == null) {
                     throw new FrameworkException(FrameworkResources.ERROR_TEMPLATE_ELEMENT_NOT_OF_TYPE_FMT, name, GetType().Name, typeof(T).Name);
                 }
             } else {
-                child = (child2 as T);
+                child = (element as T);
             }
 
             return child;
