@@ -122,12 +122,12 @@ namespace VallaNo.Windows.Controls
                 StartLabel.Text = FrameworkResources.StartTime;
             }
 
-            var EndLabel = GetTemplateChild<System.Windows.Controls.TextBlock>(
+            var DurationLabel = GetTemplateChild<System.Windows.Controls.TextBlock>(
                 "DurationLabel", false);
 
-            if (EndLabel != null)
+            if (DurationLabel != null)
             {
-                EndLabel.Text = FrameworkResources.Duration;
+                DurationLabel.Text = FrameworkResources.Duration;
             }
 
             // The pickers are fetched again on each template application, so the fields always
