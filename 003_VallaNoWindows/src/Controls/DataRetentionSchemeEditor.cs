@@ -434,7 +434,7 @@ namespace VallaNo.Windows.Controls
             {
                 this.ViewGrid.MouseLeftButtonDown += OnGridMouseLeftButtonDown;
                 this.ViewGrid.MouseLeftButtonUp += OnGridMouseLeftButtonUp;
-                this.ViewGrid.MouseMove += OnGridMouseMouseMove;
+                this.ViewGrid.MouseMove += OnGridMouseMove;
             }
 
             this.WeeklyRetention = this.GetTemplateChild<NumericUpDown>("WeeklyRetention", true);
@@ -1436,7 +1436,7 @@ namespace VallaNo.Windows.Controls
             this.mouseDown = true;
         }
 
-        private void OnGridMouseMouseMove(object sender, MouseEventArgs e)
+        private void OnGridMouseMove(object sender, MouseEventArgs e)
         {
             // Moves are ignored until the button is down. Once tracking starts, every move updates
             // the reticle.
