@@ -159,7 +159,7 @@ namespace VallaNo.Windows.Controls
                 transform.Children.Add(translate);
                 presenter.RenderTransform = transform;
                 presenter.RenderTransformOrigin = new Point(0.5, 0.5);
-                presenter.SizeChanged += OnContentSizeChangeed;
+                presenter.SizeChanged += OnContentSizeChanged;
             }
             VScroll = GetTemplateChild<System.Windows.Controls.Primitives.ScrollBar>("VScroll");
             if (VScroll != null)
@@ -186,7 +186,7 @@ namespace VallaNo.Windows.Controls
                 FitToContent();
         }
 
-        private void OnContentSizeChangeed(object sender, SizeChangedEventArgs e)
+        private void OnContentSizeChanged(object sender, SizeChangedEventArgs e)
         {
             UpdateScrollExtents();
         }
