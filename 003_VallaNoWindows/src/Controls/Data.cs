@@ -92,15 +92,15 @@ namespace VallaNo.Windows.Controls
             // state.
             var oldCollection = oldValue as System.Collections.Specialized.INotifyCollectionChanged;
             if (oldCollection != null)
-                oldCollection.CollectionChanged -= OnSourceCollectedChanged;
+                oldCollection.CollectionChanged -= OnSourceCollectionChanged;
             // State is synced before subscribing to the new collection; a non-observable source is
             // checked only here and when the template is applied.
             SyncVisualState();
             var newCollection = newValue as System.Collections.Specialized.INotifyCollectionChanged;
             if (newCollection != null)
-                newCollection.CollectionChanged += OnSourceCollectedChanged;
+                newCollection.CollectionChanged += OnSourceCollectionChanged;
         }
-        private void OnSourceCollectedChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
+        private void OnSourceCollectionChanged(object sender, System.Collections.Specialized.NotifyCollectionChangedEventArgs e)
         {
             SyncVisualState();
         }
