@@ -36,10 +36,10 @@ namespace VallaNo.Windows.Controls.Diagrams
 
         protected override Point GetDragPosition(MouseEventArgs e)
         {
-            Point ptInScreen = e.GetPosition(_Container);
+            Point ptInContainer = e.GetPosition(_Container);
 
-            double offsetX = ptInScreen.X;
-            double offsetY = ptInScreen.Y;
+            double offsetX = ptInContainer.X;
+            double offsetY = ptInContainer.Y;
 
             if (SnapToGrid)
             {
