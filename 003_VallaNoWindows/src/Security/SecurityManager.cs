@@ -382,9 +382,8 @@ namespace VallaNo.Windows.Security
     private void OnDispatchAuthenticationChanged(Session session)
     {
         // A session with the same ID replaces the stored object and only brings the state back in
-        // line with it. The
-        // session argument must not be null, because its SessionId is read when a current session
-        // exists.
+        // line with it. The session argument must not be null, because its SessionId is read when a
+        // current session exists.
         bool changed = (this.Session == null) || (this.Session.SessionId != session.SessionId);
         this._CurrentSession = session;
         
