@@ -78,7 +78,7 @@ namespace VallaNo.Windows.Security
       // The timer is created stopped (due time -1). EnableSessionTimer(true) is what starts the
       // pings.
       this.sessionTimer = new Timer(OnSessionTimerTick);
-      this.sessionTimer.Change(-1, -1);
+      this.sessionTimer.Change(Timeout.Infinite, Timeout.Infinite);
     }
     #endregion
 
@@ -333,7 +333,7 @@ namespace VallaNo.Windows.Security
         }
         else
         {
-            this.sessionTimer.Change(-1, -1);
+            this.sessionTimer.Change(Timeout.Infinite, Timeout.Infinite);
         }
     }
 
