@@ -272,7 +272,7 @@ namespace VallaNo.Windows.Behaviors
 		public static Type   GetDropSubjectType(DependencyObject obj)                   { return (Type)obj.GetValue(DropSubjectTypeProperty); }
 		public static void   SetDropSubjectType(DependencyObject obj, Type value)       { obj.SetValue(DropSubjectTypeProperty, value); }
 
-		public static object GetDragContent(DependencyObject obj)                       { return (object)obj.GetValue(DragContentProperty); }
+		public static object GetDragContent(DependencyObject obj)                       { return obj.GetValue(DragContentProperty); }
 		public static void   SetDragContent(DependencyObject obj, object value)         { obj.SetValue(DragContentProperty, value); }
 		public static IContentAdapter GetDragContentAdapter(DependencyObject obj)       { return (IContentAdapter)obj.GetValue(DragContentAdapterProperty); }
 		public static void            SetDragContentAdapter(DependencyObject obj, IContentAdapter value) { obj.SetValue(DragContentAdapterProperty, value); }
