@@ -218,8 +218,8 @@ namespace VallaNo.Windows
             // laid-out size, not the requested Width and Height.
             double x = NotNan((double)element.GetValue(Canvas.LeftProperty), 0),
                 y = NotNan((double)element.GetValue(Canvas.TopProperty), 0),
-                width = NotNan((double)element.ActualWidth, 0),
-                height = NotNan((double)element.ActualHeight, 0);
+                width = NotNan(element.ActualWidth, 0),
+                height = NotNan(element.ActualHeight, 0);
 
             return new Rect(x, y, width, height);
 
