@@ -313,8 +313,7 @@ namespace VallaNo.Windows.Data
 		{
 			if (!IsNetworkAvailable)
 			{
-				Exception error = new Exception(FrameworkResources.ERROR_NETWORK_NOT_AVAILABLE);
-				throw error;
+				throw new Exception(FrameworkResources.ERROR_NETWORK_NOT_AVAILABLE);
 			}
 		}
 
