@@ -16,11 +16,11 @@ namespace Ninja.Controls.Converters
             var processed = (double)values[0];
             var progressBar = values[1] as ProgressBar;
 
-            var maximum = progressBar.Maximum - progressBar.Minimum;
+            var span = progressBar.Maximum - progressBar.Minimum;
 
             // A zero or negative span gives 0 instead of dividing by zero. Processed 25 with
             // Minimum 0 and Maximum 100 gives 0.25, about 90 degrees.
-            var pValue = maximum > 0 ? processed / maximum : 0;
+            var pValue = span > 0 ? processed / span : 0;
 
             //percentage to angle
             return 359.999d * pValue;
