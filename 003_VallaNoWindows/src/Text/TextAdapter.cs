@@ -19,8 +19,8 @@ namespace VallaNo.Windows.Text
     /// </summary>
     private static Regex INTEGRAL_EXP_NEG = new Regex(@"^[0-9-]*$");
     /// <summary>
-    /// The NOT_ patterns are anchored only at the end. Replace therefore removes only a trailing
-    /// run of disallowed characters, plus the empty match at the end of the string.
+    /// The NOT_ patterns match one disallowed character and are not anchored, so Replace removes
+    /// every disallowed character wherever it stands.
     /// </summary>
     private static Regex NOT_INTEGRAL_EXP_NEG = new Regex(@"[^0-9-]");
     
