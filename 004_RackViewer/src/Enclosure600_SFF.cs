@@ -16,7 +16,7 @@ namespace RackViewer
 
             DriveBaysProperty.OverrideMetadata(
               typeof(Enclosure600_SFF),
-              new PropertyMetadata(new DriveSlots(24), OnDriveBaysChanged)
+              new PropertyMetadata(new DriveSlots(NumSlots), OnDriveBaysChanged)
           );
             SizeUProperty.OverrideMetadata(
                typeof(Enclosure600_SFF),
@@ -32,7 +32,7 @@ namespace RackViewer
         public Enclosure600_SFF()
         {
             // Gives each instance its own bays instead of the shared metadata default.
-            DriveBays = new DriveSlots(24);
+            DriveBays = new DriveSlots(NumSlots);
         }
 
         /// <summary>
@@ -47,7 +47,7 @@ namespace RackViewer
                 {
                     enclosure.SlotsA = enclosure.DriveBays.Where(x => x.Id <= 8).ToList();
                     enclosure.SlotsB = enclosure.DriveBays.Where(x => x.Id > 8 && x.Id <= 16).ToList();
-                    enclosure.SlotsC = enclosure.DriveBays.Where(x => x.Id > 16 && x.Id <= 24).ToList();
+                    enclosure.SlotsC = enclosure.DriveBays.Where(x => x.Id > 16 && x.Id <= NumSlots).ToList();
                 }
             }
         }

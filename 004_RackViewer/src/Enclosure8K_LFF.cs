@@ -31,7 +31,7 @@ namespace RackViewer
 
         public Enclosure8K_LFF()
         {
-            DriveBays = new DriveSlots(24);
+            DriveBays = new DriveSlots(NumSlots);
         }
 
         /// <summary>
