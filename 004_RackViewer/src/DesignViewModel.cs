@@ -30,12 +30,12 @@ namespace RackViewer
 
             ConfigItems.Add(rack);
 
-            const string FormMathFactorId = "600";
+            const string ModelId = "600";
             // Only the controller enclosure is added to the rack; the two other instances are
             // built but never placed.
-            var controller = new Enclosure600_SFF { Model = FormMathFactorId, IsControllerEnclosure = true };
-            var bothSFF = new Enclosure600_SFF { Model = FormMathFactorId + "_SFF" };
-            var bothLFF = new Enclosure600_LFF { Model = FormMathFactorId + "_LFF" };
+            var controller = new Enclosure600_SFF { Model = ModelId, IsControllerEnclosure = true };
+            var bothSFF = new Enclosure600_SFF { Model = ModelId + "_SFF" };
+            var bothLFF = new Enclosure600_LFF { Model = ModelId + "_LFF" };
 
             rack.Enclosures.Add(controller);
         }
