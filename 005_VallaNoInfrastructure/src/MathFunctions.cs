@@ -52,7 +52,7 @@ namespace VallaNo.Infrastructure
             else
             {
                 // Exact multiples are returned unchanged.
-                return Convert.ToDouble(value);
+                return value;
             }
         }
 
@@ -76,7 +76,7 @@ namespace VallaNo.Infrastructure
             }
             else
             {
-                return Convert.ToDouble(value);
+                return value;
             }
         }
         #endregion Floor
