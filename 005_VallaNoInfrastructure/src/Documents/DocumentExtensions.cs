@@ -211,7 +211,7 @@ namespace VallaNo.Infrastructure.Documents
                 Paragraph paragraph = cell.Blocks.AddParagraph();
                 paragraph.TextAlignment = alignment;
 
-                var content = (Run)paragraph.Inlines.AddRun(Text);
+                var content = paragraph.Inlines.AddRun(Text);
                 content.FontWeight = bold ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Normal;
                 if (fontSize.HasValue)
                     content.FontSize = fontSize.Value;
@@ -236,7 +236,7 @@ namespace VallaNo.Infrastructure.Documents
                 Paragraph paragraph = cell.Blocks.AddParagraph();
                 paragraph.TextAlignment = alignment;
 
-                var content = (Run)paragraph.Inlines.AddRun(Text);
+                var content = paragraph.Inlines.AddRun(Text);
                 content.FontSize = fontSize;
             }
             return cell;
