@@ -206,7 +206,7 @@ namespace VallaNo.Infrastructure
         /// <returns>The CommandParameter</returns>
         public static object GetCommandParameter(RadTreeView menuItem)
         {
-            return (object)menuItem.GetValue(CommandParameterProperty);
+            return menuItem.GetValue(CommandParameterProperty);
         }
 
         /// <summary>
