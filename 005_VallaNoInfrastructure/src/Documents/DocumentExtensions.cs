@@ -516,8 +516,7 @@ namespace VallaNo.Infrastructure.Documents
             using (MemoryStream memoryStream = new MemoryStream())
             {
                 encoder.Save(memoryStream);
-                ImageInline inlineImage = editor.InsertImageInline(memoryStream, "png", new System.Windows.Size(actualWidth, actualHeight));
-                return inlineImage;
+                return editor.InsertImageInline(memoryStream, "png", new System.Windows.Size(actualWidth, actualHeight));
             }
         }
 
