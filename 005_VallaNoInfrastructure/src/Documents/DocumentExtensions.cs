@@ -347,10 +347,10 @@ namespace VallaNo.Infrastructure.Documents
                 foreach (var cell in row.cells)
                 {
                     // Text in column 0 is bold, which treats the first column as row labels.
-                    bool hasBorder = cell.colIdx == 0;
+                    bool isRowLabel = cell.colIdx == 0;
                     Paragraph cellParagraph = tableRow.Cells.AddTableCell().Blocks.AddParagraph();
                     Run cellText = cellParagraph.Inlines.AddRun(cell.TextBlock.Text);
-                    cellText.FontWeight = hasBorder ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Regular;
+                    cellText.FontWeight = isRowLabel ? System.Windows.FontWeights.Bold : System.Windows.FontWeights.Regular;
                     cellParagraph.TextAlignment = GetTextAlignment(cell.TextBlock.TextAlignment);
                 }
             }
