@@ -480,8 +480,7 @@ namespace VallaNo.Services
 
         public static IEnumerable<VolumeType> GetSupportedVolumeTypes()
         {
-            var values = Enum.GetValues(typeof(VolumeType)).Cast<VolumeType>();
-            return values;
+            return Enum.GetValues(typeof(VolumeType)).Cast<VolumeType>();
         }
 
         /// <summary>
