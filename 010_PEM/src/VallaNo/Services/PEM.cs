@@ -700,22 +700,22 @@ namespace VallaNo.Services
                 // count[i] is the number of models in entry i; it must be at least 1, or the array
                 // size goes wrong.
                 var cnt = result.count[i] - 1;
-                var sku = new SOModel[cnt + 1];
+                var entryModels = new SOModel[cnt + 1];
 
                 for (var j = 0; j <= cnt; j++)
                 {
-                    var SOModel = new SOModel
+                    var soModel = new SOModel
                     {
                         kits = result.models[k]
                     };
                     k++;
 
-                    SOModel.kits += result.models[k];
+                    soModel.kits += result.models[k];
                     k++;
-                    SOModel.count = result.models[k];
+                    soModel.count = result.models[k];
                     k++;
 
-                    SOModel.count += result.models[k];
+                    soModel.count += result.models[k];
                     k++;
                     var len2 = result.models[k];
                     k++;
@@ -724,10 +724,10 @@ namespace VallaNo.Services
                     k++;
                     // Exactly 5 slots are always read so the stream stays aligned, but only the
                     // first len2 + 1 slots are stored. A SKU count above 5 would throw when a slot
-                    // is written past the end of t.
+                    // is written past the end of skus.
                     len2--;
-                    var t = new string[len2 + 1];
-                    var ct = new int[len2 + 1];
+                    var skus = new string[len2 + 1];
+                    var itemCounts = new int[len2 + 1];
 
                     var s = 0;
                     do
@@ -744,23 +744,23 @@ namespace VallaNo.Services
                             c++;
                         } while (c <= 7);
 
-                        var c1 = result.models[k];
+                        var itemCount = result.models[k];
                         k++;
-                        c1 += result.models[k];
+                        itemCount += result.models[k];
                         k++;
 
                         if (s <= len2)
                         {
-                            t[s] = skuData;
-                            ct[s] = c1;
+                            skus[s] = skuData;
+                            itemCounts[s] = itemCount;
                         }
                         s++;
                     } while (s <= 4);
-                    SOModel.sku = t;
-                    SOModel.items = ct;
-                    sku[j] = SOModel;
+                    soModel.sku = skus;
+                    soModel.items = itemCounts;
+                    entryModels[j] = soModel;
                 }
-                models.models[i] = sku;
+                models.models[i] = entryModels;
             }
             return 0;
         }
