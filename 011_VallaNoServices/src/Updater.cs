@@ -93,8 +93,8 @@ namespace VallaNo.Services
                         var updateURL = info.ReleaseNotesUri?.Replace("\"", string.Empty).Replace(" ", "%20");
                         var updateURLs = info.UpdateFiles[0]?.Replace("\"", string.Empty).TrimEnd('\\');
                         var releaseVersion = info.ServerVersion.ToString();
-                        var temporary = string.Format("{0} {1} {2} \"{3}\" \"{4}\" \"{5}\"", thisVersion, releaseVersion, updateURL, updateURLs, CurrentDirectory, vallaNoexe);
-                        ProcessStartInfo start = new ProcessStartInfo(updaterExe, temporary);
+                        var arguments = string.Format("{0} {1} {2} \"{3}\" \"{4}\" \"{5}\"", thisVersion, releaseVersion, updateURL, updateURLs, CurrentDirectory, vallaNoexe);
+                        ProcessStartInfo start = new ProcessStartInfo(updaterExe, arguments);
 
                         // Enable elevation request for directories that require it.
                         try
