@@ -394,7 +394,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 				if ( workload.Metrics.IOPS <= 0) { continue; }
 
 				// Read percent 0 is labelled WRITE, 100 READ, and anything between MIXED.
-				string box4 = (workload.ReadPercent == 0) ? "WRITE" : ((workload.ReadPercent == 100) ? "READ" : "MIXED");
+				string workType = (workload.ReadPercent == 0) ? "WRITE" : ((workload.ReadPercent == 100) ? "READ" : "MIXED");
 
                 if (workload.Type == AccessType.ACCESS_RANDOM)
                 {
@@ -402,7 +402,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     {
                         Label = $"{(workload.BlockSize / 1024)}K RANDOM",
                         FormatedValue = $"{workload.Metrics.IOPS / 1000:N0}K IOPS",
-                        Unit = box4,
+                        Unit = workType,
                         IsPortLimited = workload.Metrics.IsPortLimited,
                         Values = new ObservableCollection<PerformanceItem>()
 					    {
@@ -419,7 +419,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     {
                         Label = $"{(workload.BlockSize / 1024)}K SEQ.",
                         FormatedValue = workload.Metrics.FormatedThroughput ?? "",
-                        Unit = box4,
+                        Unit = workType,
                         IsPortLimited = workload.Metrics.IsPortLimited,
                         Values = new ObservableCollection<PerformanceItem>()
 					    {
