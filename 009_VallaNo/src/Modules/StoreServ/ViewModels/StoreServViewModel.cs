@@ -1140,7 +1140,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 
         MenuItemsCollection GetMenuItemsForRackIntegration()
         {
-            Func<StorageArraySpecifications, bool> func = (
+            Func<StorageArraySpecifications, bool> isSupported = (
                 (StorageArraySpecifications x) =>
                 {
                     // Only integration names that exist in IntegrationOptions and belong to the
@@ -1152,7 +1152,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             // Several specification rows can share one integration, so Distinct keeps one menu
             // item per option.
             Func<StorageArraySpecifications, string> keySelector = ((StorageArraySpecifications x) => x.Integration);
-            Func<string, IntegrationOptions> func2 = ((string x) => (IntegrationOptions)Enum.Parse(typeof(IntegrationOptions), x, true));
+            Func<string, IntegrationOptions> parseOption = ((string x) => (IntegrationOptions)Enum.Parse(typeof(IntegrationOptions), x, true));
             Func<IntegrationOptions, MenuItem> selector = (x => new VallaNo.Infrastructure.MenuItem
             {
                 Text = x.GetDisplayName(),
@@ -1164,7 +1164,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 CommandParameter = x
             });
 
-            return new MenuItemsCollection(QuickSpecs.Data?.StorageArrays.Where(func).Select(keySelector).Distinct().Select(func2).Select(selector));
+            return new MenuItemsCollection(QuickSpecs.Data?.StorageArrays.Where(isSupported).Select(keySelector).Distinct().Select(parseOption).Select(selector));
         }
 
         MenuItemsCollection GetMenuItemsForEnclosureOccupancy()
