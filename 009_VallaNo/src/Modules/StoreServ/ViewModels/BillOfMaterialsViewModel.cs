@@ -241,10 +241,10 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                             var years = i+1;
                             // The singular label is used only for 1 year; every other entry uses
                             // the plural.
-                            var texto = years > 1 ? Properties.UIStrings.Years : Properties.UIStrings.Year;
+                            var text = years > 1 ? Properties.UIStrings.Years : Properties.UIStrings.Year;
                             // The icon file name follows the year count, for example "3y.png" for
                             // 3 years.
-                            _galleryServiceYears.Add(new MenuItem { Text = texto, Tag = years, IconUrl = new Uri($"pack://application:,,,/VallaNo.Modules.StoreServ;component/Images/Ribbon/Services/{years}y.png") });
+                            _galleryServiceYears.Add(new MenuItem { Text = text, Tag = years, IconUrl = new Uri($"pack://application:,,,/VallaNo.Modules.StoreServ;component/Images/Ribbon/Services/{years}y.png") });
                         }
                     }
                 }
