@@ -659,7 +659,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
                 if (result == true)
                 {
                     var manifest = SelectedArray.toOCA();
-                    var settings1 = new XmlWriterSettings()
+                    var xmlSettings = new XmlWriterSettings()
                     {
                         Indent = true,
                         OmitXmlDeclaration = true
@@ -673,7 +673,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
                     using (var writer = new StreamWriter(settings.FileName))
                     {
-                        using (var xmlWriter = XmlWriter.Create(writer, settings1))
+                        using (var xmlWriter = XmlWriter.Create(writer, xmlSettings))
                         {
                             serializer.Serialize(xmlWriter, manifest, namespaces);
                         }
