@@ -347,7 +347,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             {
                 // Drives are added in lots of this size. LFF drives on family "8000" use 6 and
                 // everything else uses 2.
-                int perW50 = (diskgroup.Format == "LFF" &&
+                int lotSize = (diskgroup.Format == "LFF" &&
                               storageArray.Specifications?.Family == "8000") ? 6 : 2;
 
                 // Drives are split across node pairs first, then each pair's share is split across
@@ -368,7 +368,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
                         throw new Exception("error: distribution doesn't match enclosures");
                     
                     foreach (var enc in en){
-                        count += enc.DriveBays.AddDrives(diskgroup.Label, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, perEncDrives[j], perW50);
+                        count += enc.DriveBays.AddDrives(diskgroup.Label, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, perEncDrives[j], lotSize);
                         j++;
                     }
 
@@ -410,7 +410,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
             foreach (var diskgroup in diskGroups)
             {
-                int perlw = (diskgroup.Format == "LFF" &&
+                int lotSize = (diskgroup.Format == "LFF" &&
                              storageArray?.Specifications?.Family == "8000") ? 6 : 2;
                 // Each pass adds at most one lot per enclosure that still has free bays, in Id
                 // order, until the disk group is placed. For example, 10 drives over 3 SFF
@@ -424,8 +424,8 @@ namespace VallaNo.Modules.Merlin.ViewModels
                         {
                             // The last lot is cut down to the drives still remaining, so a group
                             // is never overfilled.
-                            int d = Math.Min(perlw, (diskgroup.TotalDisks - i));
-                            int n = enclosure.DriveBays.AddDrives(diskgroup.Label, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, d, perlw);
+                            int d = Math.Min(lotSize, (diskgroup.TotalDisks - i));
+                            int n = enclosure.DriveBays.AddDrives(diskgroup.Label, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, d, lotSize);
                             i += n;
                             result += n;
                         }

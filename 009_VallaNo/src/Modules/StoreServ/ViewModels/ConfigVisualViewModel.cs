@@ -554,7 +554,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             foreach (var diskgroup in storageArray.DiskGroups.Where(i => (i.Specifications != null) && (i.DriveCount > 0))
                 .Select(i => new { Model = i.Model, DriveSize = i.Specifications.CapacityGiB, Format = i.Specifications.FormFactor, TotalDisks = i.DriveCount, DriveColor = i.Color, SKU = fips ? i.Specifications.PartNumberFIPS : i.Specifications.PartNumber, Description = fips ? i.Specifications.DescriptionFIPS : i.Specifications.Description }))
             {
-                int disksPerDisk = (diskgroup.Format == "LFF") && (storageArray.Specifications?.Family == "8000") ? 6 : 2;
+                int lotSize = (diskgroup.Format == "LFF") && (storageArray.Specifications?.Family == "8000") ? 6 : 2;
 
                 // Drives are split per node pair and then per enclosure of that node pair. Every
                 // node pair must have at least one enclosure of the matching format, or an
@@ -580,7 +580,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                     foreach (var e in enc)
                     {
                         // dispatch
-                        added += e.DriveBays.AddDrives(diskgroup.Model, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, encDistribution[encCount], disksPerDisk);
+                        added += e.DriveBays.AddDrives(diskgroup.Model, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, encDistribution[encCount], lotSize);
                         encCount++;
                     }
 
@@ -609,12 +609,12 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             {
                 // LFF drives on the 8000 family are placed in groups of 6, and every other case in
                 // groups of 2. The second argument to AddDrives also receives this value.
-                int disksPerDisk = (diskgroup.Format == "LFF") && (storageArray?.Specifications?.Family == "8000") ? 6 : 2;
+                int lotSize = (diskgroup.Format == "LFF") && (storageArray?.Specifications?.Family == "8000") ? 6 : 2;
 
                 int added = 0;
 
                 // Each pass walks every same-format enclosure that still has free bays, in Id
-                // order, and gives each one a group of at most disksPerDisk drives. This
+                // order, and gives each one a group of at most lotSize drives. This
                 // interleaves groups round-robin across enclosures instead of filling one
                 // enclosure before the next.
                 while (added < diskgroup.TotalDisks)
@@ -633,10 +633,10 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                         if (added < diskgroup.TotalDisks)
                         {
                             // number of drives for this enclosure
-                            int groupSize = Math.Min(disksPerDisk, diskgroup.TotalDisks - added);
+                            int groupSize = Math.Min(lotSize, diskgroup.TotalDisks - added);
 
                             // add drive returns the real number of disk added
-                            var remain = enc.DriveBays.AddDrives(diskgroup.Model, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, groupSize, disksPerDisk);
+                            var remain = enc.DriveBays.AddDrives(diskgroup.Model, diskgroup.SKU, diskgroup.Description, diskgroup.DriveColor, groupSize, lotSize);
 
                             // AddDrives may place fewer drives than asked, so the count uses its
                             // return value and not groupSize.
