@@ -217,7 +217,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 var i = 0;
                 foreach (var nodepair in NodePairData)
                 {
-                    //NS-118, ensure proper cage ordering
+                    //Ensure proper cage ordering
                     foreach (var cage in nodepair.Cages.Members.OrderBy(x => x.CageId))
                     {
                         var enclosure = NewEnclosure(cage.CageType);
@@ -250,7 +250,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                             enclosure.DriveBays[pos].Name = disk_name;
                         }
 
-                        //ns-127 Can support up to 12 enclosures per system/pair
+                        //Can support up to 12 enclosures per system/pair
                         if (MathFx.IsEven(i))
                         {
                             currentRack.Enclosures.Add(enclosure);
