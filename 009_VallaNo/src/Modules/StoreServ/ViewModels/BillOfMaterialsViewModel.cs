@@ -445,11 +445,9 @@ namespace VallaNo.Modules.StoreServ.ViewModels
             var parts = QuickSpecs.Data?.SKUs?.Select(x => x.PartNumber).Distinct().ToList();
             var fips = QuickSpecs.Data?.Drives?.Select(x => x.PartNumberFIPS).Distinct();
 
-            var clipParts = parts;
-            // clipParts is the same list as parts, so the FIPS part numbers are appended to parts
-            // and copied too.
+            // The FIPS part numbers are appended to parts and copied too.
             if (fips != null)
-                clipParts?.AddRange(fips);
+                parts?.AddRange(fips);
             if (parts != null && parts.Any())
             {
                 var clip = String.Join(Environment.NewLine, parts);
