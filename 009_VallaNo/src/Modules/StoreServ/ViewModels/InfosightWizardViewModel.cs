@@ -200,10 +200,8 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 }
                 // Either URI may be null when the selected member lacks that section. How the
                 // client treats a null URI decides whether the rack can still be built.
-                var nodePairs = await _infosightClient.GetNodePairsAsync(Selected.nodePairs?.membersUri);
-                NodePairData = nodePairs;
-                var disks = await _infosightClient.GetDisksAsync(Selected.disks?.membersUri);
-                DiskData = disks;
+                NodePairData = await _infosightClient.GetNodePairsAsync(Selected.nodePairs?.membersUri);
+                DiskData = await _infosightClient.GetDisksAsync(Selected.disks?.membersUri);
 
                 // Build a rack to display the newly discovered configuration.
                 var rackId = 1;
