@@ -732,7 +732,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
         {
             // The check marks compare doubles exactly. 0.5, 0.75 and 1 are exact in binary, so
             // values set from these parameters match.
-            var occupancy = new MenuItemsCollection
+            return new MenuItemsCollection
             {
                 new MenuItem()
                 {
@@ -762,8 +762,6 @@ namespace VallaNo.Modules.Merlin.ViewModels
                     CommandParameter = "1.0"
                 },
             };
-
-            return occupancy;
         }
 
         private MenuItemsCollection GetMenuItemsForChassis(StorageArray storageArray)
@@ -815,14 +813,12 @@ namespace VallaNo.Modules.Merlin.ViewModels
 
         private MenuItemsCollection GetMenuItemsForRegions()
         {
-            var regions = new MenuItemsCollection()
+            return new MenuItemsCollection()
             {
                 new MenuItem() { Text = "WorldWide", RadioGroup = "group1", IsCheckable = true, IconUrl = new Uri("pack://application:,,,/VallaNo.Modules.Merlin;component/Images/Ribbon/Regions/world_small@1x.png") },
                 new MenuItem() { Text = "China", RadioGroup = "group1", IsCheckable = true, IconUrl = new Uri("pack://application:,,,/VallaNo.Modules.Merlin;component/Images/Ribbon/Regions/flag-china_small@1x.png") },
                 new MenuItem() { Text = "Russia", RadioGroup = "group1", IsCheckable = true, IconUrl = new Uri("pack://application:,,,/VallaNo.Modules.Merlin;component/Images/Ribbon/Regions/flag-russia_small@1x.png") },
             };
-
-            return regions;
         }
 
         private ObservableCollection<int> GetAvailableNodes(StorageArray storageArray)
@@ -1777,8 +1773,7 @@ namespace VallaNo.Modules.Merlin.ViewModels
             {
                 if (param != null)
                 {
-                    var val = (IntegrationOptions)param;
-                    SelectedArray.Integration = val;
+                    SelectedArray.Integration = (IntegrationOptions)param;
                 }
             }
         }
