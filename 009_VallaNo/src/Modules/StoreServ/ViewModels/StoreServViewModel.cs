@@ -1583,8 +1583,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         {
             if (HasSelectedArray && param != null)
             {
-                var integration = (IntegrationOptions)param;
-                SelectedArray.Integration = integration;
+                SelectedArray.Integration = (IntegrationOptions)param;
             }
         }
 
