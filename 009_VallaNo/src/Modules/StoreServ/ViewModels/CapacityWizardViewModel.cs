@@ -278,7 +278,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         /// Values in TB are converted with 0.909495 TiB per TB, so 100 TB becomes about 90.95 TiB.
         /// An empty request counts as 0.
         /// </summary>
-        public double RequestedSpaceTiB => SelectedCapacityUnit == "TiB" ? RequestedSpace ?? 0 : RequestedSpace * 0.909495 ?? 0;
+        public double RequestedSpaceTiB => SelectedCapacityUnit == "TiB" ? RequestedSpace ?? 0 : RequestedSpace * Capacity.TBtoTiB ?? 0;
 
         /// <summary>
         /// With no solutions, both bounds are 0.
