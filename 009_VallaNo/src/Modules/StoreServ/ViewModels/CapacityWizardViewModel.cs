@@ -554,7 +554,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 
             var maxDrives = media.ToUpper() == "SSD" ? storageArray.Specifications.MaxSSD : storageArray.Specifications.MaxDrives;
             var maxCapacityTiB = media.ToUpper() == "SSD" ? storageArray.Specifications.MaxSSDCapacityTiB : storageArray.Specifications.MaxCapacityTiB;
-            double ssdGioToTib = 1024d;
+            double gibPerTib = 1024d;
             var driveList = storageArray.Specifications.Drives.Where(x => x.MediaType.ToUpper() == media.ToUpper());
             if (driveList.Any())
             {
@@ -562,7 +562,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 foreach (var selectedDrive in driveList)
                 {
                     //Calculate the minimum number of drivces needed based on the capacity.
-                    double driveSize = selectedDrive.CapacityGiB / ssdGioToTib;
+                    double driveSize = selectedDrive.CapacityGiB / gibPerTib;
                     // The drive count is never below 8. For 100 TiB on 3840 GiB drives (3.75 TiB
                     // each), 100 / 3.75 = 26.67, which is raised through MathFx.Ceiling and then
                     // truncated to int before the minimum of 8 is applied.
