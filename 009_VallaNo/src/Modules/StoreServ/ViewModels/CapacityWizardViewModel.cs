@@ -86,7 +86,7 @@ namespace VallaNo.Modules.StoreServ.ViewModels
 
         private List<CapacitySolution> GetSampleSolutions()
         {
-            var solutions = new List<CapacitySolution>
+            return new List<CapacitySolution>
             {
                 new CapacitySolution
                 {
@@ -145,7 +145,6 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 }
             }
             ;
-            return solutions;
         }
 
         private bool CanRefreshCommandExecute() => !IsBusy;
