@@ -192,8 +192,7 @@ namespace Nimble.Data
 
         private string GetDriveKey(Drive drive)
         {
-            string rawTB = $"{drive.RawTB}T";
-            return rawTB;
+            return $"{drive.RawTB}T";
         }
 
         public IEnumerable<DrivePack> GetCache(string arrayModel, string chassisSKU, string driveSKU)
@@ -931,9 +930,8 @@ namespace Nimble.Data
         public PortsBundle GetDefaultNetworkConfigurationGen5(Chassis controller, string portType = FC16Gb)
         {
             var minRecommendedPorts = GetRecommendedMinPorts(controller.Name);
-            var selectedNetworkPortBundle = GetAvailablePortCombinations(portType, controller.PCISlots)
+            return GetAvailablePortCombinations(portType, controller.PCISlots)
                 .Where(x => x.TotalPorts >= minRecommendedPorts).FirstOrDefault();
-            return selectedNetworkPortBundle;
         }
 
         /// <summary>
