@@ -64,7 +64,7 @@ namespace Nimble.Data
                          .GetCultures(CultureTypes.SpecificCultures)
                          .Select(ci => ci.Name)
                          .Distinct()
-                         .Select(id => new RegionInfo(id))
+                         .Select(name => new RegionInfo(name))
                          .GroupBy(r => r.ISOCurrencySymbol)
                          .Select(g => g.First())
                          .Select(r => new Currency
