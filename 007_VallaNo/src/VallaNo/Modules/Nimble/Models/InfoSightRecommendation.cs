@@ -41,7 +41,7 @@ namespace VallaNo.Modules.Nimble.Models
             get
             {
                 if (UsableCapacityNeedsTB > 0)
-                    return (double)this.CacheNeedsTB / this.UsableCapacityNeedsTB;
+                    return this.CacheNeedsTB / this.UsableCapacityNeedsTB;
                 return 0;
             }
             
