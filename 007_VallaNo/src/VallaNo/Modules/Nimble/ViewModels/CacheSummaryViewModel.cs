@@ -208,7 +208,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
 				// Clamped to 1..100 so the chart maximum is never 0. Because of this, ChartScale
 				// never drops to 0 either.
-				ChartMax = (int)(Math.Max(1, Math.Min(MathFunctions.Ceiling(FlashToDiskRatio, 20), 100)));
+				ChartMax = Math.Max(1, Math.Min(MathFunctions.Ceiling(FlashToDiskRatio, 20), 100));
 
                 // Usable capacity is rounded with Ceiling to a step of 10 and then limited by the
                 // controller's dedup maximum.
