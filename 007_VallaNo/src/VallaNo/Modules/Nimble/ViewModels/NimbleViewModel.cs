@@ -1555,13 +1555,13 @@ namespace VallaNo.Modules.Nimble.ViewModels
         {
             get
             {
-                var years = string.Empty;
+                var days = string.Empty;
                 if (this.CapacityRequirements != null)
                 {
-                    years = this.CapacityRequirements.Years > 1 ? "Days" : "Day";
+                    days = this.CapacityRequirements.Years > 1 ? "Days" : "Day";
                 }
 
-                return years;
+                return days;
             }
         }
 
@@ -2150,14 +2150,14 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 {
                     if (selectedArray.Controller.PCISlots > 2)
                     {
-                        var sk = _repository.GetNIC(selectedArray.Network.NetworkSKU);
+                        var nic = _repository.GetNIC(selectedArray.Network.NetworkSKU);
 
                         // Warns when the NIC leaves no PCI slot free and has fewer than 12 ports.
                         // For example, a controller with 3 slots and a NIC using 3 leaves 0 free.
                         if (
-                            sk != null 
-                            && (selectedArray.Controller.PCISlots - sk.PCISlots) < 1
-                            && sk.TotalPorts < 12
+                            nic != null 
+                            && (selectedArray.Controller.PCISlots - nic.PCISlots) < 1
+                            && nic.TotalPorts < 12
                             )
                         {
                             alertMode = AlertMode.Notification;
@@ -2204,10 +2204,10 @@ namespace VallaNo.Modules.Nimble.ViewModels
                     string detailMsg = system.NimbleSKU + " " + msg;
                     bool hasValidDrive = string.IsNullOrEmpty(cache) ? _repository.Components.ValidDynamicSKUs.Any(x => x.StartsWith(controller) && x.Contains(drive))
                         : _repository.Components.ValidDynamicSKUs.Any(x => x.StartsWith(controller) && x.Contains(drive) && x.Contains(cache));
-                    bool hasValidCache = _repository.Components.ValidDynamicSKUs.Any(x => x.StartsWith(controller) && x.Contains(network));
+                    bool hasValidNetwork = _repository.Components.ValidDynamicSKUs.Any(x => x.StartsWith(controller) && x.Contains(network));
 
                     string suggestion = string.Empty;
-                    if (!hasValidCache) { suggestion = " " + _localizerService.GetLocalizedValue<string>("Error_Check_Network"); }
+                    if (!hasValidNetwork) { suggestion = " " + _localizerService.GetLocalizedValue<string>("Error_Check_Network"); }
                     else if (!hasValidDrive) { suggestion = " " + _localizerService.GetLocalizedValue<string>("Error_Check_Drive"); }
 
                     system.Alert.Set(detailMsg, suggestion, AlertMode.Warning);
