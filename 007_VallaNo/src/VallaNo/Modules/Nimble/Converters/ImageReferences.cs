@@ -30,11 +30,11 @@ namespace VallaNo.Modules.Nimble.Converters
         {
             // Splits on '#' and drops empty parts. For example, "AF40#2" gives model "AF40" and
             // order 2, and "AF40" alone gives model "AF40" for both the first and last part.
-            var index = enclosureKey.Split(new[] { '#' }, System.StringSplitOptions.RemoveEmptyEntries);
-            var model = index.FirstOrDefault();
+            var parts = enclosureKey.Split(new[] { '#' }, System.StringSplitOptions.RemoveEmptyEntries);
+            var model = parts.FirstOrDefault();
             // If parsing fails, buOrder is 0, which selects the first image. With a key that has
             // only a model, the model name itself is what gets parsed.
-            int.TryParse(index.LastOrDefault(), out var buOrder);
+            int.TryParse(parts.LastOrDefault(), out var buOrder);
 
             if (!string.IsNullOrEmpty(model))
             {
