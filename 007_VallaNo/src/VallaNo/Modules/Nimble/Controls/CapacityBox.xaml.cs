@@ -247,7 +247,7 @@ namespace VallaNo.Modules.Nimble.Controls
         private string SizeSuffixDecimal(string SizeUnit, double value)
         {
             //base 2^10
-            int papowerOffset = 1;
+            int powerOffset = 1;
             string[] order = SizeSuffixesBase10.ToArray();
 
             if (!string.IsNullOrEmpty(SizeUnit))
@@ -259,16 +259,16 @@ namespace VallaNo.Modules.Nimble.Controls
                 offset = Math.Max(offset, 0);
                 Array.Copy(SizeSuffixesBase10.ToArray(), offset, order, 0, SizeSuffixesBase10.Count - offset);
                 // Rank of the source unit: KiB is 1, MiB is 2, GiB is 3.
-                papowerOffset = offset + 1;
+                powerOffset = offset + 1;
             }
 
             int i = 0;
-            double pa = Math.Pow(1024, papowerOffset);
-            double pa_decimal = Math.Pow(1000, papowerOffset);
+            double binaryFactor = Math.Pow(1024, powerOffset);
+            double decimalFactor = Math.Pow(1000, powerOffset);
 
             // Example: In "GiB", Value 1000. The factor is 1024^3/1000^3 ≈ 1.0737, giving 1073.74.
             // One step of 1000 gives "1.07 TB".
-            double result = value * pa / pa_decimal;
+            double result = value * binaryFactor / decimalFactor;
             // A zero or negative result never enters the loop and stays at the source unit.
             while (result / 1000 >= 1)
             {
