@@ -510,15 +510,15 @@ namespace VallaNo.Modules.Nimble.ViewModels
         private string NewName(string name = @"New Application")
         {
             int num = 1;
-            bool test = true;
-            var tmpName = name;
+            bool nameTaken = true;
+            var candidateName = name;
 
-            while (test)
+            while (nameTaken)
             {
-                tmpName = $"New Application {num++}";
-                test = InfosightInputs.Data.MyApps.Any(x => { return x.name.Equals(tmpName); });
+                candidateName = $"New Application {num++}";
+                nameTaken = InfosightInputs.Data.MyApps.Any(x => { return x.name.Equals(candidateName); });
             }
-            return tmpName;
+            return candidateName;
 
         }
 
