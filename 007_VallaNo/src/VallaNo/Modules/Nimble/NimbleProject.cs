@@ -1,6 +1,5 @@
 using VallaNo.Infrastructure;
-using VallaNo.Modules.
-Nimble.Models;
+using VallaNo.Modules.Nimble.Models;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
