@@ -282,7 +282,6 @@ namespace VallaNo.Modules.Nimble.ViewModels
 
 
             this.OpenBackStageCommand = new DelegateCommand(OnOpenBackStageCommandExecute);
-            this.OpenBackStageCommand = new DelegateCommand(OnOpenBackStageCommandExecute);
 
             ShowCustomNetworkSetup = new DelegateCommand(OnShowCustomNetworkSetupExecute, CanShowCustomNetworkSetupExecute);
         }
@@ -599,7 +598,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
                     CapacityRequirements = result.Parameters.GetValue<CapacityRequirements>("requirements").Clone();
                     // Tab 1 shows requirements only when a required capacity above zero is set;
                     // otherwise tab 0.
-                    CurrentTab = ShowRequiermentsTab ? CurrentTab = 1 : 0;
+                    CurrentTab = ShowRequiermentsTab ? 1 : 0;
                 }
             });
         }
