@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using VallaNo.Infrastructure.Constants;
 
 namespace Nimble.Data.Model
 {
@@ -18,7 +19,7 @@ namespace Nimble.Data.Model
         /// <summary>
         /// TB to TiB: 10^12 / 2^40.
         /// </summary>
-        public double RawTiB => RawTB * 0.909495;
+        public double RawTiB => RawTB * Capacity.TBtoTiB;
 
         public double UsableTB => Drives?.Sum(x => x.UsableTB) ?? 0;
 
