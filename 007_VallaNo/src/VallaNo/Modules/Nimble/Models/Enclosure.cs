@@ -6,6 +6,7 @@ using Prism.Mvvm;
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using VallaNo.Infrastructure.Constants;
 
 namespace VallaNo.Modules.Nimble.Models
 {
@@ -185,7 +186,7 @@ namespace VallaNo.Modules.Nimble.Models
         /// <summary>
         /// capacity Gibibytes
         /// </summary>
-        public double CacheGiB { get { return this.CacheGB * 0.931323; } }
+        public double CacheGiB { get { return this.CacheGB * Capacity.GBtoGiB; } }
 
         /// <summary>
         /// returns all drives from chassis, drive pack and cache

@@ -13,6 +13,7 @@ using Prism.Services.Dialogs;
 using Unity;
 
 using VallaNo.Infrastructure;
+using VallaNo.Infrastructure.Constants;
 using VallaNo.Modules.Nimble.Models;
 using VallaNo.Modules.Nimble.Repository;
 using VallaNo.Services;
@@ -171,7 +172,7 @@ namespace VallaNo.Modules.Nimble.ViewModels
       {
         // 0.909495 is the TB-to-TiB ratio (10^12 / 2^40), so 10 TB gives about 9.09 TiB; any unit
         // other than "TiB" is treated as decimal.
-        double mod = ((SelectedCapacityUnit == "TiB") ? 1.0 : 0.909495);
+        double mod = ((SelectedCapacityUnit == "TiB") ? 1.0 : Capacity.TBtoTiB);
         // A null RequestedSpace makes the product null, so the capacity falls back to 0.
         return (RequestedSpace * mod) ?? 0;
       }

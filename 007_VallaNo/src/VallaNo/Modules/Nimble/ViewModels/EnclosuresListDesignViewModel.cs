@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.Linq;
 using Prism.Mvvm;
+using VallaNo.Infrastructure.Constants;
 
 namespace VallaNo.Modules.Nimble.ViewModels
 {
@@ -52,16 +53,16 @@ namespace VallaNo.Modules.Nimble.ViewModels
         /// <summary>
         /// TB to TiB: 10^12 / 2^40 ≈ 0.909495, so 11 TB ≈ 10.0 TiB.
         /// </summary>
-        public double RawTiB => 0.909495 * RawTB;
+        public double RawTiB => Capacity.TBtoTiB * RawTB;
 
         public double UsableTB => Drives.Sum(x => x.UsableTB);
-        public double UsableTiB => 0.909495 * UsableTB;
+        public double UsableTiB => Capacity.TBtoTiB * UsableTB;
 
         public double CacheGB => Drives.Sum(x => x.CacheGB);
         /// <summary>
         /// GB to GiB: 10^9 / 2^30 ≈ 0.931323, so 100 GB ≈ 93.1 GiB.
         /// </summary>
-        public double CacheGiB => 0.931323 * CacheGB;
+        public double CacheGiB => Capacity.GBtoGiB * CacheGB;
 
         public List<DummyDrive> Drives { get; set; }
     }
@@ -70,10 +71,10 @@ namespace VallaNo.Modules.Nimble.ViewModels
     {
         public string Name { get; set; }
         public double RawTB { get; set; }
-        public double RawTiB => 0.909495 * RawTB;
+        public double RawTiB => Capacity.TBtoTiB * RawTB;
         public double UsableTB { get; set; }
-        public double UsableTiB => 0.909495 * UsableTB;
+        public double UsableTiB => Capacity.TBtoTiB * UsableTB;
         public double CacheGB { get; set; }
-        public double CacheGiB => 0.931323 * CacheGB;
+        public double CacheGiB => Capacity.GBtoGiB * CacheGB;
     }
 }
