@@ -289,10 +289,10 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 }
                 else
                 {
-                    var currentPorts = _repository.GetNIC(storageArray.Network?.NetworkSKU);
-                    if (currentPorts != null)
+                    var currentNic = _repository.GetNIC(storageArray.Network?.NetworkSKU);
+                    if (currentNic != null)
                     {
-                        total = currentPorts.PortsA + currentPorts.PortsB;
+                        total = currentNic.PortsA + currentNic.PortsB;
                     }
                 }
             }
@@ -400,14 +400,14 @@ namespace VallaNo.Modules.Nimble.ViewModels
                 {
                     return;
                 }
-                var currentPorts = _repository.GetNIC(storageArray.Network?.NetworkSKU);
-                if (currentPorts != null)
+                var currentNic = _repository.GetNIC(storageArray.Network?.NetworkSKU);
+                if (currentNic != null)
                 {
-                    var total = currentPorts.PortsA + currentPorts.PortsB;
+                    var total = currentNic.PortsA + currentNic.PortsB;
                     // A NIC type that is empty or "None" falls back to "16Gb FC". That type is
                     // used both in the prompt and in the replacement NIC lookup.
-                    var type = !string.IsNullOrEmpty(currentPorts.TypeA) && currentPorts.TypeA != "None"
-                        ? currentPorts.TypeA
+                    var type = !string.IsNullOrEmpty(currentNic.TypeA) && currentNic.TypeA != "None"
+                        ? currentNic.TypeA
                         : "16Gb FC";
                     var singlePort = _localizerService.GetLocalizedValue<string>("port");
                     var missingPorts = minPorts - total;
