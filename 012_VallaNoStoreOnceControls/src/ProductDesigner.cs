@@ -73,7 +73,7 @@ namespace VallaNo.StoreOnce.Controls
 		/// </summary>
 		public object Header
 		{
-			get { return (object)GetValue(HeaderProperty); }
+			get { return GetValue(HeaderProperty); }
 			set { SetValue(HeaderProperty, value); }
 		}
 
@@ -689,7 +689,7 @@ namespace VallaNo.StoreOnce.Controls
 						if (Product.Drawers.Count > 0)
 						{
 							// This assumes the first drawer is the NullDrawer that holds the kits.
-							NullDrawer dnul = (NullDrawer)(Product.Drawers[0] as NullDrawer);
+							NullDrawer dnul = Product.Drawers[0] as NullDrawer;
 
 							int kitIndex = dnul.Kits.IndexOf(kit);
 
@@ -718,7 +718,7 @@ namespace VallaNo.StoreOnce.Controls
 					// With no drive type selected, a 4 TB size is used, the same default as the
 					// removal checks.
 					double driveSize = (item.SelectedDriveType != null) ? item.SelectedDriveType.Size.TB : 4;
-					var kit = DataModel.Current.CatalogProducts.Where(source => source.IsValidChildOf(((ProductElement)drawer).SKU)
+					var kit = DataModel.Current.CatalogProducts.Where(source => source.IsValidChildOf(drawer.SKU)
 															&& source.Kind == CatalogProductKinds.Capacitykit
 															&& source.DriveSize == driveSize).FirstOrDefault();
 					if( kit != null)
