@@ -253,13 +253,13 @@ namespace VallaNo.StoreOnce.Controls
 				// and bottom. For example, a product at (0,0) 200 wide on a canvas 100 high gives
 				// (0,0), (200,0), (232,16), (232,84), (200,100), (0,100).
 				double depthWidth = 32;
-				double depthXOffset = 16;
+				double depthYOffset = 16;
 
 				PathFigure figure = new PathFigure();
 				figure.StartPoint = new Point(childBounds.X,childBounds.Y);
 				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth,childBounds.Y), true));
-				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth+depthWidth,childBounds.Y + depthXOffset), true));
-				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth + depthWidth ,childBounds.Y + productheight - depthXOffset), true));
+				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth+depthWidth,childBounds.Y + depthYOffset), true));
+				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth + depthWidth ,childBounds.Y + productheight - depthYOffset), true));
 				figure.Segments.Add(new LineSegment(new Point(childBounds.X + productWidth,childBounds.Y + productheight), true));
 				figure.Segments.Add(new LineSegment(new Point(childBounds.X,childBounds.Y + productheight), true));
 				figure.Segments.Add(new LineSegment(new Point(childBounds.X,childBounds.Y), true));
