@@ -586,11 +586,11 @@ namespace VallaNo.StoreOnce.Controls
 			// no such drawer is a valid child.
 			if(drwquery.Count() > 0)
 			{
-				var newDrwer = new Drawer(drwquery.First());
-				Product.Drawers.Add(newDrwer);
-				ModelConfigurations.EnsureMinimumConfigurationOf(newDrwer, newDrwer.DriveSize);
+				var newDrawer = new Drawer(drwquery.First());
+				Product.Drawers.Add(newDrawer);
+				ModelConfigurations.EnsureMinimumConfigurationOf(newDrawer, newDrawer.DriveSize);
 
-				ProductDesignerItem item = new ProductDesignerItem(this, Product, newDrwer);
+				ProductDesignerItem item = new ProductDesignerItem(this, Product, newDrawer);
 				this.InsertItem(item);
 
 			}
@@ -755,11 +755,11 @@ namespace VallaNo.StoreOnce.Controls
 				if( ndrw != null)
 				{
 					double driveSize = (item.SelectedDriveType != null) ? item.SelectedDriveType.Size.TB : 4;
-					var chillChild = DataModel.Current.CatalogProducts.Where(source => source.IsValidChildOf(product) && source.Kind == CatalogProductKinds.Capacitykit && source.DriveSize == driveSize).FirstOrDefault();
-					if (chillChild != null)
+					var childKit = DataModel.Current.CatalogProducts.Where(source => source.IsValidChildOf(product) && source.Kind == CatalogProductKinds.Capacitykit && source.DriveSize == driveSize).FirstOrDefault();
+					if (childKit != null)
 					{
 						ndrw.Kits.Clear();
-						var kit = new CapacityKit(chillChild, newCount);
+						var kit = new CapacityKit(childKit, newCount);
 						ndrw.Kits.Add(kit);
 
 						RaiseProductChanged();
