@@ -622,9 +622,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         // was chosen.
         if( item.DataType != null )
         {
-          if( !list.Contains( (BackupDataTypes) item.DataType.Value ) )
+          if( !list.Contains( item.DataType.Value ) )
           {
-            list.Add( (BackupDataTypes) item.DataType.Value );
+            list.Add( item.DataType.Value );
           }
         }
       }
@@ -860,7 +860,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
           // copy from then on. A job that is already in the list is updated in place.
           if (!Scenario.Jobs.Contains(SelectedJob))
           {
-            var clone = (BackupJob)SelectedJob.Clone();
+            var clone = SelectedJob.Clone();
             Scenario.Jobs.Add(clone);
             SelectedJob = clone;
           }
