@@ -2432,7 +2432,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
                 for (int x = 0; x <= years; x++)
                 {
-                    var date = now.AddYears((int)x);
+                    var date = now.AddYears(x);
 
                     this.AvailableCapacityPoints.Add(new CapacityGraphElement(date, available));
                     this.RequiredCapacityPoints.Add(new CapacityGraphElement(date, required.Amortize((uint)x, Scenario.AnnualGrowth)));
