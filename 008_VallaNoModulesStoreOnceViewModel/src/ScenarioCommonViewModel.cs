@@ -56,7 +56,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
     private BackupJob _SelectedJob;
     private BackupDataItem _PrototypeBackupJob = new BackupDataItem( BackupDataTypes.File, 0 );
 
-    private bool _DataManuallyTypeSet;
+    private bool _DataTypeManuallySet;
     #endregion // Private Attributes ( 8 )
     #endregion // Attributes ( 8 )    
 
@@ -327,7 +327,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         this.SetProperty( ref _SuggestedDataType, value, nameof(SuggestedDataType) );
         // A data type picked explicitly marks the type as set by hand. After that, text typed into
         // the editor no longer re-suggests a data type.
-        _DataManuallyTypeSet = true;
+        _DataTypeManuallySet = true;
 
         LookupDataChangeRates();
       }
@@ -391,7 +391,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
           // Auto-suggestion is only for new jobs whose type has not been chosen. It starts when
           // the typed text has at least three characters, and it takes the first data type whose
           // name contains that text, ignoring case.
-          if (!_DataManuallyTypeSet)
+          if (!_DataTypeManuallySet)
           {
             if (!String.IsNullOrEmpty(text) && text.Length > 2)
             {
@@ -730,7 +730,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
     private void OnNewBackupJob()
     {
       _LockUpdates = false;
-      _DataManuallyTypeSet = false;
+      _DataTypeManuallySet = false;
 
       this.EditorErrorContent = string.Empty;
       // The view has to switch to JOB_EDITOR after SelectedJob is assigned. OnSelectedJobChanged
@@ -790,7 +790,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
           // Editing an existing job counts as a manual type choice, so typing in the editor does
           // not change the job's data type.
-          _DataManuallyTypeSet = true;
+          _DataTypeManuallySet = true;
 
           _LockUpdates = true;
 
