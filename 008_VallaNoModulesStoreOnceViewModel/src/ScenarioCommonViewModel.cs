@@ -54,7 +54,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
     private BackupDataTypes _SuggestedDataType = BackupDataTypes.File;     // Assume this the common data type
 
     private BackupJob _SelectedJob;
-    private BackupDataItem _PrototypeBackupJob = new BackupDataItem( BackupDataTypes.File, 0 );
+    private BackupDataItem _PrototypeBackupItem = new BackupDataItem( BackupDataTypes.File, 0 );
 
     private bool _DataTypeManuallySet;
     #endregion // Private Attributes ( 8 )
@@ -444,11 +444,11 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
     public BackupDataItem PrototypeBackupItem
     {
       get {
-        if( _PrototypeBackupJob == null ) {
-          _PrototypeBackupJob = new BackupDataItem( BackupDataTypes.File, 0 );
+        if( _PrototypeBackupItem == null ) {
+          _PrototypeBackupItem = new BackupDataItem( BackupDataTypes.File, 0 );
         }
 
-        return _PrototypeBackupJob;
+        return _PrototypeBackupItem;
       }
     }
 
