@@ -340,8 +340,6 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             // null included, keeps it.
             SearchText = context != null && context is string? (string)context : SearchText;
 
-            var notification = Notification;
-
             var items = Scenario.Jobs;
             if (!String.IsNullOrEmpty(SearchText))
             {
