@@ -571,8 +571,8 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             get
             {
                 var capacity = new MemorySize(Scenario.ProjectedCapacity);
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
-                return capacity.ToString(toBase2, 0);
+                var format = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
+                return capacity.ToString(format, 0);
             }
         }
 
@@ -583,8 +583,8 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                 // The required transfer rate is interpreted as megabytes, and the result is shown
                 // with "/s", for example "250.00 MB/s".
                 var rate = new MemorySize(Scenario.RequiredTransferRate, MemoryUnits.MegaByte);
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
-                return $"{rate.ToString(toBase2, 2)}/s";
+                var format = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
+                return $"{rate.ToString(format, 2)}/s";
 
             }
         }
@@ -593,10 +593,10 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         {
             get
             {
-                var toBase2 = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
+                var format = AmbientState.Instance.SizingNumericBase == NumBase.Base2 ? string.Empty : "10";
                 return String.Format(
                           UIStrings.ProjectedMetricsFormat
-                        , new MemorySize(Scenario.ProjectedCapacity).ToString(toBase2, 2)
+                        , new MemorySize(Scenario.ProjectedCapacity).ToString(format, 2)
                         , MinimumCapacity
                         , Scenario.CompressionRatio
                         , MinimumThroughput);
