@@ -577,12 +577,12 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
         private void OnSave(object context)
         {
             // ValidateDiagram always returns true, so every save goes ahead. The timestamp is set
-            // before Dehyrdate, and from then on Hydrate keeps the stored labels.
+            // before Dehydrate, and from then on Hydrate keeps the stored labels.
             if (ValidateDiagram())
             {
                 Scenario.ReplicationLastEdit = DateTime.UtcNow;
 
-                Dehyrdate();
+                Dehydrate();
                 // Closing is requested through the command, so whoever handles it decides how the
                 // shell closes this view.
                 CloseCommand.Invoke(this); // prompt shell to close self
@@ -650,7 +650,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             }
 
             // The cloud store is not a product. It is found everywhere by the fixed id
-            // "System_CloudBank", and Dehyrdate writes its position back to Scenario.CloudBank
+            // "System_CloudBank", and Dehydrate writes its position back to Scenario.CloudBank
             // instead of to a product.
             var cloudBankSystem = new ReplicationNode()
             {
@@ -723,7 +723,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             EnumerateUnassignedJobs();
 
             // Routings is a working copy. Scenario.Routings changes only on save, through
-            // Dehyrdate.
+            // Dehydrate.
             Routings.Clear();
             foreach (var replication in Scenario.Routings)
             {
@@ -741,7 +741,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             UpdateReplicationTotals();
         }
 
-        private void Dehyrdate()
+        private void Dehydrate()
         {
             // Saving replaces the stored routings with the current set, so links deleted in the
             // designer are dropped from the plan.
