@@ -821,8 +821,6 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
 
                 if (item is ReplicationNode)
                 {
-                    var model = (ReplicationNode)item;
-
                     var overlay = shape.ConnectionPoints;
 
                     // bi-directional connection
@@ -1201,8 +1199,6 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                     }
                     else if (item is ReplicationRouting)
                     {
-                        var link = (ReplicationRouting)item;
-
                         // The link is removed only if Routings holds an equal entry.
                         var toDelete = Routings.Where(mappingItem => mappingItem.Equals(item)).FirstOrDefault();
                         if (toDelete != null)
