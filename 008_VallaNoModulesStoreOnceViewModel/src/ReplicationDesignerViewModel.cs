@@ -1017,9 +1017,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
                                     }
                                 }
 
-                                foreach (var item2 in removals)
+                                foreach (var routing in removals)
                                 {
-                                    Routings.Remove(item2);
+                                    Routings.Remove(routing);
                                 }
                             }
                         }
