@@ -307,9 +307,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             if ( notification.Scenario != null )
             {
                TargetModel.TransferRate = DataRepository.Instance.GetProductThroughput( TargetModel, notification.Scenario );
-               foreach ( var ix in EmulationPerformanceMetrics )
+               foreach ( var metric in EmulationPerformanceMetrics )
                {
-                  ix.TransferRate = DataRepository.Instance.GetProductThroughput( TargetModel, ix.Emulation );
+                  metric.TransferRate = DataRepository.Instance.GetProductThroughput( TargetModel, metric.Emulation );
                }
             }
          }
