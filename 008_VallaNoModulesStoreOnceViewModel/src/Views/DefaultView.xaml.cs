@@ -29,9 +29,9 @@ namespace VallaNo.Modules.StoreOnce.Views
 
         private void OnModelDoubleClick(object sender, MouseButtonEventArgs e)
         {
-            var model = (DataContext as ScenarioViewModel)?.CreateScenarioFromModelCommand;
-            if (ModelList.SelectedItem != null && model != null)
-                model.Execute(ModelList.SelectedItem);
+            var command = (DataContext as ScenarioViewModel)?.CreateScenarioFromModelCommand;
+            if (ModelList.SelectedItem != null && command != null)
+                command.Execute(ModelList.SelectedItem);
         }
 
         public void CopyActiveVisualToClipboard()
