@@ -293,18 +293,6 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             }
         }
 
-        /// <summary>
-        /// Matches by reference, so it relies on the exact instances held by the slots. The same
-        /// card object in two slots always resolves to the first of them.
-        /// </summary>
-        private int GetIndexOfCard(FlexIOCard card) {
-             if (card == TargetModel.Slot1Card) { return 1; }
-             if (card == TargetModel.Slot2Card) { return 2; }
-             if (card == TargetModel.Slot4Card) { return 3; }
-             if (card == TargetModel.Slot5Card) { return 4; }
-             return 0;
-        }
-
         #endregion
         /// <summary>Handles changes to the current system model under edit</summary>
         private void OnTargetModelChanged(ProductModel model)
