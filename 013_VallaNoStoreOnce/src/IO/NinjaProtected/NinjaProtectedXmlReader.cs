@@ -77,8 +77,8 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                     var element = r;
                     if (element == null)
                     {
-                        // A "rows" element without a "rownum" child yields no job, and every
-                        // "rownum" of each is read.
+                        // Never taken: Elements() yields no null element, so this check is dead
+                        // and every "rownum" element is read.
                         continue;
                     }
 
