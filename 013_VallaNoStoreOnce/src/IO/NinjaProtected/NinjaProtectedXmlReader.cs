@@ -72,9 +72,8 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
 
                 var results = source.Root.Elements("rows").Elements("rownum");
 
-                foreach (var r in results)
+                foreach (var element in results)
                 {
-                    var element = r;
                     if (element == null)
                     {
                         // Never taken: Elements() yields no null element, so this check is dead
