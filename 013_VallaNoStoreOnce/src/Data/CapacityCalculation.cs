@@ -87,7 +87,7 @@ namespace VallaNo.StoreOnce.Data
         // Such a snapshot carries whatever the metric last held.
         if (job != null && day.EventType != DataRetentionEventTypes.None)
         {
-          job.Metrics.Add((StandardCapacityMetric)metrics.Clone());
+          job.Metrics.Add(metrics.Clone());
         }
       }
 
@@ -107,7 +107,7 @@ namespace VallaNo.StoreOnce.Data
           // retention count.
           for (int i = 0; i < scheme.WeeklyRetention.Value; i++)
           {
-            job.Metrics.Add((StandardCapacityMetric)metrics.Clone());
+            job.Metrics.Add(metrics.Clone());
           }
         }
       }
@@ -121,7 +121,7 @@ namespace VallaNo.StoreOnce.Data
           metrics.Name = "Monhtly Full";
           for (int i = 0; i < scheme.MonthlyRetention.Value; i++)
           {
-            job.Metrics.Add((StandardCapacityMetric)metrics.Clone());
+            job.Metrics.Add(metrics.Clone());
           }
         }
       }
@@ -135,7 +135,7 @@ namespace VallaNo.StoreOnce.Data
           metrics.Name = "Annual Full";
           for (int i = 0; i < scheme.YearlyRetention.Value; i++)
           {
-            job.Metrics.Add((StandardCapacityMetric)metrics.Clone());
+            job.Metrics.Add(metrics.Clone());
           }
         }
       }
