@@ -46,7 +46,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
                 total += metric.ComputeRequiredCapacity(raw, dedupe);
 				if (job != null)
 				{
-					job.Metrics.Add((CapacityMetric)metric.Clone());
+					job.Metrics.Add(metric.Clone());
 				}
             }
             ///
@@ -63,7 +63,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
 				if (job != null)
 				{
 					metric.Name = "Weekly Full " + (i + 1);
-					job.Metrics.Add((CapacityMetric)metric.Clone());
+					job.Metrics.Add(metric.Clone());
 				}
 			}
             ///
@@ -78,7 +78,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
 				if (job != null)
 				{
 					metric.Name = "Monthly Full " + (i + 1);
-					job.Metrics.Add((CapacityMetric)metric.Clone());
+					job.Metrics.Add(metric.Clone());
 				}
 			}
             for (int i = 0; i < scheme.YearlyRetention.Value; i++)
@@ -89,7 +89,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
 				if (job != null)
 				{
 					metric.Name = "Yearly Full " + (i + 1);
-					job.Metrics.Add((CapacityMetric)metric.Clone());
+					job.Metrics.Add(metric.Clone());
 				}
 			}
             return total;
