@@ -112,7 +112,7 @@ namespace VallaNo.StoreOnce.Data
       NewDataPlusDedupeInefficiency = NewDataPlusISV + NewDataPlusISV * DedupeInefficiency;
       // A CompressionRatio of 0 yields infinity here, because doubles do not throw on division by
       // zero.
-      NewDataCompressed = NewDataPlusDedupeInefficiency / (double)CompressionRatio;
+      NewDataCompressed = NewDataPlusDedupeInefficiency / CompressionRatio;
       ContainerIndexChunkSize = NewDataCompressed * ContainerChunkRatio;
       // The manifest also scales with the raw size, since every backup's data is described
       // regardless of how much of it is new.
@@ -179,7 +179,7 @@ namespace VallaNo.StoreOnce.Data
       DedupeSize = dedupeSize;
       NewDataPlusISV = dedupeSize + (rawSize * ISVOverhead);
       NewDataPlusDedupeInefficiency = NewDataPlusISV + NewDataPlusISV * DedupeInefficiency;
-      NewDataCompressed = NewDataPlusDedupeInefficiency / (double)CompressionRatio;
+      NewDataCompressed = NewDataPlusDedupeInefficiency / CompressionRatio;
       ContainerIndexChunkSize = NewDataCompressed * ContainerChunkRatio;
       PortionManifest = rawSize * PortionManifestRatio;
       RequiredCapacity = NewDataCompressed + ContainerIndexChunkSize + PortionManifest;
