@@ -767,13 +767,13 @@ namespace VallaNo.StoreOnce.Data {
 
       target.Jobs = new ObservableCollection<BackupJob>();
       foreach (BackupJob job in Jobs) {
-        BackupJob targetJob = job.Clone() as BackupJob;
+        BackupJob targetJob = job.Clone();
         target.Jobs.Add(targetJob);
       }
 
       target.Products = new ObservableCollection<ProductModel>();
       foreach (ProductModel model in Products) {
-        target.Products.Add(model.Clone() as ProductModel);
+        target.Products.Add(model.Clone());
       }
 
       target.BackupSchedule = new DataRetentionScheme(BackupSchedule);
