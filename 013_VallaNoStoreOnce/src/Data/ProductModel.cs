@@ -970,7 +970,6 @@ namespace VallaNo.StoreOnce.Data
         /// </summary>
         public bool ContainsSKU(string sku)
         {
-            var element = this as ProductElement;
             if(this is ProductModel)
             {
                 var product = (ProductModel)this;
@@ -986,7 +985,7 @@ namespace VallaNo.StoreOnce.Data
             }
             else if(this is Drawer)
             {
-                if ((element as Drawer).Kits.Where(item => item.SKU == sku).FirstOrDefault() != null) return true;
+                if ((this as Drawer).Kits.Where(item => item.SKU == sku).FirstOrDefault() != null) return true;
             }
             return false;
         }
