@@ -71,7 +71,7 @@ namespace VallaNo.StoreOnce.Data
 				//	they know that the customer will purchase at LEAST one kit to populate those drawers bays, they
 				//	removed the smaller drawer so that customers didn't see it. If this is the case, then we just need
 				//	to decrement the calculate multiplicity.
-				this.MaxKits = Math.Min(Math.Max(this.TreatDrawersAsFirstKit ? (UInt32)(master.MaxChildren - 1) : master.MaxChildren, 1), 10);
+				this.MaxKits = Math.Min(Math.Max(this.TreatDrawersAsFirstKit ? (master.MaxChildren - 1) : master.MaxChildren, 1), 10);
 
                 // Copies, so later edits to the drawer's power figures do not alter the catalog
                 // product.
@@ -110,7 +110,7 @@ namespace VallaNo.StoreOnce.Data
                 //	they know that the customer will purchase at LEAST one kit to populate those drawers bays, they
                 //	removed the smaller drawer so that customers didn't see it. If this is the case, then we just need
                 //	to decrement the calculate multiplicity.
-                this.MaxKits = Math.Min(Math.Max(this.TreatDrawersAsFirstKit ? (UInt32)(master.MaxChildren - 1) : master.MaxChildren, 1), 10);
+                this.MaxKits = Math.Min(Math.Max(this.TreatDrawersAsFirstKit ? (master.MaxChildren - 1) : master.MaxChildren, 1), 10);
 
                 NormalPower = new HeatPowerMetric(master.NormalPower);
                 MaxPower = new HeatPowerMetric(master.MaxPower);
