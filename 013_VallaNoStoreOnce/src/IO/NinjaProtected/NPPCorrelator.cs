@@ -134,9 +134,7 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
 
             // Every job starts with an empty retention scheme filled by the caller's schedule
             // appends, and uses 0.5 for both of the two fractional arguments.
-            var job = new BackupJob(item.Policy, backupApp, new DataRetentionScheme(), TargetEmulation.CatalystHighBand, ParseBackupType(item.ScheduleType), 0.5, 0.5, backupTypeEnum, item.TotalRawBytes);
-
-            return job;
+            return new BackupJob(item.Policy, backupApp, new DataRetentionScheme(), TargetEmulation.CatalystHighBand, ParseBackupType(item.ScheduleType), 0.5, 0.5, backupTypeEnum, item.TotalRawBytes);
         }
 
         private static double GetNetCompactionRatio(BackupDataTypes dataType, NPPBackupTypes backupType, NPPBackupRetentionPeriods retentionPeriod)
