@@ -81,8 +81,7 @@ namespace VallaNo.StoreOnce.IO
                 // The configuration with the lowest Capacity is taken; when several share that
                 // capacity, the first one in the descending list returned by EmitConfigurationsOf
                 // wins.
-                var minimumConfiguration = cfg.OrderBy(p => p.Capacity).FirstOrDefault();
-                return minimumConfiguration;
+                return cfg.OrderBy(p => p.Capacity).FirstOrDefault();
             }
 
             // Null is returned when the product is not a system or when no configuration could be
