@@ -5,7 +5,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
 {
     public class SimpliVityCapacityCalculation : CapacityCalculation
     {
-        public override double CalculateCapacity(double fullSize, double incrementalSize, VallaNo.Data.DataRetentionScheme scheme, bool includeIncrementals, double initialCompression = 2, double compressionRatio = 1.5, double dailyChangeRate = 0.05, double weeklyChangeRate = 0.08, double monthlyChangeRate = 0.12, double annualChangeRate = 0.2, BackupJob job = null)
+        public override double CalculateCapacity(double fullSize, double incrementalSize, VallaNo.Data.DataRetentionScheme scheme, bool includeIncrementals, double initialCompression = DEFAULT_INITIAL_COMPRESSION, double compressionRatio = DEFAULT_COMPRESSION, double dailyChangeRate = DEFAULT_DAILY_CHANGE_RATE, double weeklyChangeRate = DEFAULT_WEEKLY_CHANGE_RATE, double monthlyChangeRate = DEFAULT_MONTHLY_CHANGE_RATE, double annualChangeRate = DEFAULT_ANNUAL_CHANGE_RATE, BackupJob job = null)
         {
             // An empty job needs no storage; a missing incremental size falls back to the full
             // size, at least 1.
