@@ -5,7 +5,7 @@ namespace VallaNo.StoreOnce.Data.SimpliVity
 {
     public class SimpliVityCapacityMetric : CapacityMetric
     {
-        public SimpliVityCapacityMetric(double isvOverhead = .003, double dedupeInefficiency = 0.03, double compression = 1.5, double containerChunkRatio = 0.01, double portionManifestRatio = 0.001) : base(isvOverhead, dedupeInefficiency, compression, containerChunkRatio, portionManifestRatio)
+        public SimpliVityCapacityMetric(double isvOverhead = DEFAULT_ISV_OVERHEAD, double dedupeInefficiency = DEFAULT_DEDUPE_INEFFICIENCY, double compression = DEFAULT_COMPRESSION, double containerChunkRatio = DEFAULT_CONTAINER_CHUNK_RATIO, double portionManifestRatio = DEFAULT_PORTION_MANIFEST_RATIO) : base(isvOverhead, dedupeInefficiency, compression, containerChunkRatio, portionManifestRatio)
         {
         }
 
