@@ -142,8 +142,8 @@ namespace VallaNo.StoreOnce.Data
       return capacity;
     }
 
-    private static double CalculateRequiredCapacityCore(double fullSize, double incrementalSize, DataRetentionScheme scheme, bool includeIncrementals, double initialCompression = 2.0, 
-                                                        double compressionRatio = 1.5, double dailyChangeRate = 0.05, double weeklyChangeRate = 0.08, double monthlyChangeRate = 0.12, double annualChangeRate = 0.20,
+    private static double CalculateRequiredCapacityCore(double fullSize, double incrementalSize, DataRetentionScheme scheme, bool includeIncrementals, double initialCompression = CapacityCalculation.DEFAULT_INITIAL_COMPRESSION, 
+                                                        double compressionRatio = CapacityCalculation.DEFAULT_COMPRESSION, double dailyChangeRate = CapacityCalculation.DEFAULT_DAILY_CHANGE_RATE, double weeklyChangeRate = CapacityCalculation.DEFAULT_WEEKLY_CHANGE_RATE, double monthlyChangeRate = CapacityCalculation.DEFAULT_MONTHLY_CHANGE_RATE, double annualChangeRate = CapacityCalculation.DEFAULT_ANNUAL_CHANGE_RATE,
                                                         BackupJob job = null)
     {
       var calc = GetCapacityCalculation(scheme, job);
