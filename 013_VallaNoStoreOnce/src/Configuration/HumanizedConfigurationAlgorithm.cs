@@ -241,11 +241,11 @@ namespace VallaNo.StoreOnce.Configuration
             {
                 if (options[index].Capacity > neededCapacity && options[index].TransferRate > neededPerformance)
                 {
-                    ProductModel cloned = options[index];
-                    cloned.TransferRate = DataRepository.Instance.GetProductThroughput(cloned, query.TargetEmulation);
+                    ProductModel option = options[index];
+                    option.TransferRate = DataRepository.Instance.GetProductThroughput(option, query.TargetEmulation);
 
                     found = true;
-                    config.Products.Add(cloned);
+                    config.Products.Add(option);
                     break;
                 }                
             }
@@ -265,10 +265,10 @@ namespace VallaNo.StoreOnce.Configuration
                             // choose the smaller configuration that doesn't meet the requirements,
                             // but the prospect of scaling it up can meet the requirements, which
                             // reduces the footprint
-                            ProductModel cloned = options[index - 1];
-                            cloned.TransferRate = DataRepository.Instance.GetProductThroughput(cloned, query.TargetEmulation);
+                            ProductModel option = options[index - 1];
+                            option.TransferRate = DataRepository.Instance.GetProductThroughput(option, query.TargetEmulation);
 
-                            config.Products.Add(cloned);
+                            config.Products.Add(option);
                             found = true;
                             break;
                         }
