@@ -196,10 +196,10 @@ namespace VallaNo.StoreOnce.Data {
 
     public static Scenario Default {
       get {
-        MemorySize iso = MemorySize.FromTerabytes(50);
+        MemorySize capacity = MemorySize.FromTerabytes(50);
         // Default scenario: 50 TB of explicit capacity, an 8-hour window starting at zero, and a
         // 2:1 compression ratio.
-        return new Scenario(iso.Value, new BackupWindow(TimeSpan.Zero, TimeSpan.FromHours(8)), 2);
+        return new Scenario(capacity.Value, new BackupWindow(TimeSpan.Zero, TimeSpan.FromHours(8)), 2);
       }
     }
 
