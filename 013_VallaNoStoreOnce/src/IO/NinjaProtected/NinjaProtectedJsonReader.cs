@@ -90,7 +90,7 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                 // the console, never returned.
                 var policyAggregates = new Dictionary<string, NPPPolicyCounter>();
 
-                ServiceResult sr = new NPPExportReader
+                ServiceResult readResult = new NPPExportReader
                                    {
                                        PercentChangedAction = r =>
                                        {
@@ -182,12 +182,12 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                 
                 // abort if there was an error parsing
                 // otherwise continue with the result we have
-                if(sr.Failed)
+                if(readResult.Failed)
                 {
-                    Trace.WriteLine(sr.ErrorMessage);
+                    Trace.WriteLine(readResult.ErrorMessage);
                     // On a parse failure any raw jobs already added stay in the result with the
                     // error attached, but no aggregates are added.
-                    result.Append(sr);
+                    result.Append(readResult);
                     return result;
                 }
 
