@@ -663,11 +663,11 @@ namespace VallaNo.StoreOnce.IO
         private static HashSet<string> ParseSKUList( string optionsText )
         {
             var result = new HashSet<string>();
-            var sourceItems = new char[] { ',' };
+            var separators = new char[] { ',' };
 
             if ( !string.IsNullOrEmpty( optionsText ) )
             {
-                var allParents = optionsText.Split( sourceItems, StringSplitOptions.RemoveEmptyEntries );
+                var allParents = optionsText.Split( separators, StringSplitOptions.RemoveEmptyEntries );
                 if ( ( allParents != null ) && ( allParents.Length > 0 ) )
                 {
                     foreach ( var item in allParents )
