@@ -369,7 +369,7 @@ namespace VallaNo.Diagnostics
                 {
                     // Without a principal on the thread, the whole section, title included, is
                     // left out.
-                    IPrincipal p = Thread.CurrentPrincipal as IPrincipal;
+                    IPrincipal p = Thread.CurrentPrincipal;
                     if (p != null)
                     {
                         WriteTitle(builder, "Security Context");

@@ -552,7 +552,7 @@ namespace VallaNo.Reflection
             // int[] of {1, 2} yields a new int[] of {1, 2}, the ints passed through unchanged
             // since Int32 counts as immutable.
             Type elementType = type.GetElementType();
-            Array srcArray = (Array)src;
+            Array srcArray = src;
             Array destArray = Array.CreateInstance(elementType, srcArray.Length);
             for (int i = 0; i < srcArray.Length; i++)
             {

@@ -84,7 +84,7 @@ namespace VallaNo.ServiceModel {
         /// ServiceEventArgs is ignored, and so is an event with no subscribers.
         /// </summary>
         private void FireOnServerEvent(object context) {
-            if (context as ServiceEventArgs is ServiceEventArgs e && ServerEvent != null) {
+            if (context is ServiceEventArgs e && ServerEvent != null) {
                 ServerEvent(this, e);
             }
         }
