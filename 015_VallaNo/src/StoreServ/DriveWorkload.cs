@@ -479,7 +479,7 @@ namespace VallaNo.StoreServ
             // MemberwiseClone shares references such as Metrics and PerformanceData with the
             // source. The cloned parent is then cleared.
             DriveWorkload driveWorkload = (DriveWorkload)this.MemberwiseClone();
-            driveWorkload.Parent = (StorageDiskGroup)null;
+            driveWorkload.Parent = null;
             return driveWorkload;
         }
 
@@ -506,7 +506,7 @@ namespace VallaNo.StoreServ
         {
             // BlockSize is whole kilobytes with integer division, so 8192 shows as 8K and 1536
             // shows as 1K. A null block size prints as empty.
-            return string.Format("{0}, {1}K, {2}% read", (object)this.Type, (object)(this.BlockSize / 1024), (object)this.ReadPercent);
+            return string.Format("{0}, {1}K, {2}% read", this.Type, this.BlockSize / 1024, this.ReadPercent);
         }
 
         public void Invalidate()
@@ -543,8 +543,8 @@ namespace VallaNo.StoreServ
             }
             else
             {
-                this.Metrics = (DataPEM)null;
-                this.PerformanceData = (PEMDataCollection)null;
+                this.Metrics = null;
+                this.PerformanceData = null;
             }
         }
 
