@@ -21,7 +21,7 @@ namespace VallaNo.StoreServ
         /// </summary>
         public SCMConfig(StorageArray ParentStorageArray)
         {
-            this._parent = (StorageArray)ParentStorageArray;
+            this._parent = ParentStorageArray;
         }
 
         public void SetParent(StorageArray parent)
@@ -56,16 +56,16 @@ namespace VallaNo.StoreServ
             {
                 StorageArray parent = this._parent;
                 if (parent == null)
-                    return (SCMSpecifications)null;
+                    return null;
                 StorageArraySpecifications specifications = parent.Specifications;
                 if (specifications == null)
-                    return (SCMSpecifications)null;
+                    return null;
                 System.Collections.Generic.List<SCMSpecifications> scm = specifications.SCM;
                 if (scm == null)
-                    return (SCMSpecifications)null;
+                    return null;
                 // This is null when there is no parent, when the array lacks specifications or SCM
                 // entries, or when no entry matches the part number.
-                return scm.Where<SCMSpecifications>((Func<SCMSpecifications, bool>)(x => x.PartNumber == this.PartNumber)).FirstOrDefault<SCMSpecifications>();
+                return scm.Where<SCMSpecifications>(x => x.PartNumber == this.PartNumber).FirstOrDefault<SCMSpecifications>();
             }
         }
 
