@@ -37,7 +37,7 @@ namespace VallaNo.StoreServ
         public static List<int> split(int num, int splitBy)
         {
             var retlist = new List<int>();
-            int number_int = Convert.ToInt32(num / splitBy);
+            int number_int = num / splitBy;
             retlist.AddRange(Enumerable.Repeat(splitBy, number_int));
             int remainder = num % splitBy;
             if (remainder != 0)
@@ -55,7 +55,7 @@ namespace VallaNo.StoreServ
             if (value % significance != 0)
                 return (((int)Math.Floor(value / significance)) * significance) + significance;
             else
-                return Convert.ToDouble(value);
+                return value;
         }
 
         public static double Floor(double value, double significance)
@@ -63,7 +63,7 @@ namespace VallaNo.StoreServ
             if (value % significance != 0)
                 return (((int)Math.Floor(value / significance))) * significance;
             else
-                return Convert.ToDouble(value);
+                return value;
         }
 
         public static int Ceiling(int value, int significance)
