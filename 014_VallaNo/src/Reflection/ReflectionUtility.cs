@@ -77,8 +77,7 @@ namespace VallaNo.Reflection
 
             // throwOnError is true, so a missing type raises TypeLoadException instead of
             // returning null.
-            Type type = GetAssembly(assemblyName).GetType(typeName, true); ;
-            return type;
+            return GetAssembly(assemblyName).GetType(typeName, true);
         }
 
         /// <summary>Gets the assembly.</summary>
@@ -105,8 +104,7 @@ namespace VallaNo.Reflection
         {
             // GetExecutingAssembly is the assembly that contains this class, so this reports the
             // utility's own version, not the caller's.
-            Version ver = System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
-            return ver;
+            return System.Reflection.Assembly.GetExecutingAssembly().GetName().Version;
         }
 
         /// <summary>Gets the specified value recursively using reflection.</summary>
