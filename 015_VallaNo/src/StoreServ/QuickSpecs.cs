@@ -58,7 +58,6 @@ namespace VallaNo.StoreServ
         /// <returns></returns>
         public static List<Raid> GetRaidLevels(StorageArray storageArray, bool IsAFC)
         {
-            var isAuto = storageArray?.IsAutoRaid;
             // The 600 family is checked before IsAFC, so a 600 array gets only the RAID 6 layouts
             // even with flash cache on.
             if (storageArray?.Specifications.Family == "600")
@@ -213,8 +212,7 @@ namespace VallaNo.StoreServ
 
         public static SKU GetSKU(string partNumber)
         {
-            var part = Data.SKUs.Where(x => x.PartNumber.Equals(partNumber)).FirstOrDefault();
-            return part;
+            return Data.SKUs.Where(x => x.PartNumber.Equals(partNumber)).FirstOrDefault();
         }
 
         public static IEnumerable<SoftwareLicenseSpecifications> GetLicenseByTitle(string description, string family)
