@@ -226,15 +226,15 @@ namespace VallaNo.StoreServ
     /// <summary>
     /// GiB to GB factor (1024^3/1000^3); for example, 1000 GiB is about 1073.7 GB.
     /// </summary>
-    public double TotalCapacityRawGB => TotalCapacityRawGiB * 1.07374;
+    public double TotalCapacityRawGB => TotalCapacityRawGiB * Capacity.GiBtoGB;
     /// <summary>
     /// TiB to TB factor (1024^4/1000^4); for example, 10 TiB is about 10.995 TB.
     /// </summary>
-    public double TotalCapacityRawTB => TotalCapacityRawTiB * 1.09951;
-    public double TotalCapacityUseableTB => TotalCapacityUseableTiB * 1.09951;
-    public double TotalCapacityEffectiveTB => TotalCapacityEffectiveTiB * 1.09951;
+    public double TotalCapacityRawTB => TotalCapacityRawTiB * Capacity.TiBtoTB;
+    public double TotalCapacityUseableTB => TotalCapacityUseableTiB * Capacity.TiBtoTB;
+    public double TotalCapacityEffectiveTB => TotalCapacityEffectiveTiB * Capacity.TiBtoTB;
     public double SpareCapacityTiB => SpareCapacityGiB / 1024d;
-    public double SpareCapacityTB => SpareCapacityTiB * 1.09951;
+    public double SpareCapacityTB => SpareCapacityTiB * Capacity.TiBtoTB;
 
     public double TotalCapacityRawGiB
     {
