@@ -5,15 +5,15 @@ namespace VallaNo.Data
 	public sealed class UnitUtility
 	{
 		private const double
-			KILOS_PER_POUND = 2.20462,
-			POUNDS_PER_KILO = 0.453592;
+			POUNDS_PER_KILO = 2.20462,
+			KILOS_PER_POUND = 0.453592;
 		
 		/// <summary>
 		/// Convert LBS to KG
 		/// </summary>
 		public static double PoundsToKilograms(double lbs)
 		{
-			return lbs * POUNDS_PER_KILO;
+			return lbs * KILOS_PER_POUND;
 		}
 
 		/// <summary>
@@ -21,7 +21,7 @@ namespace VallaNo.Data
 		/// </summary>
 		public static double KilogramsToPounds(double kilos)
 		{
-			return kilos * KILOS_PER_POUND;
+			return kilos * POUNDS_PER_KILO;
 		}
 	}
 }
