@@ -24,11 +24,11 @@ namespace VallaNo.Net {
             if(ipAdressBytes.Length != subnetMaskBytes.Length)
                 throw new ArgumentException("Lengths of IP address and subnet mask do not match.");
 
-            byte[] broadcastAddress = new byte[ipAdressBytes.Length];
-            for(int i = 0; i < broadcastAddress.Length; i++) {
-                broadcastAddress[i] = (byte)(ipAdressBytes[i] & (subnetMaskBytes[i]));
+            byte[] networkAddress = new byte[ipAdressBytes.Length];
+            for(int i = 0; i < networkAddress.Length; i++) {
+                networkAddress[i] = (byte)(ipAdressBytes[i] & (subnetMaskBytes[i]));
             }
-            return new IPAddress(broadcastAddress);
+            return new IPAddress(networkAddress);
         }
 
         public static bool IsInSameSubnet(this IPAddress address2, IPAddress address, IPAddress subnetMask) {
