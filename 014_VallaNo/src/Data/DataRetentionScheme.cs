@@ -424,16 +424,16 @@ namespace VallaNo.Data
 		{
 			// Days are looked up by their Day number, not their position. Unlike Append, this
 			// replaces the flags outright.
-			var ch = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
-			if (ch == null)
+			var day = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
+			if (day == null)
 			{
-				ch = new DataRetentionDay(dayIndex, eventType, flags);
-				Days.Add(ch);
+				day = new DataRetentionDay(dayIndex, eventType, flags);
+				Days.Add(day);
 			}
 			else
 			{
-				ch.EventType = eventType;
-				ch.Flags = flags;
+				day.EventType = eventType;
+				day.Flags = flags;
 			}
 		}
 
@@ -444,9 +444,9 @@ namespace VallaNo.Data
 		public void SetFlags(int dayIndex, DataRetentionDayFlags flags)
 		{
 			// Does nothing when no day has that number. It only adds bits and never clears them.
-			var ch = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
-			if (ch != null)
-				ch.Flags |= flags;
+			var day = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
+			if (day != null)
+				day.Flags |= flags;
 		}
 
 
@@ -455,16 +455,16 @@ namespace VallaNo.Data
 		/// </summary>
 		public void Append(int dayIndex, DataRetentionEventTypes eventType, DataRetentionDayFlags flags)
 		{
-			var ch = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
-			if (ch == null)
+			var day = Days.Where(item => item.Day == dayIndex).FirstOrDefault();
+			if (day == null)
 			{
-				ch = new DataRetentionDay(dayIndex, eventType, flags);
-				Days.Add(ch);
+				day = new DataRetentionDay(dayIndex, eventType, flags);
+				Days.Add(day);
 			}
 			else
 			{
-				ch.EventType = eventType;
-				ch.Flags |= flags;
+				day.EventType = eventType;
+				day.Flags |= flags;
 			}
 		}
 
@@ -488,15 +488,15 @@ namespace VallaNo.Data
 				{
 					// New days are numbered by the current count.
 					int nextIndex = Days.Count;
-					var ch = new DataRetentionDay(nextIndex, DataRetentionEventTypes.None);
-					Days.Add(ch);
+					var day = new DataRetentionDay(nextIndex, DataRetentionEventTypes.None);
+					Days.Add(day);
 
 					// If this canidate day exists in the weekly cycle, mimic it
 					int weeklyIndex = nextIndex % 7;
 					if (weeklyIndex >= 0 && weeklyIndex != Days.Count)
 					{
-						ch.EventType = Days[weeklyIndex].EventType;
-						ch.Flags = Days[weeklyIndex].Flags;
+						day.EventType = Days[weeklyIndex].EventType;
+						day.Flags = Days[weeklyIndex].Flags;
 					}
 				}
 			}
