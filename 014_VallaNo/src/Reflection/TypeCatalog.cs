@@ -133,15 +133,15 @@ namespace VallaNo.Reflection {
         public List<Type> QueryTypesByInterface(string interfaceName) {
             EnumerateTypes();
 
-            List<Type> eval = new List<Type>();
+            List<Type> matches = new List<Type>();
             for(int i = 0; i < Types.Count; i++) {
                 Type type = Types[i];
                 if(type != null && type.GetInterface(interfaceName) != null) {
-                    eval.Add(type);
+                    matches.Add(type);
                 }
             }
 
-            return eval;
+            return matches;
         }
 
         /// <summary>
@@ -161,15 +161,15 @@ namespace VallaNo.Reflection {
             // an interface.
             EnumerateTypes();
 
-            var eval = new List<Type>();
+            var matches = new List<Type>();
             for(int i = 0; i < Types.Count; i++) {
                 var type = Types[i];
                 if(type != null && type.IsSubclassOf(baseType)) {
-                    eval.Add(type);
+                    matches.Add(type);
                 }
             }
 
-            return eval;
+            return matches;
         }
 
         /// <summary>
@@ -190,7 +190,7 @@ namespace VallaNo.Reflection {
         /// </example>
         public List<Type> QueryTypesByAttribute(Type attributeType) {
             EnumerateTypes();
-            var eval = new List<Type>();
+            var matches = new List<Type>();
             for(int i = 0; i < Types.Count; i ++) {
                 var type = Types[i];
                 if(type != null) {
@@ -198,11 +198,11 @@ namespace VallaNo.Reflection {
                     // allows inheritance.
                     var attrs = type.GetCustomAttributes(attributeType, true);
                     if(attrs != null && attrs.Length > 0) {
-                        eval.Add(type);
+                        matches.Add(type);
                     }
                 }
             }
-            return eval;
+            return matches;
         }
 
         void EnumerateTypes() {
