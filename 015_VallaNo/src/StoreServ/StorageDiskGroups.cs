@@ -184,12 +184,12 @@ namespace VallaNo.StoreServ {
                     total10kSpareGiB = (GetRequiredNumberOfSpareDrives(tiers10k) * tiers10k.First().Specifications.CapacityGiB);
 
                     double total10kRawGiB = tiers10k.Sum(x => x.TotalCapacityRawTiB * 1024);
-                    double percentSSDSpareGiB = total10kRawGiB > 0 ? total10kSpareGiB / total10kRawGiB : 0;
+                    double percent10kSpareGiB = total10kRawGiB > 0 ? total10kSpareGiB / total10kRawGiB : 0;
 
                     foreach (StorageDiskGroup tier in tiers10k)
                     {
                         // Each tier gets the pooled spare space in proportion to its raw capacity.
-                        tier.SpareCapacityGiB = Math.Round(tier.TotalCapacityRawTiB * 1024 * percentSSDSpareGiB);
+                        tier.SpareCapacityGiB = Math.Round(tier.TotalCapacityRawTiB * 1024 * percent10kSpareGiB);
                     }
                 }
 
