@@ -158,10 +158,10 @@ namespace VallaNo.StoreServ {
                 if (tiersSSD.Any())
                 {
                     // Space consumed by the spare algorithm
-                    long fdGiB = tiersSSD.FirstOrDefault()?.Specifications?.CapacityGiB ?? 0;
+                    long firstDriveGiB = tiersSSD.FirstOrDefault()?.Specifications?.CapacityGiB ?? 0;
                     // Example: 30 SSDs under the Maximum policy need max(ceil(30/24), 2) = 2
                     // spares; with 3840 GiB drives that is 7680 GiB.
-                    totalSSDSpareGiB = GetRequiredNumberOfSpareDrives(tiersSSD) * fdGiB;
+                    totalSSDSpareGiB = GetRequiredNumberOfSpareDrives(tiersSSD) * firstDriveGiB;
 
                     // Percentage of ssd including system reserve
                     double totalSSDRawGiB = tiersSSD.Sum(x => x.TotalCapacityRawTiB * 1024);
@@ -170,7 +170,7 @@ namespace VallaNo.StoreServ {
                     double percentSSDSpareGiB = totalSSDRawGiB > 0 ? totalSSDSpareGiB / totalSSDRawGiB : 0;
 
                     // Calculate the amount of system capacity per tier of the ssd media
-                    double adaptiveSpareFactor = (Math.Max(fdGiB > 1787 ? AdaptiveSparingV2 : AdaptiveSparingV1, percentSSDSpareGiB));
+                    double adaptiveSpareFactor = (Math.Max(firstDriveGiB > 1787 ? AdaptiveSparingV2 : AdaptiveSparingV1, percentSSDSpareGiB));
                     foreach (StorageDiskGroup tier in tiersSSD)
                     {
                         tier.SpareCapacityGiB = Math.Round(tier.TotalCapacityRawTiB * 1024 * adaptiveSpareFactor);
