@@ -166,9 +166,9 @@ namespace VallaNo.StoreServ.Data
             // are spread across all of them.
             if (storageArray.EnclosuresLFF > 0)
             {
-                var llfEnclosureModel = QuickSpecs.StoreServ.GetSupportedEnclosures(storageArray.Model, storageArray.Integration.ToString()).Where(x => x.DriveFormFactor == "LFF").FirstOrDefault();
+                var lffEnclosureModel = QuickSpecs.StoreServ.GetSupportedEnclosures(storageArray.Model, storageArray.Integration.ToString()).Where(x => x.DriveFormFactor == "LFF").FirstOrDefault();
 
-                if (llfEnclosureModel == null)
+                if (lffEnclosureModel == null)
                 {
                     throw new ApplicationException("Cannot create LFF enclosureModel");
                 }
@@ -179,7 +179,7 @@ namespace VallaNo.StoreServ.Data
                     // Partition is assigned round robin by node pair, the same way as for SFF
                     // shelves.
                     var partition = (i % storageArray.NodePairs) + 1;
-                    largeEnclosures.Add(new Item { Description = llfEnclosureModel.Description, PartNumber = llfEnclosureModel.PartNumber, Quantity = 1, Items = new List<Item>(), Partition = partition });
+                    largeEnclosures.Add(new Item { Description = lffEnclosureModel.Description, PartNumber = lffEnclosureModel.PartNumber, Quantity = 1, Items = new List<Item>(), Partition = partition });
                 }
 
                 baseModel.Items.AddRange(largeEnclosures);
@@ -187,7 +187,7 @@ namespace VallaNo.StoreServ.Data
                 // The group is filtered by the form factor reported by the LFF enclosure model,
                 // not by a literal. IsEncrypted is passed to the group item rather than handled
                 // here.
-                diskGroups = storageArray.DiskGroups.Where(x => x.Specifications != null && x.Specifications.FormFactor == llfEnclosureModel.DriveFormFactor).GroupBy(x => x.Specifications.PartNumber).Select(x => new DriveGroupItem()
+                diskGroups = storageArray.DiskGroups.Where(x => x.Specifications != null && x.Specifications.FormFactor == lffEnclosureModel.DriveFormFactor).GroupBy(x => x.Specifications.PartNumber).Select(x => new DriveGroupItem()
                 {
                     Key = x.Key,
                     Specifications = x.FirstOrDefault()?.Specifications,
