@@ -271,7 +271,7 @@ namespace VallaNo.StoreServ.Data
 		/// <returns></returns>
 		private List<HostPortsBundle> GetPortCombinations(int slots, IEnumerable<HostBusAdapterSpecifications> hbas)
 		{
-			var b = new List<HostPortsBundle>();
+			var bundles = new List<HostPortsBundle>();
 
 			foreach(HostBusAdapterSpecifications hba in hbas)
 			{
@@ -280,7 +280,7 @@ namespace VallaNo.StoreServ.Data
 				if (hba.PEM_PortType == VallaNo.Services.PEMExtensions.ConvertPortType(this.HostPortType) && this.HostPorts > 0)
 				{
 					onBoardA = this.HostPorts;
-					b.Add(new HostPortsBundle {
+					bundles.Add(new HostPortsBundle {
 						TotalPorts = this.HostPorts
 					});
 				}
@@ -306,11 +306,11 @@ namespace VallaNo.StoreServ.Data
 							Specifications = hba
 						});
 					}
-					b.Add(bundle);								
+					bundles.Add(bundle);								
 				}
 			}
 			// Sorted so the smallest port count is offered first.
-			return b.OrderBy(x => x.TotalPorts).ToList();
+			return bundles.OrderBy(x => x.TotalPorts).ToList();
 		}
 
 		public HostPortsItem GetHostPortType(string name)
