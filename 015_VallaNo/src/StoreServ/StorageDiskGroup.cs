@@ -533,8 +533,8 @@ namespace VallaNo.StoreServ
       {
         // Rounds up to a multiple of the node count. For example, a request of 10 on 4 nodes
         // becomes 12.
-        var nodeCount = MathFx.Ceiling(Math.Max(proposed, minDrives), nodes);
-        _driveCount = nodeCount;
+        var driveCount = MathFx.Ceiling(Math.Max(proposed, minDrives), nodes);
+        _driveCount = driveCount;
 
         var enclCount = Parent?.EnclosuresLFF > 0 && (Specifications.FormFactor == "LFF") ? Parent?.EnclosuresLFF ?? 0 : Parent?.EnclosuresSFF ?? 0;
         if (enclCount == 0 && Specifications.FormFactor == "LFF")
@@ -544,12 +544,12 @@ namespace VallaNo.StoreServ
           {
             // Estimates LFF enclosures from bay count using integer division, so a partly filled
             // enclosure is not counted.
-            enclCount = nodeCount / enclSpec.DriveBays;
+            enclCount = driveCount / enclSpec.DriveBays;
           }
         }
 
 
-        var dppNP = (int)Math.Ceiling((double)nodeCount / nodePairs);
+        var dppNP = (int)Math.Ceiling((double)driveCount / nodePairs);
         var encNP = (int)Math.Ceiling((double)enclCount / nodePairs);
         bool haFlag = ((PreferredAvailability == Availability.AUTO) || (PreferredAvailability == Availability.CAGE)) ? true : false; //If prefereHA is PortOnly, set haFlag to false
         _raid = GetOptimalRaidSettings(dppNP, encNP, nodePairs, haFlag)?.Name;
