@@ -385,8 +385,8 @@ namespace VallaNo.StoreServ
 
             // The default adapter is the FC adapter with the highest model name, with most Type A
             // ports breaking ties.
-            var hostBusAdapters = _parent?.Specifications?.HostBusAdapters?.Where(x => x.PEM_PortType.Contains("FC")).OrderByDescending(x => x.Model).ThenByDescending(x => x.PortsA).FirstOrDefault();
-            if (hostBusAdapters != null)
+            var hostBusAdapter = _parent?.Specifications?.HostBusAdapters?.Where(x => x.PEM_PortType.Contains("FC")).OrderByDescending(x => x.Model).ThenByDescending(x => x.PortsA).FirstOrDefault();
+            if (hostBusAdapter != null)
             {
                 // Arrays without built-in host ports get one default adapter per node; otherwise
                 // no adapter is added and the count comes from the built-in ports per node pair.
@@ -394,13 +394,13 @@ namespace VallaNo.StoreServ
                 {
                     // Fields are written directly so that no change handlers run during
                     // construction.
-                    _typeA = hostBusAdapters.PartNumber;
+                    _typeA = hostBusAdapter.PartNumber;
                     _quantityA = _parent.Nodes;
-                    _portCount = hostBusAdapters.PortsA * _quantityA;
+                    _portCount = hostBusAdapter.PortsA * _quantityA;
                 }
                 else _portCount = _parent.Specifications.HostPorts * _parent.NodePairs;
 
-                _portType = hostBusAdapters.PortTypeA;
+                _portType = hostBusAdapter.PortTypeA;
                 // The bundle is matched by total port count, so it stays null when no bundle
                 // matches exactly.
                 _selectedPortsBundle = _parent?.Specifications?.GetHostPortType(_portType)?.Ports.Where(x => x.TotalPorts == _portCount).FirstOrDefault();
