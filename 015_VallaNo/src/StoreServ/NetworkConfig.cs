@@ -313,11 +313,11 @@ namespace VallaNo.StoreServ
             var available = Math.Max(0, PCISlots * _parent.NodePairs - GetRequiredSlots());
             foreach (var item in cables)
             {
-                var slot = _parent.Specifications.HostBusAdapters
+                var adapter = _parent.Specifications.HostBusAdapters
                     .Where(x => x.PEM_PortType == item.PEM_Type).FirstOrDefault();
                 // Each free slot per node pair can take one adapter on each of two nodes, e.g.
                 // PortsA 4 with 1 free slot adds 8 ports to the maximum.
-                var availableNew = (slot == null) ? 0 : (slot.PortsA * 2 * available);
+                var availableNew = (adapter == null) ? 0 : (adapter.PortsA * 2 * available);
                 item.MaxPorts = (availableNew == 0) ? item.Ports : item.Ports + availableNew;
             }
 
