@@ -74,13 +74,6 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
 
                 foreach (var element in results)
                 {
-                    if (element == null)
-                    {
-                        // Never taken: Elements() yields no null element, so this check is dead
-                        // and every "rownum" element is read.
-                        continue;
-                    }
-
                     var job = new JobSpecification();
 
                     job.BackupApplication = element.Element("backupapplication").Value;
