@@ -1,5 +1,5 @@
 // The portal stand-in's start, written for this project: serves what InfosightPortal.json beside
-// it holds (the address that 009's InfosightUrl setting names, the users, and each system with its
+// it holds (the address that VallaNo.Modules.StoreServ's InfosightUrl setting names, the users, and each system with its
 // node pairs and disks) until Enter is pressed.
 using System;
 using System.IO;

@@ -1,5 +1,5 @@
 // The sizing service stand-in's start, written for this project: serves on the address that
-// InfosightService.json beside it names (007's InfosightServiceUri) until Enter is pressed.
+// InfosightService.json beside it names (VallaNo.Modules.Nimble's InfosightServiceUri) until Enter is pressed.
 using System;
 
 namespace InfosightService

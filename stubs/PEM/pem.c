@@ -1,6 +1,6 @@
 /* Plain stand-in for the native performance engine PEM\PEM.dll, which is not in the tree.
-   It exports the VB_* entry points that 010 (VallaNo.Services.PEM) declares, with the layouts
-   that 010 marshals: enums as int, the structs by pointer, array fields as SAFEARRAY pointers
+   It exports the VB_* entry points that PEM (VallaNo.Services.PEM) declares, with the layouts
+   that PEM marshals: enums as int, the structs by pointer, array fields as SAFEARRAY pointers
    (the .NET Framework default) and product names as ANSI BSTRs.
    Its answers come from a simple model, not from measured data: IOPS from disk count times the
    per-disk IOPS of the disk type, the RAID write penalty, the read/write mix and cache hits,
@@ -328,7 +328,7 @@ int VB_getThroughput(SOConfig *c, double *throughput)
 }
 
 /* One match per entry: a model with kits (units appliances), written as the byte stream that
-   010's UnMarshall reads: kits, count and SKU count as 16-bit values, then 5 SKU slots of
+   PEM's UnMarshall reads: kits, count and SKU count as 16-bit values, then 5 SKU slots of
    8 zero-padded characters and a 16-bit item count. */
 enum { BY_CAP, BY_MBPS, MULTI };
 static int match(const SOConfig *c, ReturnList *out, int how)

@@ -18,7 +18,7 @@ namespace VallaNo.Tests.StoreServ
         internal static readonly DataModel Catalogue = Load();
 
         // The repository builds StoreServ.bin from the embedded workbook when none is beside it.
-        // The engine stays off: 010 marshals its curves as SAFEARRAYs, which only Windows does.
+        // The engine stays off: PEM marshals its curves as SAFEARRAYs, which only Windows does.
         static DataModel Load()
         {
             VallaNo.Services.PEM.IsInitialized = false;
