@@ -4,7 +4,7 @@ using System.Windows;
 namespace RackViewer
 {
     /// <summary>
-    /// 24-bay large form factor enclosure, 2U tall, whose bays are split into rows of four.
+    /// 24-bay large form factor enclosure, 2U tall, whose bays are split into three rows of eight.
     /// </summary>
     public class Enclosure20K_LFF  : EnclosureControl
     {
@@ -47,10 +47,9 @@ namespace RackViewer
             {
                 if (enclosure.DriveBays.Any())
                 {
-                    enclosure.SlotsA = enclosure.DriveBays.Where(x => x.Id <= 4).ToList();
-                    enclosure.SlotsB = enclosure.DriveBays.Where(x => x.Id > 4 && x.Id <= 8).ToList();
-                    // Ids 13 to 24 fall in no row, so only the first twelve bays appear.
-                    enclosure.SlotsC = enclosure.DriveBays.Where(x => x.Id > 8 && x.Id <= 12).ToList();
+                    enclosure.SlotsA = enclosure.DriveBays.Where(x => x.Id <= 8).ToList();
+                    enclosure.SlotsB = enclosure.DriveBays.Where(x => x.Id > 8 && x.Id <= 16).ToList();
+                    enclosure.SlotsC = enclosure.DriveBays.Where(x => x.Id > 16 && x.Id <= NumSlots).ToList();
                 }
             }
         }

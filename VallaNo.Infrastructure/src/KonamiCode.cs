@@ -178,7 +178,7 @@ namespace VallaNo.Infrastructure
         /// the view model attached to the Behavior
         /// </summary>
         public static readonly DependencyProperty CommandParameterProperty =
-            DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(RadTreeViewItemSelected),
+            DependencyProperty.RegisterAttached("CommandParameter", typeof(object), typeof(KonamiCode),
                                                 new PropertyMetadata(OnSetCommandParameterCallback));
 
         /// <summary>
@@ -204,7 +204,7 @@ namespace VallaNo.Infrastructure
         /// </summary>
         /// <param name="menuItem"></param>
         /// <returns>The CommandParameter</returns>
-        public static object GetCommandParameter(RadTreeView menuItem)
+        public static object GetCommandParameter(RadRibbonWindow menuItem)
         {
             return menuItem.GetValue(CommandParameterProperty);
         }
@@ -215,7 +215,7 @@ namespace VallaNo.Infrastructure
         /// </summary>
         /// <param name="menuItem">the calling element</param>
         /// <param name="parameter">the parameter to attach</param>
-        public static void SetCommandParameter(RadTreeView menuItem, object parameter)
+        public static void SetCommandParameter(RadRibbonWindow menuItem, object parameter)
         {
             menuItem.SetValue(CommandParameterProperty, parameter);
         }

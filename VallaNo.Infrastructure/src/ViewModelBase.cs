@@ -361,7 +361,7 @@ namespace VallaNo.Infrastructure
 
 		protected void OnEvent(EventKind kind, string format, params object[] args)
 		{
-			Error.PublishQuietly(EventKind.Information, format, args);
+			Error.PublishQuietly(kind, format, args);
 		}
 
 		/// <summary>

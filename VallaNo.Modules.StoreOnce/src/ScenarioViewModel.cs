@@ -2362,9 +2362,9 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             this.EventItems.Clear();
 
             var issues = 0;
-            // Equal values count as lacking because the comparison is strict: available must
-            // exceed projected for the check to pass.
-            if (Scenario.AvailableCapacity > Scenario.ProjectedCapacity)
+            // Equal values count as lacking because the comparisons are strict: available must
+            // exceed required (throughput) or projected (capacity) for a check to pass.
+            if (Scenario.AvailableTransferRate > Scenario.RequiredTransferRate)
             {
                 this.EventItems.Add(new AnalysisEventItem(EventKind.Information, 
                     UIStrings.RequiredPerformance, 

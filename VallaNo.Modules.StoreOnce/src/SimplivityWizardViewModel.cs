@@ -27,6 +27,7 @@ namespace VallaNo.Modules.StoreOnce.ViewModels
             retention.WeeklyRetention = new RetentionInterval(RetentionUnits.CalendarWeek, 4);
             retention.MonthlyRetention = new RetentionInterval(RetentionUnits.CalendarMonth, 4);
             retention.YearlyRetention = new RetentionInterval(RetentionUnits.CalendarYear, 2);
+            job.BackupSchedule = retention;
 
             job.BackupType = BackupTypes.Scattered;
             // Both ratios start equal, so the initial ratio records the starting value even if the

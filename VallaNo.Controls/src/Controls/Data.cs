@@ -117,9 +117,8 @@ namespace VallaNo.Windows.Controls
                     var iter = source.GetEnumerator();
                     if (iter != null)
                     {
-                        // Reset is called on a fresh enumerator; one MoveNext is enough to tell
-                        // empty from non-empty without walking the whole source.
-                        iter.Reset();
+                        // A fresh enumerator needs no Reset; one MoveNext is enough to tell empty
+                        // from non-empty without walking the whole source.
                         if (iter.MoveNext())
                             state = true;
                     }

@@ -66,7 +66,7 @@ namespace VallaNo.Windows.Controls
 
         public static readonly DependencyProperty SchemeProperty =
             Control.RegisterProperty<DataRetentionScheme, DataRetentionSchemeEditor>(
-                "Scheme", StockRetentionSchemes.IncrementalDaily
+                "Scheme", null
                 );
 
         public static readonly DependencyProperty HeaderStyleProperty =
@@ -181,8 +181,8 @@ namespace VallaNo.Windows.Controls
             get
             {
                 var scheme = GetValue(SchemeProperty) as DataRetentionScheme;
-                // A null stored value falls back to the default scheme, so callers of this getter
-                // never see null.
+                // A null stored value (the property's default) falls back to this editor's own
+                // default scheme, so callers of this getter never see null and no editor shares it.
                 if (null == scheme)
                     return _DefaultScheme;
 

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Collections.ObjectModel;
 
 namespace VallaNo.Windows.Data
@@ -46,12 +47,15 @@ namespace VallaNo.Windows.Data
 		protected abstract void GenerateRange();
 
 		/// <summary>
-		/// Clearing first makes a bounds change replace the list rather than add to it.
+		/// Clearing first makes a bounds change replace the list rather than add to it. Until
+		/// Interval is positive (as while an object initializer sets the bounds first) the list
+		/// stays empty, since the loop would never advance.
 		/// </summary>
 		protected virtual void OnBoundsChanged()
 		{
 			Items.Clear();
-			GenerateRange();
+			if (Comparer<T>.Default.Compare(_Interval, default(T)) > 0)
+				GenerateRange();
 		}
 	}
 

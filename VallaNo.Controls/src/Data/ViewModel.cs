@@ -224,7 +224,7 @@ namespace VallaNo.Windows.Data
 
 		protected void OnEvent(EventKind kind, string format, params object[] args)
 		{
-			Error.PublishQuietly(EventKind.Diagnostic, format, args);
+			Error.PublishQuietly(kind, format, args);
 		}
 
 		protected virtual void OnException(Exception error)

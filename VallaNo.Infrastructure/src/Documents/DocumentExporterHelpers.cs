@@ -22,13 +22,7 @@ namespace VallaNo.Infrastructure.Documents
     {
       try
       {
-        // An existing file at the template path is deleted first, so the embedded resource is what
-        // normally loads.
-        if (File.Exists(document.Filename))
-        {
-          File.Delete(document.Filename);
-        }
-
+        // A file at the template path takes priority over the embedded resource.
         return File.Exists(document.Filename)
           ? OpenDocumentTemplateFile(document)
           : OpenDocumentTemplateResource(document);

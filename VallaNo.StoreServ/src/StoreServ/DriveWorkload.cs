@@ -230,10 +230,10 @@ namespace VallaNo.StoreServ
                     return;
                 this._useDataReduction = value;
                 this.OnPropertyChanged("UseDataReduction");
-                // Turning data reduction off selects TDVV here. On first attach with no choice
-                // made, OnParentChanged selects CPVV instead. The VolType setter recomputes, which
-                // is why this setter has no Invalidate call of its own.
-                this.VolType = this._useDataReduction.GetValueOrDefault() ? VolumeType.VOLUME_TDVV_COMP : VolumeType.VOLUME_TDVV;
+                // Turning data reduction off selects CPVV, as OnParentChanged does on first attach.
+                // The VolType setter recomputes, which is why this setter has no Invalidate call of
+                // its own.
+                this.VolType = this._useDataReduction.GetValueOrDefault() ? VolumeType.VOLUME_TDVV_COMP : VolumeType.VOLUME_CPVV;
             }
         }
 

@@ -38,13 +38,13 @@ namespace VallaNo.StoreServ
         /// <summary>
         /// Part Price
         /// </summary>
-        [DisplayName("UnitPrice")]
+        [DisplayName("Price")]
         public double? Price { get; set; }
 
         /// <summary>
         /// Unit Price
         /// </summary>
-        [DisplayName("Price")]
+        [DisplayName("UnitPrice")]
         public double? UnitPrice { get; set; }
 
         /// <summary>

@@ -101,10 +101,13 @@ namespace VallaNo.ComponentModel
 			{
 				HashSet<WeakReference<IObjectReceiver>> set = null;
 
-				if (receivers.ContainsKey(context))
+				lock (syncRoot)
 				{
-					set = receivers[context];
-					RemoveReceiver(receiver, set);
+					if (receivers.ContainsKey(context))
+					{
+						set = receivers[context];
+						RemoveReceiver(receiver, set);
+					}
 				}
 			}
 		}
@@ -118,17 +121,19 @@ namespace VallaNo.ComponentModel
 			// receiver on "A" and one on ALL_CONTEXTS, Send("A", x) reaches only the first and
 			// Send("B", x) only the second. A context whose receivers were all removed keeps an
 			// empty set and still blocks the fallback.
-			if (receivers.ContainsKey(context))
+			// Take a one time snapshot of the list under the lock (avoids collectionmodifiedexception);
+			// the receivers are called after it is released.
+			HashSet<WeakReference<IObjectReceiver>> snapshot = null;
+			lock (syncRoot)
 			{
-				// Take a one time snapshot of the list (avoids collectionmodifiedexception)
-				foreach (WeakReference<IObjectReceiver> addr in new HashSet<WeakReference<IObjectReceiver>>(receivers[context]))
-				{
-					SendTo(addr, context, data);
-				}
+				if (receivers.ContainsKey(context))
+					snapshot = new HashSet<WeakReference<IObjectReceiver>>(receivers[context]);
+				else if (receivers.ContainsKey(ALL_CONTEXTS))
+					snapshot = new HashSet<WeakReference<IObjectReceiver>>(receivers[ALL_CONTEXTS]);
 			}
-			else if (receivers.ContainsKey(ALL_CONTEXTS))
+			if (snapshot != null)
 			{
-				foreach (WeakReference<IObjectReceiver> addr in new HashSet<WeakReference<IObjectReceiver>>(receivers[ALL_CONTEXTS]))
+				foreach (WeakReference<IObjectReceiver> addr in snapshot)
 				{
 					SendTo(addr, context, data);
 				}

@@ -114,11 +114,12 @@ namespace VallaNo.IO {
 			// returns just file and folders from path, relative to rootPath
 
 			string result = path;
-			if (result.StartsWith(rootPath, StringComparison.CurrentCultureIgnoreCase)) {
-				// Keeps the last character of rootPath. With root "C:\data\" (8 characters) and
-				// path "C:\data\a.txt", start is 7 and the result is "\a.txt". The prefix test
-				// ignores case under the current culture.
-				int start = rootPath.Length - 1;
+			// The root is taken without its trailing separator, so "C:\data\" and "C:\data" both
+			// give "\a.txt" for "C:\data\a.txt"; a sibling such as "C:\database" does not match.
+			// The prefix test ignores case under the current culture.
+			string root = rootPath.TrimEnd('\\', '/');
+			if (result.StartsWith(root, StringComparison.CurrentCultureIgnoreCase) && (result.Length == root.Length || result[root.Length] == '\\' || result[root.Length] == '/')) {
+				int start = root.Length;
 				int length = result.Length - start;
 				result = result.Substring(start, length);
 			}

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.ComponentModel;
 using System.Net;
 using System.Net.NetworkInformation;
 using System.Runtime.InteropServices;
@@ -12,6 +13,10 @@ namespace VallaNo.Net {
     }
 
     public class Dhcp {
+        private const UInt32 ERROR_SUCCESS = 0;
+        private const UInt32 ERROR_MORE_DATA = 234;
+        private const UInt32 ERROR_NO_MORE_ITEMS = 259;
+
         /// <summary>
         /// CharSet.Auto marshals the strings as Unicode on Windows.
         /// </summary>
@@ -27,34 +32,42 @@ namespace VallaNo.Net {
             IntPtr ClientInfo;
 
             // 65536 is the preferred maximum size, in bytes, of the buffer returned through
-            // ClientInfo.
-            DhcpEnumSubnetClients(server, subnetAddress, ref resumeHandle, 65536, out ClientInfo, ref ElementsRead, ref ElementsTotal);
+            // ClientInfo. ERROR_MORE_DATA means that more batches follow from resumeHandle;
+            // ERROR_NO_MORE_ITEMS means that none is left.
+            UInt32 result;
+            do {
+                result = DhcpEnumSubnetClients(server, subnetAddress, ref resumeHandle, 65536, out ClientInfo, ref ElementsRead, ref ElementsTotal);
+                if (result == ERROR_NO_MORE_ITEMS)
+                    break;
+                if (result != ERROR_SUCCESS && result != ERROR_MORE_DATA)
+                    throw new Win32Exception((int)result);
 
-            DHCP_CLIENT_INFO_ARRAY clientArray = (DHCP_CLIENT_INFO_ARRAY)Marshal.PtrToStructure(ClientInfo, typeof(DHCP_CLIENT_INFO_ARRAY));
-            IntPtr clients = clientArray.Clients;
+                DHCP_CLIENT_INFO_ARRAY clientArray = (DHCP_CLIENT_INFO_ARRAY)Marshal.PtrToStructure(ClientInfo, typeof(DHCP_CLIENT_INFO_ARRAY));
+                IntPtr clients = clientArray.Clients;
 
-            // Clients points to an array of pointers, each to one DHCP_CLIENT_INFO. Advancing by
-            // the pointer size, 4 or 8 bytes, reaches the next entry.
-            for(int i = 0; i < clientArray.NumElements; i++) {
-                DHCP_CLIENT_INFO clientInfo = (DHCP_CLIENT_INFO)Marshal.PtrToStructure(Marshal.ReadIntPtr(clients), typeof(DHCP_CLIENT_INFO));
+                // Clients points to an array of pointers, each to one DHCP_CLIENT_INFO. Advancing by
+                // the pointer size, 4 or 8 bytes, reaches the next entry.
+                for(int i = 0; i < clientArray.NumElements; i++) {
+                    DHCP_CLIENT_INFO clientInfo = (DHCP_CLIENT_INFO)Marshal.PtrToStructure(Marshal.ReadIntPtr(clients), typeof(DHCP_CLIENT_INFO));
 
-                // The MAC is formatted as three groups of four hex digits, e.g. bytes 00 1a 2b 3c
-                // 4d 5e give "001a.2b3c.4d5e".
-                LeaseClient client = new LeaseClient {
-                    IPAddress = Dhcp.UInt32IPAddressToString(clientInfo.ip),
-                    HostName = clientInfo.ClientName,
-                    MacAddress = String.Format("{0:x2}{1:x2}.{2:x2}{3:x2}.{4:x2}{5:x2}",
-                        Marshal.ReadByte(clientInfo.mac.Data, 0),
-                        Marshal.ReadByte(clientInfo.mac.Data, 1),
-                        Marshal.ReadByte(clientInfo.mac.Data, 2),
-                        Marshal.ReadByte(clientInfo.mac.Data, 3),
-                        Marshal.ReadByte(clientInfo.mac.Data, 4),
-                        Marshal.ReadByte(clientInfo.mac.Data, 5))
-                };
-                clientList.Add(client);
+                    // The MAC is formatted as three groups of four hex digits, e.g. bytes 00 1a 2b 3c
+                    // 4d 5e give "001a.2b3c.4d5e".
+                    LeaseClient client = new LeaseClient {
+                        IPAddress = Dhcp.UInt32IPAddressToString(clientInfo.ip),
+                        HostName = clientInfo.ClientName,
+                        MacAddress = String.Format("{0:x2}{1:x2}.{2:x2}{3:x2}.{4:x2}{5:x2}",
+                            Marshal.ReadByte(clientInfo.mac.Data, 0),
+                            Marshal.ReadByte(clientInfo.mac.Data, 1),
+                            Marshal.ReadByte(clientInfo.mac.Data, 2),
+                            Marshal.ReadByte(clientInfo.mac.Data, 3),
+                            Marshal.ReadByte(clientInfo.mac.Data, 4),
+                            Marshal.ReadByte(clientInfo.mac.Data, 5))
+                    };
+                    clientList.Add(client);
 
-                clients = (IntPtr)((long)clients + Marshal.SizeOf(typeof(IntPtr)));
-            }
+                    clients = (IntPtr)((long)clients + Marshal.SizeOf(typeof(IntPtr)));
+                }
+            } while (result == ERROR_MORE_DATA);
 
             return clientList;
         }

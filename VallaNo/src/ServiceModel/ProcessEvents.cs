@@ -9,9 +9,9 @@ namespace VallaNo.ServiceModel {
     public class ProcessEvent {
         public ProcessEvent(EventKind kind, string format, params object[] args) {
             Kind = kind;
-            // Always formats, even with no args, so a message holding a literal brace throws
-            // FormatException. ServiceEvent avoids this.
-            Message = string.Format(format, args);
+            // Format is skipped when there are no args, so a message with literal braces passes
+            // through unchanged, as in ServiceEvent.
+            Message = (args == null || args.Length == 0) ? format : string.Format(format, args);
             this.ExceptionTrace = string.Empty;
             // Local time, not UTC.
             this.EventStamp = DateTime.Now;

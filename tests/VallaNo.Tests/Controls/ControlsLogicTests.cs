@@ -1,4 +1,6 @@
+using System;
 using System.Linq;
+using System.Threading.Tasks;
 using VallaNo.StoreOnce.Data;
 using VallaNo.Text;
 using VallaNo.Windows.Controls;
@@ -24,6 +26,11 @@ namespace VallaNo.Tests.Controls
             var doubles = new DoubleRange(0, 1, 0.5, 0);
             doubles.Decimals = 1;
             Assert.Equal(new[] { "0", "0.5", "1" }, doubles.Items.Select(i => i.Name));
+
+            // An object initializer sets the bounds before the interval.
+            var build = Task.Run(() => new Int32Range { Minimum = 0, Maximum = 10, Interval = 5 });
+            Assert.True(build.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "0", "5", "10" }, build.Result.Items.Select(i => i.Name));
         }
 
         [Fact]

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using VallaNo.StoreOnce.Data;
@@ -56,12 +57,16 @@ namespace VallaNo.Tests.StoreOnce
         [Fact]
         public void XmlExportGivesJobSpecifications()
         {
+            // The export writes a decimal dot whatever the culture of the machine that reads it.
+            var culture = CultureInfo.CurrentCulture;
+            CultureInfo.CurrentCulture = new CultureInfo("de-DE");
             var xml = NinjaProtectedXmlReader.Read(Write("<root><rows><rownum><backupapplication>Veeam</backupapplication><policy>VMs</policy>" +
-                "<policytype>VM image</policytype><dataretained>2000</dataretained><fullbackup>500</fullbackup><backuptime>4</backuptime>" +
+                "<policytype>VM image</policytype><dataretained>2000</dataretained><fullbackup>500.5</fullbackup><backuptime>4</backuptime>" +
                 "<retentionperiod>Long</retentionperiod><peakmbps>300</peakmbps><backupcategory>FULL</backupcategory></rownum></rows></root>", ".xml"));
+            CultureInfo.CurrentCulture = culture;
             var spec = xml.Items.Single();
             Assert.Equal(BackupDataTypes.VirtualMachineImages, spec.DataType);
-            Assert.Equal(500e9, spec.FullBackupSize);
+            Assert.Equal(500.5e9, spec.FullBackupSize);
             Assert.Equal(NPPBackupRetentionPeriods.Long, spec.RetentionPeriod);
         }
 

@@ -1,5 +1,7 @@
 using System.IO;
 using System.Linq;
+using PEM.Data;
+using VallaNo.Services.StoreServ;
 using VallaNo.StoreServ;
 using VallaNo.StoreServ.Data;
 using VallaNo.StoreServ.IO;
@@ -38,6 +40,7 @@ namespace VallaNo.Tests.StoreServ
             var spec = QuickSpecs.GetArrayByModel("8400", 8);
             Assert.Equal(4, spec.Nodes);
             Assert.Equal(new[] { "1.92TB SSD", "3.84TB SSD", "1.2TB 10K", "6TB NL" }, spec.Drives.Select(x => x.Model));
+            Assert.Equal(spec.Drives, new StoreServService().GetArrayDrives(spec.Id, true));
             Assert.Equal(new[] { "SFF", "LFF" }, spec.Enclosures.Select(x => x.DriveFormFactor));
             Assert.Equal(3, spec.HostBusAdapters.Count);
             Assert.Equal(new[] { "8000", "8000", "8000" }, Catalogue.DriveSupportMatrix.Select(x => x.System));
@@ -92,6 +95,16 @@ namespace VallaNo.Tests.StoreServ
             Assert.Equal(3, array.EnclosuresSFF);
             array.EnclosureOccupancyPercent = 0.5;
             Assert.Equal(6, array.EnclosuresSFF);
+        }
+
+        [Fact]
+        public void TurningDataReductionOffGivesTheFullVolumeType()
+        {
+            var workload = new DriveWorkload();
+            NewArray("8200").DiskGroups.Add("SSD", 16, Drive("1.92TB SSD")).Workloads.Add(workload);
+            Assert.Equal(VolumeType.VOLUME_TDVV_COMP, workload.VolType);
+            workload.UseDataReduction = false;
+            Assert.Equal(VolumeType.VOLUME_CPVV, workload.VolType);
         }
 
         [Fact]

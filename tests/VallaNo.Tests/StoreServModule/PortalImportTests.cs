@@ -36,7 +36,8 @@ namespace VallaNo.Tests.StoreServModule
             Settings.Default.InfosightUrl = portal.BaseUrl;
 
             var client = new InfosightClient();
-            await Assert.ThrowsAnyAsync<global::System.Exception>(() => client.AuthenticateAsync("user", "wrong"));
+            Assert.Null(await client.AuthenticateAsync("user", "wrong"));
+            Assert.Null(client.Authenticate("user", "wrong"));
             Assert.False(client.SignedIn);
             await client.AuthenticateAsync("user", "secret");
             Assert.True(client.SignedIn);

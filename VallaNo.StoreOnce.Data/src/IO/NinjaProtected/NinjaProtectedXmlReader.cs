@@ -1,6 +1,7 @@
 namespace VallaNo.StoreOnce.IO.NinjaProtected
 {
 	using System;
+	using System.Globalization;
 	using System.Xml.Linq;
 	using System.IO;
 	using System.Linq;
@@ -81,13 +82,13 @@ namespace VallaNo.StoreOnce.IO.NinjaProtected
                     job.DataType = NPPPolicyType.MapType(element.Element("policytype").Value, element.Element("backupapplication").Value);
 
                     // The export gives these sizes in gigabytes and they are converted through
-                    // MemorySize; backuptime and peakmbps are parsed with the current culture and
-                    // stored as they are.
-                    job.DataRetained = MemorySize.FromGigabytes(double.Parse(element.Element("dataretained").Value), true).Value;
-                    job.FullBackupSize = MemorySize.FromGigabytes(double.Parse(element.Element("fullbackup").Value), true).Value;
-                    job.BackupTime = double.Parse(element.Element("backuptime").Value);
+                    // MemorySize; backuptime and peakmbps are stored as they are. The export writes
+                    // numbers with a dot, so they are parsed with the invariant culture.
+                    job.DataRetained = MemorySize.FromGigabytes(double.Parse(element.Element("dataretained").Value, CultureInfo.InvariantCulture), true).Value;
+                    job.FullBackupSize = MemorySize.FromGigabytes(double.Parse(element.Element("fullbackup").Value, CultureInfo.InvariantCulture), true).Value;
+                    job.BackupTime = double.Parse(element.Element("backuptime").Value, CultureInfo.InvariantCulture);
                     job.RetentionPeriod = NPPCompactionMetric.ParseRetentionPeriod(element.Element("retentionperiod").Value);
-                    job.PeakMBPS = double.Parse(element.Element("peakmbps").Value);
+                    job.PeakMBPS = double.Parse(element.Element("peakmbps").Value, CultureInfo.InvariantCulture);
                     job.BackupCategory = element.Element("backupcategory").Value;
 
                     // The backup category holds the backup type text, and anything other than the

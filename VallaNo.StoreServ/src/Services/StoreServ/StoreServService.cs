@@ -48,17 +48,16 @@ namespace VallaNo.Services.StoreServ
         }
 
         /// <summary>
-        /// The filter matches IsObsolete exactly, so true returns only obsolete drives, not current
-        /// plus obsolete.
+        /// Current drives always; obsolete ones too when IncludeObsolete is true.
         /// </summary>
         public IEnumerable<DriveSpecifications> GetArrayDrives(int arrayId, bool IncludeObsolete = false)
         {
             var array = QuickSpecs.Data?.StorageArrays.FirstOrDefault(x => x.Id == arrayId);
-            return array?.Drives?.Where(x => x.IsObsolete.Equals(IncludeObsolete));
+            return array?.Drives?.Where(x => IncludeObsolete || !x.IsObsolete);
         }
 
         /// <summary>
-        /// Same exact IsObsolete match as GetArrayDrives; null when the array id is unknown.
+        /// Same IsObsolete filter as GetArrayDrives; null when the array id is unknown.
         /// </summary>
         public IEnumerable<ServiceProcessorSpecifications> GetArrayServiceProcessors(int arrayId, bool IncludeObsolete = false)
         {
@@ -66,7 +65,7 @@ namespace VallaNo.Services.StoreServ
 
             try
             {
-                spc = QuickSpecs.Data?.StorageArrays.FirstOrDefault(x => x.Id == arrayId)?.ServiceProcessors?.Where(x => x.IsObsolete.Equals(IncludeObsolete));
+                spc = QuickSpecs.Data?.StorageArrays.FirstOrDefault(x => x.Id == arrayId)?.ServiceProcessors?.Where(x => IncludeObsolete || !x.IsObsolete);
             }
             catch (Exception ex)
             {

@@ -55,8 +55,13 @@ namespace VallaNo.Modules.StoreServ.Services
                 throw response.ErrorException;
             }
 
-            // Takes the first cookie returned; if the response sets none this is null and the next
-            // line throws.
+            // A refused sign-in (an error status) returns null and leaves SignedIn false.
+            if (!response.IsSuccessful)
+            {
+                return null;
+            }
+
+            // Takes the first cookie returned.
             var cookie = response.Cookies.FirstOrDefault();
             client.CookieContainer.Add(new Cookie(cookie.Name, cookie.Value, cookie.Path, cookie.Domain));
             User = JsonConvert.DeserializeObject<User>(response.Content);
@@ -81,9 +86,9 @@ namespace VallaNo.Modules.StoreServ.Services
 
             var response = await ExecuteAsync(request);
 
-            // On transport failure or an error message the method returns null rather than
-            // throwing, unlike the synchronous version.
-            if (response.ErrorException == null && string.IsNullOrEmpty(response.ErrorMessage))
+            // On transport failure, an error message or an error status (a refused sign-in) the
+            // method returns null rather than throwing, unlike the synchronous version.
+            if (response.ErrorException == null && string.IsNullOrEmpty(response.ErrorMessage) && response.IsSuccessful)
             {
                 var cookie = response.Cookies.FirstOrDefault();
                 client.CookieContainer.Add(new Cookie(cookie.Name, cookie.Value, cookie.Path, cookie.Domain));

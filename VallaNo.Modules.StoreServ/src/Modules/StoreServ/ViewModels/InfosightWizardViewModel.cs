@@ -347,7 +347,12 @@ namespace VallaNo.Modules.StoreServ.ViewModels
                 {
                     ErrorMessage = null;
                     IsBusy = true;
-                    await _infosightClient.AuthenticateAsync(UserName, pwdBox.Password);
+                    // A refused sign-in returns null, and the wizard stays on the sign-in view.
+                    if (await _infosightClient.AuthenticateAsync(UserName, pwdBox.Password) == null)
+                    {
+                        ErrorMessage = "Authentication failed.";
+                        return;
+                    }
                     // The user name is persisted only after authentication succeeds.
                     Properties.Settings.Default.Save();
                     await GetSystemsAsync();
