@@ -48,7 +48,8 @@ namespace VallaNo.Services.StoreServ
         }
 
         /// <summary>
-        /// Current drives always; obsolete ones too when IncludeObsolete is true.
+        /// Current drives always; obsolete ones too when IncludeObsolete is true, among those that
+        /// the array's Drives lists (it leaves them out unless its IncludeObsoleteSKUs is set).
         /// </summary>
         public IEnumerable<DriveSpecifications> GetArrayDrives(int arrayId, bool IncludeObsolete = false)
         {
