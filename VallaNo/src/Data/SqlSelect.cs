@@ -268,6 +268,25 @@ namespace VallaNo.Data
             if (includeConditions)
                 returns += FormatConditions();
 
+			// GROUP BY clause, on the select that reads the source (for paging, the inner select, so
+			// that each row number stands for a group)
+			if (includeConditions && _GroupByColumns.Count > 0)
+			{
+				var cols = _GroupByColumns.ToList();
+
+				returns += "GROUP BY ";
+
+				for (int i = 0; i < cols.Count; i++)
+				{
+					var col = cols[i];
+
+					if (i < _GroupByColumns.Count - 1)
+						returns += string.Format("{0},", col);
+					else
+						returns += string.Format("{0} ", col);
+				}
+			}
+
             // Row number range of the current page
             if (!includeRowNumber && !includeConditions && PageSize > 0)
             {
@@ -282,24 +301,6 @@ namespace VallaNo.Data
             if (!includeRowNumber)
             {
 				// N.B. Do not sort subquery results for outer selects without row number
-
-				// GROUP BY clause
-				if (_GroupByColumns.Count > 0)
-				{
-					var cols = _GroupByColumns.ToList();
-
-					returns += "GROUP BY ";
-
-					for (int i = 0; i < cols.Count; i++)
-					{
-						var col = cols[i];
-
-						if (i < _GroupByColumns.Count - 1)
-							returns += string.Format("{0},", col);
-						else
-							returns += string.Format("{0} ", col);
-					}
-				}
 
                 // ORDER BY clause
                 if (!String.IsNullOrEmpty(_OrderByClause))

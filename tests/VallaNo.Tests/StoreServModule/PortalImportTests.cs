@@ -52,6 +52,13 @@ namespace VallaNo.Tests.StoreServModule
             var disks = await client.GetDisksAsync(member.disks.membersUri);
             Assert.Equal(Enumerable.Range(0, 8), disks.Select(x => x.Location.MagazinePosition));
             Assert.All(disks, x => Assert.Equal(("0", 0, "DOPE1920S5"), (x.Location.NodePair, x.Location.Cage, x.Inventory.Model)));
+
+            // Signing out, either way, leaves the client signed out.
+            await client.LogoutAsync();
+            Assert.False(client.SignedIn);
+            client.Authenticate("user", "secret");
+            client.Logout();
+            Assert.False(client.SignedIn);
         }
 
         // A search that leaves one system selects it and builds the import; a drive the support
@@ -68,6 +75,10 @@ namespace VallaNo.Tests.StoreServModule
             var wizard = new InfosightWizardViewModel(null, null, null, new Logger());
             await ((InfosightClient)typeof(InfosightWizardViewModel).GetField("_infosightClient", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(wizard)).AuthenticateAsync("user", "secret");
 
+            // Opened while still signed in, the dialog lists the systems at once.
+            wizard.OnDialogOpened(null);
+            for (var i = 0; i < 200 && wizard.Members.Count == 0; i++) await Task.Delay(50);
+            Assert.Equal(2, wizard.Members.Count);
             wizard.FilterText = "array2";
             for (var i = 0; i < 200 && wizard.ImportedArray == null && wizard.ErrorMessage == null; i++) await Task.Delay(50);
             IDialogResult result = null;

@@ -125,6 +125,8 @@ namespace VallaNo.Modules.StoreServ.Services
         {
             var request = new RestRequest("auth/authenticate", Method.DELETE);
             var response = Execute(request);
+            User = null;
+            client.CookieContainer = new CookieContainer();
         }
 
         /// <summary>
@@ -134,6 +136,8 @@ namespace VallaNo.Modules.StoreServ.Services
         {
             var request = new RestRequest("auth/authenticate", Method.DELETE);
             await ExecuteAsync<User>(request);
+            User = null;
+            client.CookieContainer = new CookieContainer();
         }
 
         /// <summary>

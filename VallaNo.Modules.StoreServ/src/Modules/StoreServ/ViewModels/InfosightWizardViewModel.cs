@@ -89,11 +89,12 @@ namespace VallaNo.Modules.StoreServ.ViewModels
         #endregion Properties
         public override void OnDialogOpened(IDialogParameters parameters)
         {
-            // A session that is still signed in skips the sign-in view. StepIndex is reset so that
-            // reopening the dialog always starts on the system list.
+            // A session that is still signed in skips the sign-in view and fetches the systems.
+            // StepIndex is reset so that reopening the dialog always starts on the system list.
             var isSignedIn = _infosightClient.IsUserSignedIn();
             SelectedView = isSignedIn ? MAIN_VIEW : SIGNIN_VIEW;
             StepIndex = 0;
+            if (isSignedIn) _ = GetSystemsAsync();
 
         }
 
